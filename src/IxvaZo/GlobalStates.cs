@@ -1,4 +1,5 @@
 using torneTec.Runtime.InteropServices;
+using torneTec.ControlDeskSequenceController.Interfaces;
 
 namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 {

@@ -1,0 +1,16 @@
+// Namespaces the files import that hold no type of their own yet.
+namespace torneTec.InterfaceDefinitions.PlatformManagement.Devices
+{
+}
+
+namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.IxvaZoAdapter
+{
+}
+
+namespace torneTec.PlatformManagement.Model
+{
+}
+
+namespace torneTec.PlatformManagement.ProgressBar
+{
+}

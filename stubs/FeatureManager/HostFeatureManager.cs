@@ -1,0 +1,176 @@
+// Stand-in for the host's feature manager: creates the providers named in the plug-in's feature
+// configuration, raises the component state events in order and routes the platform events.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using torneTec.InterfaceDefinitions.PlatformManagement;
+using torneTec.PlatformManagement.Foundation;
+
+namespace torneTec.Common.FeatureManager
+{
+    /// <summary>The host's coordinator.</summary>
+    public class HostCoordinator : ICoordinatorAccess
+    {
+        /// <summary>Gets or sets the product context names.</summary>
+        public string[] ProductContext { get; set; } = { "ControlDesk" };
+
+        /// <inheritdoc/>
+        public string[] GetProductContext() => ProductContext;
+
+        /// <inheritdoc/>
+        public object PlatformObjectManager { get; set; }
+    }
+
+    /// <summary>The host's feature manager.</summary>
+    public class HostFeatureManager : IFeatureManager, IComponentStateEvents, IPlaformManagementEvents, IPlatformObjectEvents
+    {
+        private readonly Dictionary<string, object> features = new Dictionary<string, object>();
+        private readonly Action<string> log;
+
+        /// <summary>Initializes the feature manager; log receives what it does.</summary>
+        public HostFeatureManager(Action<string> log)
+        {
+            this.log = log ?? (_ => { });
+        }
+
+        /// <summary>Gets the features by name, in creation order.</summary>
+        public IEnumerable<KeyValuePair<string, object>> Features => features;
+
+        /// <inheritdoc/>
+        public ICoordinatorAccess Coordinator { get; } = new HostCoordinator();
+
+        /// <summary>Gets or sets the host's platform object access.</summary>
+        public object PlatformObjectAccess { get; set; }
+
+        /// <summary>Gets the help ids asked for.</summary>
+        public List<int> HelpRequests { get; } = new List<int>();
+
+        /// <summary>Adds a feature of the host itself.</summary>
+        public void AddFeature(string name, object feature)
+        {
+            features[name] = feature;
+        }
+
+        /// <summary>
+        /// Creates the providers of the plug-in's feature configuration: Create, then
+        /// VerifyConfiguration. A provider that fails either is logged and left out.
+        /// </summary>
+        public void LoadConfiguration()
+        {
+            var assembly = typeof(FeatureProviderBase).Assembly;
+            var document = new XmlDocument();
+            using (Stream stream = assembly.GetManifestResourceStream("Features.xml"))
+            {
+                document.Load(stream);
+            }
+            foreach (XmlElement feature in document.DocumentElement.GetElementsByTagName("Feature"))
+            {
+                string name = feature.GetAttribute("Name");
+                var provider = (FeatureProviderBase)Activator.CreateInstance(assembly.GetType(feature.GetAttribute("Class"), true), true);
+                if (!provider.Create(this, feature))
+                {
+                    log("Create failed: " + name);
+                    continue;
+                }
+                long verified = provider.VerifyConfiguration();
+                if (verified != 0)
+                {
+                    log("VerifyConfiguration failed (" + verified + "): " + name);
+                    continue;
+                }
+                features[name] = provider;
+                log("Created " + name);
+            }
+        }
+
+        /// <summary>Raises OnConnect, OnConnectToOtherComponents and OnStartupCompleted.</summary>
+        public void Start()
+        {
+            Raise(nameof(OnConnect), OnConnect);
+            Raise(nameof(OnConnectToOtherComponents), OnConnectToOtherComponents);
+            Raise(nameof(OnStartupCompleted), OnStartupCompleted);
+        }
+
+        /// <summary>Raises OnStartShutDown, OnRemoveComponentConnections and OnDisconnect, then disposes the providers.</summary>
+        public void ShutDown()
+        {
+            Raise(nameof(OnStartShutDown), OnStartShutDown);
+            Raise(nameof(OnRemoveComponentConnections), OnRemoveComponentConnections);
+            Raise(nameof(OnDisconnect), OnDisconnect);
+            foreach (var provider in features.Values.OfType<IDisposable>().Reverse().ToList())
+            {
+                provider.Dispose();
+            }
+            features.Clear();
+        }
+
+        /// <summary>Raises OnNewPlatformObject.</summary>
+        public void RaiseNewPlatformObject(IPlatformObject platform)
+        {
+            OnNewPlatformObject?.Invoke(this, new PlatformObjectEventArgs(platform, PlatformObjectEventArgs.EventReason.Added));
+        }
+
+        /// <summary>Raises OnRemovePlatformObject.</summary>
+        public void RaiseRemovePlatformObject(IPlatformObject platform)
+        {
+            OnRemovePlatformObject?.Invoke(this, new PlatformObjectEventArgs(platform, PlatformObjectEventArgs.EventReason.Removed));
+        }
+
+        /// <inheritdoc/>
+        public object GetFeature(string featureName)
+        {
+            return featureName != null && features.TryGetValue(featureName, out object feature) ? feature : null;
+        }
+
+        /// <inheritdoc/>
+        public object GetPlatformObjectAccess() => PlatformObjectAccess;
+
+        /// <inheritdoc/>
+        public void UpdateGUI(FeatureManagerUpdate update, EventArgs args)
+        {
+            log("UpdateGUI " + update);
+        }
+
+        /// <inheritdoc/>
+        public void DisplayHelpMessage(string helpFile, int helpId, IntPtr parentHandle)
+        {
+            HelpRequests.Add(helpId);
+            log("Help " + helpId);
+        }
+
+        private void Raise(string name, EventHandler<ComponentStateEventArgs> handler)
+        {
+            log(name);
+            handler?.Invoke(this, new ComponentStateEventArgs());
+        }
+
+        /// <inheritdoc/>
+        public event EventHandler<ComponentStateEventArgs> OnConnect;
+
+        /// <inheritdoc/>
+        public event EventHandler<ComponentStateEventArgs> OnConnectToOtherComponents;
+
+        /// <inheritdoc/>
+        public event EventHandler<ComponentStateEventArgs> OnStartupCompleted;
+
+        /// <inheritdoc/>
+        public event EventHandler<ComponentStateEventArgs> OnStartShutDown;
+
+        /// <inheritdoc/>
+        public event EventHandler<ComponentStateEventArgs> OnRemoveComponentConnections;
+
+        /// <inheritdoc/>
+        public event EventHandler<ComponentStateEventArgs> OnDisconnect;
+
+        /// <inheritdoc/>
+        public event EventHandler<PlatformObjectEventArgs> OnNewPlatformObject;
+
+        /// <inheritdoc/>
+        public event EventHandler<PlatformObjectEventArgs> OnRemovePlatformObject;
+
+        /// <inheritdoc/>
+        public event EventHandler<PlatformDirtyEventArgs> OnPlatformDirty;
+    }
+}
