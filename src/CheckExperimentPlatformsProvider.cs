@@ -387,7 +387,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
 
                                 /* Check the platform */
                                 // prepare context which collects the messages created while checking the platform
-                                MessageWrapper.IContext ipc = MessageWrapper.CreateLazyContext(new IDS_CHECK_DEVICE(platform.PoDisplayName));
+                                torneTec.Common.MessageHandler.MessageWrapper.IContext ipc = MessageWrapper.CreateLazyContext(new IDS_CHECK_DEVICE(platform.PoDisplayName));
                                 // try to connect the platform
                                 PlatformHelper.ConnectPlatform(platform, this.FeatureManager, ConnectContext.CheckExperimentPlatform);
 

@@ -14,13 +14,19 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         object GetPlatformObjectAccess();
 
         /// <summary>Gets the coordinator of the host.</summary>
-        ICoordinatorAccess Coordinator { get; }
+        IPlatformManagementCoordinator Coordinator { get; }
 
         /// <summary>Asks the host to refresh the named part of its user interface.</summary>
         void UpdateGUI(FeatureManagerUpdate update, EventArgs args);
 
         /// <summary>Shows the help topic with the given id.</summary>
-        void DisplayHelpMessage(string helpFile, int helpId, IntPtr parentHandle);
+        void DisplayHelpMessage(string helpFile, uint helpId, IntPtr parentHandle);
+
+        /// <summary>Gets the experiment name of the selected platform, or null.</summary>
+        string SelectedPlatform { get; }
+
+        /// <summary>Gets the supported platforms: by PfmPlatformType, the string array {licence, name, description, factory class}.</summary>
+        System.Collections.IDictionary SupportedPlatforms { get; }
     }
 
     /// <summary>
@@ -30,18 +36,44 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
     {
         /// <summary>The feature manager's properties.</summary>
         FeatureManagerProperties,
+        /// <summary>No particular part: everything that may have changed.</summary>
+        NotSpecified,
+        /// <summary>The platforms.</summary>
+        Platforms,
     }
 
     /// <summary>
     /// The host's coordinator.
     /// </summary>
-    public interface ICoordinatorAccess
+    public interface IPlatformManagementCoordinator
     {
         /// <summary>Gets the product context names of the running product.</summary>
         string[] GetProductContext();
 
         /// <summary>Gets the platform object manager.</summary>
         object PlatformObjectManager { get; }
+
+        /// <summary>Gets the command manager.</summary>
+        object CommandManager { get; }
+
+        /// <summary>Gets the licence manager.</summary>
+        ILicenseManager LicenseManager { get; }
+    }
+
+    /// <summary>
+    /// The host's licence manager.
+    /// </summary>
+    public interface ILicenseManager
+    {
+        /// <summary>Tells whether a valid licence of the name is present.</summary>
+        bool HasValidLicense(string license);
+    }
+
+    /// <summary>
+    /// Access to the device coordinator.
+    /// </summary>
+    public interface ICoordinatorAccess
+    {
     }
 
     /// <summary>
@@ -49,6 +81,19 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
     /// </summary>
     public class ComponentStateEventArgs : EventArgs
     {
+        /// <summary>The parameters the host hands in (OnConnect: the host object first), or null.</summary>
+        public object[] m_Parameters;
+
+        /// <summary>Initializes arguments without parameters.</summary>
+        public ComponentStateEventArgs()
+        {
+        }
+
+        /// <summary>Initializes arguments with the host's parameters.</summary>
+        public ComponentStateEventArgs(params object[] parameters)
+        {
+            m_Parameters = parameters;
+        }
     }
 
     /// <summary>
@@ -73,6 +118,12 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
 
         /// <summary>Raised last at shutdown.</summary>
         event EventHandler<ComponentStateEventArgs> OnDisconnect;
+
+        /// <summary>Raised when the components insert their user interface elements.</summary>
+        event EventHandler<ComponentStateEventArgs> OnInsertGUIElements;
+
+        /// <summary>Raised when the components remove their user interface elements.</summary>
+        event EventHandler<ComponentStateEventArgs> OnRemoveGUIElements;
     }
 
     /// <summary>
@@ -85,6 +136,15 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
 
         /// <summary>Raised when a platform object is removed.</summary>
         event EventHandler<PlatformObjectEventArgs> OnRemovePlatformObject;
+
+        /// <summary>Raised when a platform object is created, so that its licence can be checked.</summary>
+        event EventHandler<PlatformObjectEventArgs> OnCheckPlatformLicense;
+
+        /// <summary>Raised when a real platform is registered.</summary>
+        event EventHandler<PlatformObjectEventArgs> OnRegisterPlatform;
+
+        /// <summary>Raised before a platform is removed; a subscriber may refuse the removal.</summary>
+        event EventHandler<RemovingPlatformEventArgs> OnRemovingPlatform;
     }
 
     /// <summary>
@@ -125,6 +185,18 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
             RemovedFromExperiment,
             /// <summary>Removed directly.</summary>
             DirectRemoval,
+            /// <summary>A platform was added (other name of Added).</summary>
+            PlatformAdded = Added,
+            /// <summary>A platform was removed (other name of Removed).</summary>
+            PlatformRemoved = Removed,
+            /// <summary>A platform group was added.</summary>
+            PlatformGroupAdded,
+            /// <summary>A platform group was removed.</summary>
+            PlatformGroupRemoved,
+            /// <summary>A platform is about to be removed.</summary>
+            RemovingPlatform,
+            /// <summary>A platform object is about to be removed from the platform management.</summary>
+            RemovingPlatformObject,
         }
 
         /// <summary>Initializes a new instance.</summary>
@@ -132,12 +204,26 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         {
             PlatformObject = platformObject;
             Reason = reason;
+            PlatformType = platformObject != null ? platformObject.ProvidedPlatformType : PfmPlatformType.Unknown;
+        }
+
+        /// <summary>Initializes a new instance for a platform of the given type.</summary>
+        public PlatformObjectEventArgs(PfmPlatformType platformType, IPlatformObject platformObject)
+        {
+            PlatformType = platformType;
+            PlatformObject = platformObject;
         }
 
         /// <summary>Gets the platform object.</summary>
         public IPlatformObject PlatformObject { get; }
 
-        /// <summary>Gets the reason.</summary>
-        public EventReason Reason { get; }
+        /// <summary>Gets or sets the reason.</summary>
+        public EventReason Reason { get; set; }
+
+        /// <summary>Gets the type of the platform.</summary>
+        public PfmPlatformType PlatformType { get; }
+
+        /// <summary>Gets or sets additional data of the sender (a ProgId, a group root, a navigator item).</summary>
+        public object Tag { get; set; }
     }
 }

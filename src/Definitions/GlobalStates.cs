@@ -33,6 +33,20 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         OnlineState = 11,
         /// <summary>Measurement state (a MeasureState).</summary>
         MeasurementState = 12,
+        /// <summary>Measuring (other name).</summary>
+        Measurement = Measuring,
+        /// <summary>A measurement is being prepared.</summary>
+        MeasurementPrepare = 13,
+        /// <summary>An online calibration is being prepared.</summary>
+        OnlineCalibrationPrepare = 14,
+        /// <summary>A device user interface is being accessed.</summary>
+        AccessDeviceUI = 15,
+        /// <summary>A device has been started.</summary>
+        Started = 16,
+        /// <summary>A start (of the measurement) is announced.</summary>
+        Starting = 17,
+        /// <summary>The start of the global online calibration is announced.</summary>
+        GlobalState_StartOnlineCalibration = 18,
     }
 
     /// <summary>
@@ -46,6 +60,8 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         ExperimentChanged = 1,
         /// <summary>The platform configuration has changed.</summary>
         PlatformConfigurationChanged = 2,
+        /// <summary>A global action of a provider; the infos name the action.</summary>
+        GlobalAction = 3,
     }
 
     /// <summary>
@@ -57,6 +73,22 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         OK = 0,
         /// <summary>The transition is refused.</summary>
         TransitionError = 1,
+        /// <summary>The transition was cancelled by the user.</summary>
+        TresCancelled = 2,
+        /// <summary>The transition ended with a result of the subscriber's own.</summary>
+        Custom = 3,
+        /// <summary>The transition is allowed (other name).</summary>
+        Successful = OK,
+        /// <summary>The transition is allowed (other name).</summary>
+        TresSuccess = OK,
+        /// <summary>The transition is refused (other name).</summary>
+        Fail = TransitionError,
+        /// <summary>The transition is refused (other name).</summary>
+        Failed = TransitionError,
+        /// <summary>The transition is refused (other name).</summary>
+        TresFailure = TransitionError,
+        /// <summary>The transition is refused (other name).</summary>
+        TransitionResult_Failed = TransitionError,
     }
 
     /// <summary>
@@ -89,12 +121,12 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
     public class GlobalStateEventArgs : EventArgs
     {
         /// <summary>Initializes a new instance.</summary>
-        public GlobalStateEventArgs(GlobalState state, int stateInfo, int oldStateInfo, object[] infos)
+        public GlobalStateEventArgs(GlobalState state, int stateInfo, int oldStateInfo, object[] parameters)
         {
             State = state;
             StateInfo = stateInfo;
             OldStateInfo = oldStateInfo;
-            Infos = infos;
+            Params = parameters;
             Result = TransitionResult.OK;
         }
 
@@ -108,7 +140,7 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         public int OldStateInfo { get; }
 
         /// <summary>Gets the three parameters.</summary>
-        public object[] Infos { get; }
+        public object[] Params { get; }
 
         /// <summary>Gets or sets the answer of the subscribers.</summary>
         public TransitionResult Result { get; set; }

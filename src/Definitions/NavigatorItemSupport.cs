@@ -52,6 +52,18 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         /// <summary>Gets the navigator item.</summary>
         object RelatedItem { get; }
 
+        /// <summary>Connects to the item's events; false when that fails.</summary>
+        bool Advise();
+
+        /// <summary>Disconnects from the item's events.</summary>
+        void Unadvise();
+
+        /// <summary>Sets the handler of changed item properties.</summary>
+        ItemChangedHandler ItemChangedFunctor { set; }
+
+        /// <summary>Sets the handler of item selections.</summary>
+        ItemSelectedHandler ItemSelectedFunctor { set; }
+
         /// <summary>An item property has changed.</summary>
         event OnItemChangedEventHandler OnItemChanged;
 

@@ -30,5 +30,8 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
     {
         /// <summary>Gets the piece of information.</summary>
         object GetPlatformInformation(PlatformInformation information);
+
+        /// <summary>Tells whether the platform provides the piece of information.</summary>
+        bool HasPlatformInformation(PlatformInformation information);
     }
 }

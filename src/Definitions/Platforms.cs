@@ -59,35 +59,58 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         Custom,
         /// <summary>A user platform added externally.</summary>
         NxtPlatform,
+        /// <summary>A platform provided by a platform (other name of Processor).</summary>
+        ProvidedByPlatform = Processor,
+        /// <summary>A platform (other name of Processor).</summary>
+        Platform = Processor,
     }
 
     /// <summary>
-    /// Which platforms an access returns.
+    /// Which platforms an access returns; the values are flags and may be combined.
     /// </summary>
+    [Flags]
     public enum ExperimentPlatformAccessScope
     {
         /// <summary>The live collection of the experiment.</summary>
-        LiveCollection,
-        /// <summary>All platforms.</summary>
-        All,
+        LiveCollection = 0,
         /// <summary>The platforms of the experiment.</summary>
-        Experiment,
+        Experiment = 0x0001,
         /// <summary>The hardware platforms.</summary>
-        Hardware,
+        Hardware = 0x0002,
         /// <summary>The items of hardware containers.</summary>
-        HardwareContainerItems,
+        HardwareContainerItems = 0x0004,
         /// <summary>The platforms without hierarchy.</summary>
-        FlatPlatforms,
+        FlatPlatforms = 0x0008,
         /// <summary>The online platforms.</summary>
-        Online,
+        Online = 0x0010,
         /// <summary>The main platforms.</summary>
-        Main,
+        Main = 0x0020,
         /// <summary>The available platforms.</summary>
-        Available,
-        /// <summary>All platform objects.</summary>
-        AllPlatformObjects,
+        Available = 0x0040,
         /// <summary>The active platforms.</summary>
-        Active,
+        Active = 0x0080,
+        /// <summary>The root platforms of the experiment tree.</summary>
+        Root = 0x0100,
+        /// <summary>The platforms no sequence supervises.</summary>
+        UnSupervised = 0x0200,
+        /// <summary>All platforms.</summary>
+        All = 0x0FFF,
+        /// <summary>All platform objects, platforms and other objects.</summary>
+        AllPlatformObjects = 0x1FFF,
+        /// <summary>The platforms of the experiment (other name).</summary>
+        ExperimentPlatforms = Experiment,
+        /// <summary>The platforms of the experiment (other name).</summary>
+        WithinExperiment = Experiment,
+        /// <summary>The platforms of the local experiment (other name).</summary>
+        LocalExperiment = Experiment,
+        /// <summary>The online platforms (other name).</summary>
+        ExperimentPlatformAccessScope_Online = Online,
+        /// <summary>All platforms (other name).</summary>
+        AllPlatforms = All,
+        /// <summary>All platforms (misspelt name).</summary>
+        AllPlaftorms = All,
+        /// <summary>All platforms (other name).</summary>
+        apasAllPlatforms = All,
     }
 
     /// <summary>
@@ -98,11 +121,14 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         /// <summary>Gets the name of the platform.</summary>
         string PoName { get; }
 
+        /// <summary>Gets or sets whether the platform is active.</summary>
+        bool PoActive { get; set; }
+
         /// <summary>Gets or sets the name of the platform in the experiment.</summary>
         string PoExperimentName { get; set; }
 
         /// <summary>Gets the displayed name.</summary>
-        string PoDisplayName { get; }
+        string PoDisplayName { get; set; }
 
         /// <summary>Gets the platform's internal interfaces.</summary>
         object PoInternalInterfaces { get; }
@@ -112,11 +138,15 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
 
         /// <summary>Provides the wizard pages for the purpose.</summary>
         object[] ProvideWizardPages(WizardPurpose purpose, int subPurpose);
+
+        /// <summary>Releases the platform.</summary>
+        void Dispose();
     }
 
     /// <summary>
     /// Access to the platforms of the experiment.
     /// </summary>
+    [System.Runtime.InteropServices.Guid("3C0F5E52-7A4B-4C1E-9E0B-52D1B8F4A6C1")]
     public interface IExperimentPlatformAccess
     {
         /// <summary>Gets the platforms of the scope.</summary>
@@ -124,6 +154,24 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
 
         /// <summary>Gets the platform with the given name, or null.</summary>
         IPlatformObject GetPlatform(string name);
+
+        /// <summary>Occurs when a platform has been added.</summary>
+        event EventHandler<ExperimentPlatformAccessEventArgs> PlatformAdded;
+
+        /// <summary>Occurs before a platform is removed.</summary>
+        event EventHandler<ExperimentPlatformAccessEventArgs> PlatformRemoving;
+
+        /// <summary>Occurs after a platform has been removed.</summary>
+        event EventHandler<ExperimentPlatformAccessEventArgs> PlatformRemoved;
+
+        /// <summary>Occurs when the platforms of a scope have been created.</summary>
+        event EventHandler<ExperimentPlatformAccessBaseEventArgs> PlatformsCreated;
+
+        /// <summary>Occurs before the platforms of a scope are destroyed.</summary>
+        event EventHandler<ExperimentPlatformAccessBaseEventArgs> PlatformsDestroying;
+
+        /// <summary>Occurs after the platforms of a scope have been destroyed.</summary>
+        event EventHandler<ExperimentPlatformAccessBaseEventArgs> PlatformsDestroyed;
     }
 
     /// <summary>Handler of the platform-added events.</summary>
@@ -151,39 +199,15 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
 
         /// <summary>Removes the platform from the experiment.</summary>
         bool RemovePlatformFromExperiment(IPlatformObject platform);
+
+        /// <summary>Gets the experiment platform with the given name, or null.</summary>
+        IPlatformObject GetPlatform(string name);
     }
 
     /// <summary>
-    /// The internal part of the add-platform provider.
+    /// Creates unique platform ids; as a name server it also manages the platform names.
     /// </summary>
-    public interface IAddPlatformProviderInternal
-    {
-        /// <summary>Gets the supported platforms by type.</summary>
-        IDictionary SupportedPlatforms { get; }
-
-        /// <summary>Gets the platform name server.</summary>
-        IPlatformNameServer PlatformNameServer { get; }
-
-        /// <summary>Creates a hidden experiment platform with the given name.</summary>
-        IPlatformObject CreateNamedHiddenExperimentPlatform(PfmPlatformType type, string id, string name);
-
-        /// <summary>Renames the platform.</summary>
-        bool InternalRenamePlatform(IPlatformObject platform, string name);
-
-        /// <summary>Destroys the named experiment platform.</summary>
-        void DestroyExperimentPlatform(string name);
-
-        /// <summary>Tells whether the platform can be assigned to the experiment.</summary>
-        bool IsAssignablePlatform(IPlatformObject platform);
-
-        /// <summary>Tells whether the display name must be checked for clashes.</summary>
-        bool DisplayNameCheckIsRequired(string name);
-    }
-
-    /// <summary>
-    /// Creates unique platform ids.
-    /// </summary>
-    public interface IPlatformIdServer
+    public interface IPlatformIdServer : Internal.IPlatformNameServer
     {
         /// <summary>Creates a new id.</summary>
         string CreatePlatformId();
@@ -199,78 +223,12 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
     }
 
     /// <summary>
-    /// Manages the platform names.
-    /// </summary>
-    public interface IPlatformNameServer
-    {
-        /// <summary>Stores a name.</summary>
-        bool AddPlatformName(string name, object info);
-
-        /// <summary>Creates a unique name.</summary>
-        string CreatePlatformName(string suggestedName, object info, bool store);
-
-        /// <summary>Gets the default experiment name of the type.</summary>
-        string GetDefaultExperimentName(PfmPlatformType type);
-
-        /// <summary>Gets the default name of the type.</summary>
-        string GetDefaultName(PfmPlatformType type);
-
-        /// <summary>Gets the info stored with the name.</summary>
-        object GetPlatformNameInfo(string name);
-
-        /// <summary>Gets the names stored with the info.</summary>
-        IEnumerable<string> GetPlatformNames(object info);
-
-        /// <summary>Tells whether the name is in use.</summary>
-        bool IsPlatformNameInUse(string name);
-
-        /// <summary>Removes the names.</summary>
-        void RemovePlatformNames(IEnumerable<string> names);
-
-        /// <summary>Sets the info of a name.</summary>
-        bool SetPlatformNameInfo(string name, object info);
-
-        /// <summary>Gets the names in use.</summary>
-        IEnumerable<string> UsedPlatformNames { get; }
-    }
-
-    /// <summary>
-    /// Names of platforms that are not active.
-    /// </summary>
-    public interface IInactivePlatformNameServer
-    {
-        /// <summary>Adds names.</summary>
-        bool AddPlatformNames(IEnumerable<string> names);
-
-        /// <summary>Clears all names.</summary>
-        void ClearAll();
-
-        /// <summary>Gets the names.</summary>
-        IEnumerable<string> GetPlatformNames();
-
-        /// <summary>Removes names.</summary>
-        void RemovePlatformNames(IEnumerable<string> names);
-    }
-
-    /// <summary>
     /// Validates platform names.
     /// </summary>
     public interface IPlatformNameValidator
     {
         /// <summary>Checks the name; the message tells why it is invalid.</summary>
         (bool, BaseMessage) IsPlatformNameValid(string name);
-    }
-
-    /// <summary>
-    /// The host's platform object manager.
-    /// </summary>
-    public interface IPlatformObjectManager2
-    {
-        /// <summary>Gets the host's platform name server.</summary>
-        IPlatformNameServer PlatformNameServer { get; }
-
-        /// <summary>Gets the registered platforms the predicate accepts.</summary>
-        IEnumerable<IPlatformObject> GetRegisteredPlatforms(Func<IPlatformObject, bool> predicate);
     }
 
     /// <summary>

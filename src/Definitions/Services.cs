@@ -13,6 +13,9 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
 
         /// <summary>Gets the application object.</summary>
         object CWinApp { get; }
+
+        /// <summary>Sets an application variable of the host to the value.</summary>
+        void SetApplicationVariable(string name, string value);
     }
 
     /// <summary>
@@ -24,6 +27,10 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         WP_Add,
         /// <summary>Configuring a platform.</summary>
         WP_Configure,
+        /// <summary>Configuring a platform (other name of WP_Configure).</summary>
+        Configure = WP_Configure,
+        /// <summary>Executing a configuration, e.g. after an import.</summary>
+        Execute,
     }
 
     /// <summary>
@@ -51,5 +58,26 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
 
         /// <summary>Reads the checksums of the page in the data set and on the ECU.</summary>
         void ReadCalibrationMemoryChecksums(int pageIndex, int pageType, out string dataSetChecksum, out string ecuChecksum);
+
+        /// <summary>Adds a memory image of the class at the index (-1: a new one); index tells where it was added (-1: not added).</summary>
+        bool AddMemoryImage(int memoryClass, int requestedIndex, out int index);
+
+        /// <summary>Loads the file of the format into the memory image.</summary>
+        bool LoadMemoryImage(int index, string fileName, HexFileFormats format);
+
+        /// <summary>Removes the memory image.</summary>
+        bool RemoveMemoryImage(int index);
+
+        /// <summary>Starts online calibration.</summary>
+        void StartCalibration();
+
+        /// <summary>Stops online calibration.</summary>
+        void StopCalibration();
+
+        /// <summary>Uploads the calibration data from the hardware.</summary>
+        void Upload();
+
+        /// <summary>Downloads the calibration data to the hardware.</summary>
+        void Download();
     }
 }

@@ -12,6 +12,8 @@ namespace torneTec.PlatformManagement.Foundation
     {
         private IMessageWrapper messageWrapper;
 
+        private readonly ObjectFactory objectFactory = new ObjectFactory();
+
         /// <summary>
         /// Gets the feature manager handed in by Create.
         /// </summary>
@@ -28,6 +30,14 @@ namespace torneTec.PlatformManagement.Foundation
         public virtual IMessageWrapper MessageWrapper
         {
             get { return messageWrapper ?? (messageWrapper = MessageWrapperFactory(PlatformManagementConstants.s_PlatformManagement, SubModuleNumber, GetType().Name)); }
+        }
+
+        /// <summary>
+        /// Gets the object factory that creates objects from their type names.
+        /// </summary>
+        protected ObjectFactory ObjectFactory
+        {
+            get { return objectFactory; }
         }
 
         /// <summary>

@@ -1,43 +1,92 @@
 using System;
+using System.Diagnostics;
 
 namespace torneTec.PlatformManagement.Foundation
 {
     /// <summary>
-    /// Type names of the host objects that ObjectFactory creates.
+    /// Creates objects from their type names. The static methods serve everyone; an instance is
+    /// what a feature provider hands out as its ObjectFactory.
     /// </summary>
-    public static class ObjectFactoryTypeNames
-    {
-        /// <summary>The host's service provider.</summary>
-        public const string ServiceProvider = "torneTec.Common.ServiceProviderInterfaces.SpServiceProvider";
-
-        /// <summary>The host's property sheet wizard.</summary>
-        public const string PropSheetWizardWrapper = "torneTec.Common.Foundation.GUIDataStructures.Misc.DSCPropSheetWizardWrapper";
-    }
-
-    /// <summary>
-    /// Creates objects from their type names.
-    /// </summary>
-    public static class ObjectFactory
+    public class ObjectFactory
     {
         /// <summary>
-        /// Creates an instance of the named type with the given arguments; returns null, or throws
-        /// when throwOnError is set, if the type cannot be found or created.
+        /// Creates an instance of the named type with the given arguments. Returns null if the type
+        /// cannot be found or created; unless silent is set, the failure is also reported on the
+        /// trace.
         /// </summary>
-        public static T CreateFromQualifiedName<T>(string typeName, bool throwOnError, object[] args) where T : class
+        public static T CreateFromQualifiedName<T>(string typeName, bool silent, params object[] args) where T : class
         {
             try
             {
-                Type type = Type.GetType(typeName, true);
-                return (T)Activator.CreateInstance(type, args == null || args.Length == 0 ? null : args);
-            }
-            catch (Exception)
-            {
-                if (throwOnError)
+                Type type = ResolveType(typeName);
+                if (type == null)
                 {
-                    throw;
+                    throw new TypeLoadException("Type '" + typeName + "' not found.");
+                }
+
+                object created = Activator.CreateInstance(type, args == null || args.Length == 0 ? null : args);
+                T result = created as T;
+                if (result == null)
+                {
+                    throw new InvalidCastException("Type '" + typeName + "' is no " + typeof(T).FullName + ".");
+                }
+                return result;
+            }
+            catch (Exception ex)
+            {
+                if (!silent)
+                {
+                    Trace.TraceError("ObjectFactory: cannot create '{0}': {1}", typeName, ex.Message);
                 }
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Creates an instance of the named type with its default constructor; returns null, and
+        /// reports on the trace, if that fails.
+        /// </summary>
+        public T CreateFromQualifiedName<T>(string typeName) where T : class
+        {
+            return CreateFromQualifiedName<T>(typeName, false);
+        }
+
+        /// <summary>
+        /// Finds the type: by its (assembly-)qualified name first, then by its full name among the
+        /// loaded assemblies, since the named assembly may be merged into another one.
+        /// </summary>
+        private static Type ResolveType(string typeName)
+        {
+            if (string.IsNullOrEmpty(typeName))
+            {
+                return null;
+            }
+
+            Type type = null;
+            try
+            {
+                type = Type.GetType(typeName, false);
+            }
+            catch (Exception)
+            {
+                type = null;
+            }
+            if (type != null)
+            {
+                return type;
+            }
+
+            int comma = typeName.IndexOf(',');
+            string fullName = (comma < 0 ? typeName : typeName.Substring(0, comma)).Trim();
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                type = assembly.GetType(fullName, false);
+                if (type != null)
+                {
+                    return type;
+                }
+            }
+            return null;
         }
     }
 }

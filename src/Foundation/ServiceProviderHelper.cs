@@ -1,7 +1,9 @@
 using System;
+using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.Common.ServiceProviderInterfaces;
+using torneTec.PlatformManagement.Foundation;
 
-namespace torneTec.PlatformManagement.Foundation
+namespace torneTec.PlatformManagement
 {
     /// <summary>
     /// Access to the host's service provider.
@@ -13,7 +15,7 @@ namespace torneTec.PlatformManagement.Foundation
         /// </summary>
         public static ISpServiceProvider ServiceProvider
         {
-            get { return ObjectFactory.CreateFromQualifiedName<ISpServiceProvider>(ObjectFactoryTypeNames.ServiceProvider, true, null); }
+            get { return ObjectFactory.CreateFromQualifiedName<ISpServiceProvider>(ObjectFactoryTypeNames.ServiceProvider, false); }
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ using torneTec.ExceptionLogger;
 using torneTec.InterfaceDefinitions.CDNGPlatformManagement;
 using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.InterfaceDefinitions.PlatformManagement.Internal;
-using torneTec.InterfaceDefinitions.PlatformManagement.PlatformObjectEventArgs;
+using static torneTec.InterfaceDefinitions.PlatformManagement.PlatformObjectEventArgs;
 using torneTec.InterfaceDefinitions.Recording;
 using torneTec.PlatformManagement.Dialogs;
 using torneTec.PlatformManagement.FeatureProvider.IxvaZo.Properties;

@@ -4,7 +4,7 @@ using torneTec.GlobalStateManagerNXInternalLib;
 using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.InterfaceDefinitions.PlatformManagement.Automation;
 using torneTec.InterfaceDefinitions.PlatformManagement.Automation.Async;
-using torneTec.InterfaceDefinitions.PlatformManagement.CDNGPlatformManagement;
+using torneTec.InterfaceDefinitions.CDNGPlatformManagement;
 using torneTec.InterfaceDefinitions.PlatformManagement.Internal;
 using torneTec.LegacyRasterService.Interfaces;
 using torneTec.PlatformManagement.ConfigurationAccess;
@@ -527,7 +527,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                             // checked. Each one is looked up by PoName because its display name
                             // may have been remapped. Any platform the manager does not know by
                             // that name is added back.
-                            foreach (var po in this.GetPlatforms(ExperimentPlatformAccessScope.LocalExperiment).Where(p => { return ((p is IAssignedPlatformValidateTokenProvider) || (p is IDSConfigCompatibleForValidation)) && p.ProvidedPlatformType == PlatformType.Ecu; }))
+                            foreach (var po in this.GetPlatforms(ExperimentPlatformAccessScope.LocalExperiment).Where(p => { return ((p is IAssignedPlatformValidateTokenProvider) || (p is IDSConfigCompatibleForValidation)) && p.ProvidedPlatformType == (PfmPlatformType)PlatformType.Ecu; }))
                             {
                                 // Platform assignment may have done platform-name-mapping changed for ecu-configuration parameters while the platform
                                 // was not member of the experiment, so a cpu-access by displayname will fail. Therefore get a reference to

@@ -18,7 +18,7 @@ using torneTec.PlatformManagement.Foundation;
 using torneTec.PlatformManagement.Foundation.Utils;
 using torneTec.PlatformObjects.Common;
 using torneTec.ProjectExperimentNXInternalLib5;
-using torneTec.ServiceProviderInterfaces;
+using torneTec.Common.ServiceProviderInterfaces;
 using torneTec.VOCoordinatorLib;
 using System;
 using System.Collections;

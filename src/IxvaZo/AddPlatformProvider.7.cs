@@ -271,10 +271,10 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             // ProjectClosing turned dialogs off for the close; they are switched back on here so
             // the next project can show them again.
             this.suppressDialogs = false;
-            // Obsolete platforms are removed in two passes, first those flagged as coming from an
-            // imported experiment, then the rest, with the sandbox project excluded from both.
-            RemoveObsoletePlatforms(sandboxProject: false, importExperiment: true);
-            RemoveObsoletePlatforms(sandboxProject: false, importExperiment: false);
+            // Obsolete platforms are removed in two passes, first the platforms of the project,
+            // then those that are in neither the experiment nor the project.
+            RemoveObsoletePlatforms(fromExperiment: false, fromProject: true);
+            RemoveObsoletePlatforms(fromExperiment: false, fromProject: false);
             // Passing null here asks the name server to remove names without a given list; the
             // platform ids and the inactive names are then cleared as well.
             nameServer.RemovePlatformNames(null);

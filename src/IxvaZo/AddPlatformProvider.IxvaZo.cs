@@ -337,7 +337,7 @@ public partial class AddPlatformProvider : FeatureProviderBase,
         // Only a three-slot GlobalAction payload is handled: slot 0 is the command, slot 1 the
         // state and slot 2 the experiment name, matching the array built in
         // RemovePlatformFromExperimentInternal.
-        if ((e.StateInfo == GlobalNotification.GlobalAction) &&
+        if ((e.StateInfo == (int)GlobalNotification.GlobalAction) &&
             (((object[])e.Params).Length == 3))
         {
             // Determine whether the notification determines that a platform is removed

@@ -110,7 +110,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             discontinuedPlatforms.Clear();
             // Sync groups are deleted before the platforms they may refer to are removed.
             this.SyncGroupManager.DeleteSyncGroups();
-            RemoveObsoletePlatforms(ShowDialog: true, Visible: false);
+            RemoveObsoletePlatforms(fromExperiment: true, fromProject: false);
 
             // Inform ExperimentManager to deistanciate UpDownToolButton proxies ...
             if (PlatformsDestroyed != null)

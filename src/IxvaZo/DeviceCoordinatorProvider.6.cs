@@ -40,7 +40,7 @@ using static torneTec.ControlDeskSequenceController.Enums.OnlineCalibrationTrans
 using static torneTec.ControlDeskSequenceController.Interfaces.CSCUtility;
 using static torneTec.InterfaceDefinitions.PlatformManagement.PlatformManagementConstants;
 using static torneTec.Platform.PlatformManagement.Interfaces.PropertyNames;
-using static torneTec.PlatformManagement.FeatureProvider.IxvaZo.Messages;
+using torneTec.PlatformManagement.FeatureProvider.IxvaZo.Messages;
 using static torneTec.WindowsServices.Interfaces.GlobalStateManagement.Permissions;
 
 namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo

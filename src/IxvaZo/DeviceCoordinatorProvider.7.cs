@@ -16,6 +16,7 @@ using torneTec.ExceptionLogger;
 using torneTec.InterfaceDefinitions.CDNGPlatformManagement;
 using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.InterfaceDefinitions.PlatformManagement.Automation27;
+using torneTec.InterfaceDefinitions.PlatformManagement.Internal;
 using torneTec.PlatformManagement.Foundation;
 using torneTec.PlatformManagement.FeatureProvider.IxvaZo.Messages;
 using NLog;
@@ -26,7 +27,7 @@ using System.Linq;
 using System.Reflection;
 using LeafPlatformType = torneTec.InterfaceDefinitions.PlatformManagement.LeafPlatformType;
 using SequenceMessages = torneTec.ControlDeskSequenceController.Interfaces.SequenceMessages;
-using SyncGroupManager = torneTec.PlatformManagement.Configuration.PlatformAccessAdvance.SyncGroupManager;
+using SyncGroupManager = torneTec.PlatformManagement.FeatureProvider.IxvaZo.SyncGroupManager;
 
 namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 {

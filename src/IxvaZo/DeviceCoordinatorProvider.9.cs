@@ -29,7 +29,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         , COORDINAOTRINTERFACESLib2._DeviceCoordinator5
         , COORDINAOTRINTERFACESLib2._DeviceCoordinator6
         , COORDINAOTRINTERFACESLib2._DeviceCoordinator7
-        , IDeviceStateController
+        , InterfaceDefinitions.PlatformManagement.IDeviceStateController
         , COORDINAOTRINTERFACESLib2.IDeviceCoordinatorDataSink
         , InterfaceDefinitions.PlatformManagement.IActivatePageProvider
         , InterfaceDefinitions.PlatformManagement.IMPDeserializationHelper

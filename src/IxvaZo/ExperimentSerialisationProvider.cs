@@ -18,7 +18,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Xml;
 
-using COORDINAOTRINTERFACESLib2;
+using torneTec.COORDINAOTRINTERFACESLib2;
 
 using torneTec.Common;
 using torneTec.Common.Automation;
@@ -39,7 +39,6 @@ using torneTec.PlatformManagement.FeatureProvider.IxvaZo.Properties;
 using torneTec.PlatformManagement.MessageAdaptors;
 using BasicDataFactory = torneTec.Common.Foundation.BasicDataStructureInterfaces.TypeFactories.Factory;
 
-using ExceptionLogger = torneTec.ExceptionLogger.UnexpectedExceptionLogFactory;
 
 using NLog;
 
@@ -49,6 +48,7 @@ using SyncMode = torneTec.Common.InterfaceDefinitions.DeviceInterfacesEnums.Sync
 
 namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 {
+    using ExceptionLogger = torneTec.ExceptionLogger.UnexpectedExceptionLogFactory;
     /// <summary>
     /// Experiment load and save of information from/to file
     /// </summary>

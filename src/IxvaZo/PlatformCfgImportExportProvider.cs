@@ -259,6 +259,106 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         }
 
         /// <summary>
+        /// Imports the configuration of the experiment's platforms from a file or exports it to a
+        /// file: asks for the file, checks it and the platforms, leaves connected platforms out of
+        /// an import, runs the import or export and reports the result.
+        /// </summary>
+        /// <param name="import">If <see langword="true"/>, load the configuration from a file, otherwise save it.</param>
+        private void ImportExportConfiguration(bool import)
+        {
+            // The commands work on all platforms of the experiment, as OnUpdateCommandUi offers them.
+            List<IPlatformObject> impExpPlatforms = (null != platformAccess) ? GetPlatformObjects() : new List<IPlatformObject>();
+            if (impExpPlatforms.Count == 0)
+            {
+                MessageWrapper.Submit(new IDS_NO_PLATFORMS_SELECTED());
+                return;
+            }
+
+            // No file means the user cancelled (or nobody is there to ask); nothing is done then.
+            string filePath = AskForConfigurationFile(import);
+            if (string.IsNullOrEmpty(filePath))
+            {
+                return;
+            }
+
+            if (!PrepareImportExport(impExpPlatforms, filePath, import))
+            {
+                return;
+            }
+
+            if (import)
+            {
+                // Connected platforms are refused; PrepareImportExport has named them to the user.
+                impExpPlatforms = impExpPlatforms.Where(platform => !PlatformHelper.IsPlatformConnected(platform)).ToList();
+                if (impExpPlatforms.Count == 0)
+                {
+                    return;
+                }
+            }
+
+            SubmitCommonMessage(import ? InfoLoadingFile : InfoSavingFile, Severity.Info, DialogFormat.Message, filePath);
+            bool successful = DoImportExport(impExpPlatforms, filePath, import);
+            if (successful)
+            {
+                SubmitCommonMessage(InfoSuccessful, Severity.Info, DialogFormat.Message, filePath);
+            }
+            else
+            {
+                SubmitCommonMessage(InfoFailed, Severity.Error, DialogFormat.OKOnly, filePath);
+            }
+        }
+
+        /// <summary>
+        /// Asks the user for the configuration file: an existing file to import, or a file to
+        /// export to. Returns null when the user cancels, and under automation, where no dialog
+        /// may block.
+        /// </summary>
+        /// <param name="import">If <see langword="true"/>, ask for a file to load, otherwise for a file to save.</param>
+        /// <returns>The full path of the file, or null.</returns>
+        private string AskForConfigurationFile(bool import)
+        {
+            if (AutomationFlag.IsAutomated)
+            {
+                return null;
+            }
+
+            using (System.Windows.Forms.FileDialog dialog = import
+                ? (System.Windows.Forms.FileDialog)new System.Windows.Forms.OpenFileDialog { CheckFileExists = true }
+                : new System.Windows.Forms.SaveFileDialog { OverwritePrompt = true })
+            {
+                dialog.Title = import ? "Import Platform Configuration" : "Export Platform Configuration";
+                dialog.Filter = "Platform configuration (*.xml)|*.xml|All files (*.*)|*.*";
+                dialog.DefaultExt = "xml";
+                dialog.AddExtension = true;
+
+                System.Windows.Forms.DialogResult result;
+                IComponentServices componentServices = ServiceProviderHelper.ServiceProvider?.GetService(typeof(IComponentServices).GUID) as IComponentServices;
+                if (componentServices != null && componentServices.ApplicationWindow != IntPtr.Zero)
+                {
+                    result = dialog.ShowDialog(new ApplicationWindowOwner(componentServices.ApplicationWindow));
+                }
+                else
+                {
+                    result = dialog.ShowDialog();
+                }
+                return result == System.Windows.Forms.DialogResult.OK ? dialog.FileName : null;
+            }
+        }
+
+        /// <summary>
+        /// The application window as owner of the file dialog.
+        /// </summary>
+        private sealed class ApplicationWindowOwner : System.Windows.Forms.IWin32Window
+        {
+            public ApplicationWindowOwner(IntPtr handle)
+            {
+                Handle = handle;
+            }
+
+            public IntPtr Handle { get; }
+        }
+
+        /// <summary>
         /// Imports and exports platform configuration according to the passed
         /// flag. This flag determines whether the XML tree is saved to disk or
         /// if the configuration is loaded from disk to the XML tree.

@@ -1277,7 +1277,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// </summary>
         /// <param name="platform">platform object to check</param>
         /// <returns>true if the platform is an experiment tree; otherwise false</returns>
-        public static bool IsPlatformExtensionNG(IPlatformObject platform)
+        public static bool IsPlatformExtensionNG(this IPlatformObject platform)
         {
             return platform != null && platform is IExperimentTree;            
         }
@@ -1299,7 +1299,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// </summary>
         /// <param name="po">The platform object.</param>
         /// <returns>bool</returns>	
-        public static bool IsPlatformEnabled(IPlatformObject po)
+        public static bool IsPlatformEnabled(this IPlatformObject po)
         {
             // Platforms without the enable property count as enabled.
             bool result = true;

@@ -11,7 +11,6 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
     using torneTec.ExceptionLogger;
     using torneTec.InterfaceDefinitions.PlatformManagement;
     using torneTec.InterfaceDefinitions.PlatformManagement.Internal;
-    using Internal;
     using NLog;
     using PlatformManagement.Foundation;
 

@@ -6,6 +6,7 @@ using torneTec.Common.Foundation.BasicDataStructureInterfaces;
 using torneTec.Common.Foundation.Misc;
 using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.InterfaceDefinitions.PlatformManagement.Internal;
+using torneTec.PlatformManagement.Foundation;
 using torneTec.PlatformManagement.Foundation.Utils;
 using torneTec.Common.InterfaceDefinitions.DeviceInterfacesEnums;
 using torneTec.ProjectExperimentInternalLib5;

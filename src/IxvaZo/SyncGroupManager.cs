@@ -15,7 +15,11 @@ using torneTec.PlatformManagement.FeatureProvider.IxvaZo.Properties;
 using torneTec.PlatformManagement.FeatureProvider.IxvaZo.Types;
 using torneTec.PlatformManagement.Foundation.Utils;
 using torneTec.PlatformObjects.Common;
+using System;
+using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using System.Linq;
+using System.Windows.Forms;
 using System.Runtime.InteropServices;
 
 namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
@@ -42,7 +46,11 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             InconsistentIrreparable,
             InconsistentAllPossible,
             InconsistentOnlyTruePossible,
-            InconsistentOnlyFalsePossible
+            InconsistentOnlyFalsePossible,
+            NoneDetermined = InconsistentAllPossible,
+            AnyMixed = InconsistentIrreparable,
+            PartlyYesDetermined = InconsistentOnlyTruePossible,
+            PartlyNoDetermined = InconsistentOnlyFalsePossible
         }
 
         #endregion Nested types

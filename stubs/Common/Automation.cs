@@ -76,6 +76,26 @@ namespace torneTec.Common.Automation
         /// <summary>Gets whether an automation call runs on this thread.</summary>
         public static bool IsSet => depth > 0;
 
+        /// <summary>Gets or sets whether an automation call runs on this thread; setting it true opens one level, false closes one.</summary>
+        public static bool IsAutomated
+        {
+            get
+            {
+                return depth > 0;
+            }
+            set
+            {
+                if (value)
+                {
+                    depth++;
+                }
+                else if (depth > 0)
+                {
+                    depth--;
+                }
+            }
+        }
+
         /// <summary>Clears the flag.</summary>
         public void Dispose()
         {

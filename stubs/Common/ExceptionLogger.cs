@@ -7,9 +7,9 @@ namespace torneTec.ExceptionLogger
     public static class UnexpectedExceptionLogFactory
     {
         /// <summary>Creates the logger of the named class.</summary>
-        public static Logger CreateLogger(string name)
+        public static ExceptionLog CreateLogger(string name)
         {
-            return LogManager.GetLogger("UnexpectedExceptions." + name);
+            return (ExceptionLog)LogManager.GetLogger("UnexpectedExceptions." + name, typeof(ExceptionLog));
         }
     }
 }

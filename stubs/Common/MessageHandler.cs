@@ -2,6 +2,7 @@
 // stand-in prints; questions get the answer the host stand-in has set.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace torneTec.Common.MessageHandler
 {
@@ -35,9 +36,75 @@ namespace torneTec.Common.MessageHandler
         No = 7,
     }
 
-    /// <summary>A message with its code, severity, text and parameters.</summary>
-    public class BaseMessage
+    /// <summary>How a message is shown.</summary>
+    public enum DialogFormat
     {
+        /// <summary>Not shown in a dialog.</summary>
+        None = 0,
+        /// <summary>Shown in the message list.</summary>
+        Message = 1,
+        /// <summary>Shown in a message box.</summary>
+        MessageBox = 2,
+        /// <summary>A message box replaced by a context message.</summary>
+        MessageBox_ReplacedByContextMessage = 3,
+        /// <summary>Shown with an OK button.</summary>
+        OK = 4,
+        /// <summary>Shown with only an OK button.</summary>
+        OKOnly = 5,
+        /// <summary>Shown modally.</summary>
+        MODAL = 6,
+        /// <summary>Shown until the user acknowledges it.</summary>
+        USER_ACKNOWLEDGE = 7,
+        /// <summary>Shown as an information dialog.</summary>
+        DialogFlagInfo = 8,
+        /// <summary>Shown with Retry, Ignore and Abort buttons.</summary>
+        RetryIgnoreAbortVB = 9,
+    }
+
+    /// <summary>A submitted message; messages form a tree of details.</summary>
+    public interface IMessage
+    {
+        /// <summary>Gets the code.</summary>
+        int MessageCode { get; }
+
+        /// <summary>Gets or sets the severity.</summary>
+        Severity Severity { get; set; }
+
+        /// <summary>Gets or sets how the message is shown.</summary>
+        DialogFormat DialogFormat { get; set; }
+
+        /// <summary>Gets how the message is shown.</summary>
+        DialogFormat DialogInfo { get; }
+
+        /// <summary>Gets the parameters.</summary>
+        object[] Parameters { get; }
+
+        /// <summary>Gets or sets the module the message is about.</summary>
+        string ModuleName { get; set; }
+
+        /// <summary>Gets or sets the parent message; setting it moves the message.</summary>
+        IMessage Parent { get; set; }
+
+        /// <summary>Gets a copy of the child messages.</summary>
+        IEnumerable<IMessage> Children { get; }
+
+        /// <summary>Gets the first child message, or null.</summary>
+        IMessage FirstChild { get; }
+
+        /// <summary>Adds a child message.</summary>
+        void AddChild(IMessage child);
+
+        /// <summary>Gets the text with the parameters filled in.</summary>
+        string GetMessageText();
+    }
+
+    /// <summary>A message with its code, severity, text and parameters.</summary>
+    public class BaseMessage : IMessage
+    {
+        private static readonly Dictionary<int, string> Catalog = new Dictionary<int, string>();
+        private readonly List<IMessage> children = new List<IMessage>();
+        private IMessage parent;
+
         /// <summary>Initializes a new message.</summary>
         public BaseMessage(int code, Severity severity, string text, params object[] parameters)
         {
@@ -45,13 +112,101 @@ namespace torneTec.Common.MessageHandler
             Severity = severity;
             Text = text;
             Parameters = parameters ?? new object[0];
+            if (text != null)
+            {
+                lock (Catalog)
+                {
+                    Catalog[code] = text;
+                }
+            }
         }
 
         /// <summary>Gets the code.</summary>
         public int Code { get; }
 
-        /// <summary>Gets the severity.</summary>
-        public Severity Severity { get; }
+        /// <summary>Gets the code.</summary>
+        public int MessageCode => Code;
+
+        /// <summary>Gets or sets the severity.</summary>
+        public Severity Severity { get; set; }
+
+        /// <summary>Gets or sets how the message is shown.</summary>
+        public DialogFormat DialogFormat { get; set; } = DialogFormat.Message;
+
+        /// <summary>Gets how the message is shown.</summary>
+        public DialogFormat DialogInfo => DialogFormat;
+
+        /// <summary>Gets or sets the module the message is about.</summary>
+        public string ModuleName { get; set; }
+
+        /// <summary>Gets or sets the parent message; setting it moves the message.</summary>
+        public IMessage Parent
+        {
+            get
+            {
+                return parent;
+            }
+            set
+            {
+                if (parent is BaseMessage oldParent)
+                {
+                    lock (oldParent.children)
+                    {
+                        oldParent.children.Remove(this);
+                    }
+                }
+                parent = value;
+                if (value is BaseMessage newParent)
+                {
+                    lock (newParent.children)
+                    {
+                        newParent.children.Add(this);
+                    }
+                }
+            }
+        }
+
+        /// <summary>Gets a copy of the child messages.</summary>
+        public IEnumerable<IMessage> Children
+        {
+            get
+            {
+                lock (children)
+                {
+                    return children.ToArray();
+                }
+            }
+        }
+
+        /// <summary>Gets the first child message, or null.</summary>
+        public IMessage FirstChild
+        {
+            get
+            {
+                lock (children)
+                {
+                    return children.FirstOrDefault();
+                }
+            }
+        }
+
+        /// <summary>Adds a child message.</summary>
+        public void AddChild(IMessage child)
+        {
+            if (child != null)
+            {
+                child.Parent = this;
+            }
+        }
+
+        /// <summary>Gets the text registered for the code, or null.</summary>
+        public static string LookUpText(int code)
+        {
+            lock (Catalog)
+            {
+                return Catalog.TryGetValue(code, out string text) ? text : null;
+            }
+        }
 
         /// <summary>Gets the text pattern.</summary>
         public string Text { get; }
@@ -62,7 +217,8 @@ namespace torneTec.Common.MessageHandler
         /// <summary>Gets the text with the parameters filled in.</summary>
         public string GetMessageText()
         {
-            return Parameters.Length == 0 ? Text : string.Format(Text, Parameters);
+            string text = Text ?? string.Empty;
+            return Parameters.Length == 0 ? text : string.Format(text, Parameters);
         }
 
         /// <inheritdoc/>
@@ -75,6 +231,9 @@ namespace torneTec.Common.MessageHandler
     /// <summary>The host's message log.</summary>
     public static class MessageLog
     {
+        [ThreadStatic]
+        private static List<IMessage> openContexts;
+
         /// <summary>Gets the submitted messages in order.</summary>
         public static List<BaseMessage> Messages { get; } = new List<BaseMessage>();
 
@@ -87,9 +246,29 @@ namespace torneTec.Common.MessageHandler
         /// <summary>Logs the message and returns the answer.</summary>
         public static DialogResultCode Submit(BaseMessage message)
         {
+            IMessage context = CurrentContext;
+            if (context != null && context != message && message.Parent == null)
+            {
+                message.Parent = context;
+            }
             Messages.Add(message);
             Submitted?.Invoke(message);
             return message.Severity == Severity.Question ? Answer : DialogResultCode.OK;
+        }
+
+        /// <summary>Gets the message of the innermost open context of this thread, or null.</summary>
+        public static IMessage CurrentContext => openContexts != null && openContexts.Count > 0 ? openContexts[openContexts.Count - 1] : null;
+
+        /// <summary>Opens a context headed by the message on this thread.</summary>
+        public static void OpenContext(IMessage message)
+        {
+            (openContexts ?? (openContexts = new List<IMessage>())).Add(message);
+        }
+
+        /// <summary>Closes the context headed by the message on this thread.</summary>
+        public static void CloseContext(IMessage message)
+        {
+            openContexts?.Remove(message);
         }
     }
 }
@@ -99,6 +278,8 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
     /// <summary>A message context; closing it ends the context.</summary>
     public interface IContext : IDisposable
     {
+        /// <summary>Gets the message that heads the context; submitted messages become its children.</summary>
+        IMessage ContextMessage { get; }
     }
 
     /// <summary>Submits messages of one component and module.</summary>
@@ -110,20 +291,69 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
         /// <summary>Submits the message and returns the answer.</summary>
         object Submit(BaseMessage message);
 
+        /// <summary>Submits the message registered under the code with the parameters and returns the answer.</summary>
+        object Submit(int messageCode, int severity, int dialogFormat, ComAdapter.IComParameterList parameters, int helpContext, int parentWindow, string component);
+
         /// <summary>Opens a context headed by the message.</summary>
         IContext CreateContext(BaseMessage message);
 
         /// <summary>Opens a context that is shown only when a message is submitted in it.</summary>
         IContext CreateLazyContext(BaseMessage message);
+
+        /// <summary>Sets the window that owns the message dialogs.</summary>
+        void SetParentWindowHandle(WinFormsReplacement.IWin32Window parent);
     }
 
     /// <summary>The host's message wrapper.</summary>
     public class HostMessageWrapper : IMessageWrapper
     {
+        /// <summary>Gets the window that owns the message dialogs.</summary>
+        public WinFormsReplacement.IWin32Window ParentWindow { get; private set; }
+
+        /// <inheritdoc/>
+        public void SetParentWindowHandle(WinFormsReplacement.IWin32Window parent)
+        {
+            ParentWindow = parent;
+        }
+
         private sealed class Context : IContext
         {
+            private readonly BaseMessage head;
+            private bool logged;
+
+            public Context(BaseMessage head, bool lazy)
+            {
+                this.head = head;
+                MessageLog.OpenContext(head);
+                MessageLog.Submitted += OnSubmitted;
+                if (!lazy)
+                {
+                    Log();
+                }
+            }
+
+            public IMessage ContextMessage => head;
+
             public void Dispose()
             {
+                MessageLog.Submitted -= OnSubmitted;
+                MessageLog.CloseContext(head);
+            }
+
+            private void OnSubmitted(BaseMessage message)
+            {
+                if (!logged && message != head && message.Parent == head)
+                {
+                    Log();
+                }
+            }
+
+            private void Log()
+            {
+                logged = true;
+                MessageLog.CloseContext(head);
+                MessageLog.Submit(head);
+                MessageLog.OpenContext(head);
             }
         }
 
@@ -149,16 +379,23 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
         }
 
         /// <inheritdoc/>
+        public object Submit(int messageCode, int severity, int dialogFormat, ComAdapter.IComParameterList parameters, int helpContext, int parentWindow, string component)
+        {
+            object[] values = parameters == null ? new object[0] : parameters.Cast<object>().ToArray();
+            string text = BaseMessage.LookUpText(messageCode) ?? "Message " + messageCode + (values.Length > 0 ? ": " + string.Join(", ", values) : string.Empty);
+            return MessageLog.Submit(new BaseMessage(messageCode, (Severity)severity, text, values));
+        }
+
+        /// <inheritdoc/>
         public IContext CreateContext(BaseMessage message)
         {
-            MessageLog.Submit(message);
-            return new Context();
+            return new Context(message, false);
         }
 
         /// <inheritdoc/>
         public IContext CreateLazyContext(BaseMessage message)
         {
-            return new Context();
+            return new Context(message, true);
         }
     }
 }
@@ -168,8 +405,23 @@ namespace torneTec.Common.MessageHandler
     /// <summary>The message handler of a component.</summary>
     public interface IMessageHandler
     {
-        /// <summary>Submits the message; returns it.</summary>
-        BaseMessage SubmitMessage(BaseMessage message, object context, object parent);
+        /// <summary>Submits the message under the parent; returns it.</summary>
+        IMessage SubmitMessage(IMessage message, object context = null, object parent = null);
+
+        /// <summary>Submits the message as a child of the context; returns it.</summary>
+        IMessage SubmitChildMessage(IMessage message, object context = null);
+
+        /// <summary>Submits a message made of code, severity, format and parameters; returns it.</summary>
+        IMessage SubmitChildMessage(int messageCode, Severity severity, DialogFormat dialogFormat, object[] parameters, object context = null, object parent = null);
+
+        /// <summary>Submits a message about a module of a component; returns it.</summary>
+        IMessage SubmitChildMessage(int messageCode, Severity severity, DialogFormat dialogFormat, object[] parameters, object context, string componentName, int subModuleNumber, string moduleName, object parent = null);
+
+        /// <summary>Shows the message with its details; returns the answer.</summary>
+        DialogResultCode DisplayMessages(IMessage message, object owner, string componentName);
+
+        /// <summary>Gets the information about the product the handler's component belongs to.</summary>
+        torneTec.InterfaceDefinitions.PlatformManagement.IProductInformation ProductInfo { get; }
     }
 
     /// <summary>Creates message handlers.</summary>
@@ -177,17 +429,103 @@ namespace torneTec.Common.MessageHandler
     {
         private sealed class Handler : IMessageHandler
         {
-            public BaseMessage SubmitMessage(BaseMessage message, object context, object parent)
+            public IMessage SubmitMessage(IMessage message, object context, object parent)
             {
-                MessageLog.Submit(message);
+                if (parent is IMessage parentMessage && message != null)
+                {
+                    message.Parent = parentMessage;
+                }
+                if (message is BaseMessage baseMessage)
+                {
+                    MessageLog.Submit(baseMessage);
+                }
                 return message;
+            }
+
+            public IMessage SubmitChildMessage(IMessage message, object context)
+            {
+                if (context is MessageWrapper.IContext openContext && message != null && message != openContext.ContextMessage)
+                {
+                    message.Parent = openContext.ContextMessage;
+                }
+                return SubmitMessage(message, context, null);
+            }
+
+            public IMessage SubmitChildMessage(int messageCode, Severity severity, DialogFormat dialogFormat, object[] parameters, object context, object parent)
+            {
+                var message = new BaseMessage(messageCode, severity, BaseMessage.LookUpText(messageCode), parameters) { DialogFormat = dialogFormat };
+                if (context is MessageWrapper.IContext openContext)
+                {
+                    message.Parent = openContext.ContextMessage;
+                }
+                return SubmitMessage(message, context, parent);
+            }
+
+            public IMessage SubmitChildMessage(int messageCode, Severity severity, DialogFormat dialogFormat, object[] parameters, object context, string componentName, int subModuleNumber, string moduleName, object parent)
+            {
+                var message = new BaseMessage(messageCode, severity, BaseMessage.LookUpText(messageCode), parameters) { DialogFormat = dialogFormat, ModuleName = moduleName };
+                if (context is MessageWrapper.IContext openContext)
+                {
+                    message.Parent = openContext.ContextMessage;
+                }
+                return SubmitMessage(message, context, parent);
+            }
+
+            public DialogResultCode DisplayMessages(IMessage message, object owner, string componentName)
+            {
+                return message != null && message.Severity == Severity.Question ? MessageLog.Answer : DialogResultCode.OK;
+            }
+
+            public Handler(string componentName)
+            {
+                ProductInfo = new ProductInformation(componentName);
+            }
+
+            public torneTec.InterfaceDefinitions.PlatformManagement.IProductInformation ProductInfo { get; }
+        }
+
+        private sealed class ProductInformation : torneTec.InterfaceDefinitions.PlatformManagement.IProductInformation
+        {
+            public ProductInformation(string componentName)
+            {
+                ComponentName = componentName;
+            }
+
+            public string ComponentName { get; }
+
+            public override string ToString()
+            {
+                return ComponentName ?? string.Empty;
             }
         }
 
         /// <summary>Creates the handler of the component.</summary>
         public static IMessageHandler CreateMessageHandler(object component, int subModuleNumber, string componentName)
         {
-            return new Handler();
+            return new Handler(componentName);
         }
+    }
+}
+
+namespace torneTec.Common.MessageHandler.MessageWrapper.WinFormsReplacement
+{
+    /// <summary>A window given by its handle.</summary>
+    public interface IWin32Window
+    {
+        /// <summary>Gets the handle of the window.</summary>
+        System.IntPtr Handle { get; }
+    }
+
+    /// <summary>A window given by its handle.</summary>
+    public class Win32WindowImpl : IWin32Window
+    {
+        /// <summary>Initializes the window of the handle.</summary>
+        public Win32WindowImpl(System.IntPtr handle)
+        {
+            Handle = handle;
+        }
+
+        /// <inheritdoc/>
+        public System.IntPtr Handle { get; }
     }
 }

@@ -6,6 +6,12 @@ namespace torneTec.ProjectExperimentInternalLib5
     {
         /// <summary>Gets the name of the item.</summary>
         string Name { get; }
+
+        /// <summary>Gets the type of the item (a tagDSNAVIGATORITEMTYPE value).</summary>
+        int Type { get; }
+
+        /// <summary>Gets or sets the user data of the item (for platform items the device object).</summary>
+        object UserDataUnknown { get; set; }
     }
 
     /// <summary>How an item is expanded.</summary>

@@ -3,7 +3,9 @@
 // handlers the providers attached to it, in the order of the sequence.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using torneTec.Common.ServiceProviderInterfaces;
+using torneTec.ControlDesk.ProgressBar;
 using torneTec.ControlDeskSequenceController.Enums;
 
 namespace torneTec.ControlDeskSequenceController.Enums
@@ -15,10 +17,76 @@ namespace torneTec.ControlDeskSequenceController.Enums
         LoadExperiment,
         /// <summary>Closes an experiment.</summary>
         CloseExperiment,
+        /// <summary>Imports an experiment into the project.</summary>
+        ImportExperiment,
+        /// <summary>Removes an experiment from the project.</summary>
+        RemoveExperiment,
+        /// <summary>Loads a project.</summary>
+        LoadProject,
+        /// <summary>Closes a project.</summary>
+        CloseProject,
+        /// <summary>Starts online calibration on all platforms.</summary>
+        StartGlobalOnlineCalibration,
+        /// <summary>Stops online calibration on all platforms.</summary>
+        StopGlobalOnlineCalibration,
+        /// <summary>Starts online calibration on some platforms.</summary>
+        StartLocalOnlineCalibration,
+        /// <summary>Stops online calibration on some platforms.</summary>
+        StopLocalOnlineCalibration,
+        /// <summary>Starts the measurement on all platforms.</summary>
+        StartGlobalMeasurement,
+        /// <summary>Stops the measurement on all platforms.</summary>
+        StopGlobalMeasurement,
+        /// <summary>Starts the measurement on some platforms.</summary>
+        StartLocalMeasurement,
+        /// <summary>Stops the measurement on some platforms.</summary>
+        StopLocalMeasurement,
+        /// <summary>Starts delayed adjustment.</summary>
+        StartDelayedAdjustment,
+        /// <summary>Stops delayed adjustment.</summary>
+        StopDelayedAdjustment,
+        /// <summary>Starts the internal delayed adjustment.</summary>
+        StartInternalDelayedAdjustment,
+        /// <summary>Stops the internal delayed adjustment.</summary>
+        StopInternalDelayedAdjustment,
+        /// <summary>Publishes the variable description of a platform.</summary>
+        PublishVariableDescription,
+        /// <summary>Withdraws the variable description of a platform.</summary>
+        WithdrawVariableDescription,
+        /// <summary>Changes the transport layer of a platform.</summary>
+        ChangeTransportLayer,
+        /// <summary>Reloads the variable description of a platform.</summary>
+        ReloadVariableDescription,
+        /// <summary>Activates a variable description of a platform.</summary>
+        ActivateVariableDescription,
+        /// <summary>Adds a variable description to a platform.</summary>
+        AddVariableDescription,
+        /// <summary>Deletes a variable description of a platform.</summary>
+        DeleteVariableDescription,
+        /// <summary>A sequence of the application itself.</summary>
+        Application,
         /// <summary>Alias of LoadExperiment.</summary>
         stLoadExperiment = LoadExperiment,
         /// <summary>Alias of CloseExperiment.</summary>
         stCloseExperiment = CloseExperiment,
+        /// <summary>Alias of LoadExperiment.</summary>
+        ExperimentLoad = LoadExperiment,
+        /// <summary>Alias of CloseExperiment.</summary>
+        ExperimentClose = CloseExperiment,
+        /// <summary>Alias of LoadExperiment (the steps the feature providers take part in).</summary>
+        LoadExperimentFeatureProviders = LoadExperiment,
+        /// <summary>Alias of StopGlobalOnlineCalibration.</summary>
+        GlobalOnlineCalibrationStop = StopGlobalOnlineCalibration,
+        /// <summary>Alias of StartGlobalMeasurement.</summary>
+        GlobalMeasurementStart = StartGlobalMeasurement,
+        /// <summary>Alias of StartLocalMeasurement.</summary>
+        LocalMeasurementStart = StartLocalMeasurement,
+        /// <summary>Alias of StopLocalMeasurement.</summary>
+        LocalMeasurementStop = StopLocalMeasurement,
+        /// <summary>Alias of StartInternalDelayedAdjustment.</summary>
+        InternalDelayedAdjustmentStart = StartInternalDelayedAdjustment,
+        /// <summary>Alias of StopInternalDelayedAdjustment.</summary>
+        InternalDelayedAdjustmentStop = StopInternalDelayedAdjustment,
     }
 }
 
@@ -48,6 +116,21 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
     {
         /// <summary>Gets the sequence that runs.</summary>
         SequenceTypes SequenceType { get; }
+
+        /// <summary>Gets or sets whether the sequence goes on after the current step; false fails it.</summary>
+        bool ContinueSequence { get; set; }
+
+        /// <summary>Gets or sets whether a failing step's own rollback runs too.</summary>
+        bool ForceRollbackForFailingStep { get; set; }
+
+        /// <summary>Gets the messages the steps collected.</summary>
+        ICSCSequenceMessages Messages { get; }
+
+        /// <summary>Gets the context of the sequence that runs this one, or null.</summary>
+        ICSCContext Parent { get; }
+
+        /// <summary>Gets the progress bar the steps report to.</summary>
+        IProgressContext ProgressBarContext { get; }
     }
 
     /// <summary>A client of the sequence controller.</summary>
@@ -66,6 +149,18 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
         /// <summary>Before the experiment is loaded.</summary>
         event CSCSequenceStepHandler PreLoadExperiment;
 
+        /// <summary>The experiment is loaded.</summary>
+        event CSCSequenceStepHandler LoadExperiment;
+
+        /// <summary>The platforms of the experiment are created.</summary>
+        event CSCSequenceStepHandler LoadExperimentInitializePlatforms;
+
+        /// <summary>The platforms of the experiment are detected and connected.</summary>
+        event CSCSequenceStepHandler LoadExperimentDetectAndConnectPlatforms;
+
+        /// <summary>The platforms are told that the experiment is loaded.</summary>
+        event CSCSequenceStepHandler LoadExperimentNotifyPlatforms;
+
         /// <summary>After the experiment is loaded.</summary>
         event CSCSequenceStepHandler PostLoadExperiment;
     }
@@ -73,11 +168,33 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
     /// <summary>The steps of the close experiment sequence.</summary>
     public interface ICSCSequenceEventsCloseExperiment
     {
+        /// <summary>Prepares the close while the platforms still exist.</summary>
+        event CSCSequenceStepHandler PreCloseExperimentPreparation;
+
         /// <summary>Before the experiment is closed.</summary>
         event CSCSequenceStepHandler PreCloseExperiment;
 
+        /// <summary>The platforms are told that the experiment closes.</summary>
+        event CSCSequenceStepHandler CloseExperimentNotifyPlatforms;
+
+        /// <summary>The experiment is closed.</summary>
+        event CSCSequenceStepHandler CloseExperiment;
+
+        /// <summary>The platforms of the experiment are removed.</summary>
+        event CSCSequenceStepHandler RemovePlatforms;
+
         /// <summary>After the experiment is closed.</summary>
         event CSCSequenceStepHandler PostCloseExperiment;
+    }
+
+    /// <summary>A sequence of the host.</summary>
+    public interface ICSCSequence
+    {
+        /// <summary>Creates the context to run the sequence with.</summary>
+        ICSCContext CreateInitialContext();
+
+        /// <summary>Runs the sequence with the context.</summary>
+        CSCSequenceResult Run(ICSCContext context);
     }
 
     /// <summary>The sequence controller.</summary>
@@ -85,16 +202,58 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
     public interface ISequenceController
     {
         /// <summary>Gets the sequence of the type.</summary>
-        object GetSequence(SequenceTypes type);
+        ICSCSequence GetSequence(SequenceTypes type);
+
+        /// <summary>Gets the context of the innermost sequence that runs, or null.</summary>
+        ICSCContext CurrentContext { get; }
+    }
+
+    /// <summary>The outcome of a sequence run.</summary>
+    public class CSCSequenceResult
+    {
+        /// <summary>Gets whether every step ran and none failed.</summary>
+        public bool Success { get; internal set; }
+
+        /// <summary>Gets the steps that had handlers, in the order they ran (rollbacks end in _rollback).</summary>
+        public List<string> Steps { get; } = new List<string>();
+
+        /// <summary>Gets the exception a step threw, or null.</summary>
+        public Exception Error { get; internal set; }
     }
 
     /// <summary>A sequence of the host: named steps run in order.</summary>
-    public class Sequence : ICSCSequenceEventsLoadExperiment, ICSCSequenceEventsCloseExperiment, ICSCContext
+    public partial class Sequence : ICSCSequence
     {
+        private const string Rollback = "_rollback";
+
         private static readonly Dictionary<SequenceTypes, string[]> Steps = new Dictionary<SequenceTypes, string[]>
         {
-            { SequenceTypes.LoadExperiment, new[] { "PreLoadExperiment", "PostLoadExperiment" } },
-            { SequenceTypes.CloseExperiment, new[] { "PreCloseExperiment", "PostCloseExperiment" } },
+            { SequenceTypes.LoadExperiment, new[] { "PreLoadExperiment", "LoadExperiment", "LoadExperimentInitializePlatforms", "LoadExperimentDetectAndConnectPlatforms", "LoadExperimentNotifyPlatforms", "PostLoadExperiment" } },
+            { SequenceTypes.CloseExperiment, new[] { "PreCloseExperimentPreparation", "PreCloseExperiment", "CloseExperimentNotifyPlatforms", "CloseExperiment", "RemovePlatforms", "PostCloseExperiment" } },
+            { SequenceTypes.ImportExperiment, new[] { "PostImportExperiment" } },
+            { SequenceTypes.RemoveExperiment, new[] { "RemoveExperimentPreparation" } },
+            { SequenceTypes.LoadProject, new[] { "PreLoadProject", "LoadProject", "PostLoadProject" } },
+            { SequenceTypes.CloseProject, new[] { "PreCloseProject", "CloseProject", "PostCloseProject" } },
+            { SequenceTypes.StartGlobalOnlineCalibration, new[] { "AnnounceGlobalOnlineCalibrationStarting", "PrepareGlobalOnlineCalibrationStart", "StartOnlineCalibrationOnPlatforms", "FinalizeGlobalOnlineCalibrationStart" } },
+            { SequenceTypes.StopGlobalOnlineCalibration, new[] { "StopOnlineCalibrationOnPlatforms", "FinalizeGlobalOnlineCalibrationStop" } },
+            { SequenceTypes.StartLocalOnlineCalibration, new[] { "PrepareLocalOnlineCalibrationStart", "EnsurePlatformConnection", "CheckOnlineState", "ActivateCalibration", "PerformMemorySynchronization", "SynchronizeClocks", "DisplayOnlineCalibrationStartSuccess", "FinalizeLocalOnlineCalibrationStart" } },
+            { SequenceTypes.StopLocalOnlineCalibration, new[] { "PrepareLocalOnlineCalibrationStop", "DeactivateCalibration", "FinalizeLocalOnlineCalibrationStop" } },
+            { SequenceTypes.StartGlobalMeasurement, new[] { "AnnounceGlobalMeasurementStarting", "PrepareGlobalMeasurementStart", "StartMeasurementOnPlatforms", "StartDataCollectionTimer" } },
+            { SequenceTypes.StopGlobalMeasurement, new[] { "StopMeasurementOnPlatforms", "StopDataCollectionTimer" } },
+            { SequenceTypes.StartLocalMeasurement, new[] { "CheckLicensesForLocalMeasurement", "PrepareLocalMeasurementStart", "FinalizePreSynchronization", "StartMeasurement", "FinalizeLocalMeasurementStart" } },
+            { SequenceTypes.StopLocalMeasurement, new[] { "PrepareLocalMeasurementStop", "StopMeasurement", "CleanupMeasurement" } },
+            { SequenceTypes.StartDelayedAdjustment, new[] { "StartDelayedAdjustment" } },
+            { SequenceTypes.StopDelayedAdjustment, new[] { "StopDelayedAdjustment", "FinalizeDelayedAdjustment" } },
+            { SequenceTypes.StartInternalDelayedAdjustment, new[] { "StartInternalDelayedAdjustment" } },
+            { SequenceTypes.StopInternalDelayedAdjustment, new[] { "StopInternalDelayedAdjustment", "FinalizeInternalDelayedAdjustment" } },
+            { SequenceTypes.PublishVariableDescription, new[] { "ProcessPlatformInformation", "CreateRasterService" } },
+            { SequenceTypes.WithdrawVariableDescription, new[] { "DisengageFromVariableDescription" } },
+            { SequenceTypes.ChangeTransportLayer, new[] { "SwitchTransportLayer" } },
+            { SequenceTypes.ReloadVariableDescription, new[] { "PrepareReloadVariableDescription", "VariableDescriptionReloaded" } },
+            { SequenceTypes.ActivateVariableDescription, new[] { "PrepareActivateVariableDescription", "VariableDescriptionActivateded" } },
+            { SequenceTypes.AddVariableDescription, new[] { "PrepareAddVariableDescription", "VariableDescriptionAdded" } },
+            { SequenceTypes.DeleteVariableDescription, new[] { "DeleteVariableDescription" } },
+            { SequenceTypes.Application, new string[0] },
         };
 
         private readonly Dictionary<string, CSCSequenceStepHandler> handlers = new Dictionary<string, CSCSequenceStepHandler>();
@@ -105,47 +264,123 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
             SequenceType = type;
         }
 
-        /// <inheritdoc/>
+        /// <summary>Gets the sequence type.</summary>
         public SequenceTypes SequenceType { get; }
 
-        /// <summary>Runs the steps in order; returns the names of the steps that had handlers.</summary>
-        public List<string> Run()
+        /// <summary>Gets the names of the steps, in the order they run.</summary>
+        public IReadOnlyList<string> StepNames => Steps[SequenceType];
+
+        /// <summary>Gets or sets the controller that runs the sequence; it tracks the running contexts and the states.</summary>
+        public SequenceController Controller { get; set; }
+
+        /// <summary>Creates the sequence of the type with the step events of that type.</summary>
+        public static Sequence Create(SequenceTypes type)
         {
-            var ran = new List<string>();
-            foreach (string step in Steps[SequenceType])
-            {
-                if (handlers.TryGetValue(step, out CSCSequenceStepHandler handler) && handler != null)
-                {
-                    handler(this);
-                    ran.Add(step);
-                }
-            }
-            return ran;
+            return CreateTyped(type) ?? new Sequence(type);
         }
 
-        private void Add(string step, CSCSequenceStepHandler handler)
+        /// <inheritdoc/>
+        public ICSCContext CreateInitialContext()
+        {
+            CSCContext context = NewContext();
+            context.SequenceType = SequenceType;
+            context.Parent = Controller?.CurrentContext;
+            context.ProgressBarContext = context.Parent?.ProgressBarContext ?? new CSCProgressContext();
+            return context;
+        }
+
+        /// <summary>Runs the steps with a new context; returns the names of the steps that had handlers.</summary>
+        public List<string> Run()
+        {
+            return Run(CreateInitialContext()).Steps;
+        }
+
+        /// <summary>
+        /// Runs the steps in order. A step fails when a handler throws or sets ContinueSequence to
+        /// false; then the rollbacks of the steps done before it run in reverse order (and the
+        /// failing step's own rollback first when it set ForceRollbackForFailingStep).
+        /// </summary>
+        public CSCSequenceResult Run(ICSCContext context)
+        {
+            if (context == null)
+            {
+                throw new ArgumentNullException(nameof(context));
+            }
+            var result = new CSCSequenceResult { Success = true };
+            var done = new List<string>();
+            Controller?.Enter(context);
+            try
+            {
+                foreach (string step in Steps[SequenceType])
+                {
+                    context.ForceRollbackForFailingStep = false;
+                    try
+                    {
+                        Raise(step, context, result);
+                    }
+                    catch (Exception ex)
+                    {
+                        result.Error = ex;
+                        context.ContinueSequence = false;
+                    }
+                    if (!context.ContinueSequence)
+                    {
+                        result.Success = false;
+                        if (context.ForceRollbackForFailingStep)
+                        {
+                            done.Add(step);
+                        }
+                        for (int i = done.Count - 1; i >= 0; i--)
+                        {
+                            try
+                            {
+                                Raise(done[i] + Rollback, context, result);
+                            }
+                            catch (Exception ex)
+                            {
+                                result.Error = result.Error ?? ex;
+                            }
+                        }
+                        break;
+                    }
+                    done.Add(step);
+                }
+            }
+            finally
+            {
+                Controller?.Leave(context, result.Success);
+            }
+            return result;
+        }
+
+        /// <summary>Creates the context of this sequence type.</summary>
+        protected virtual CSCContext NewContext()
+        {
+            return new CSCContext();
+        }
+
+        /// <summary>Attaches the handler to the step.</summary>
+        protected void Add(string step, CSCSequenceStepHandler handler)
         {
             handlers.TryGetValue(step, out CSCSequenceStepHandler existing);
             handlers[step] = existing + handler;
         }
 
-        private void Remove(string step, CSCSequenceStepHandler handler)
+        /// <summary>Detaches the handler from the step.</summary>
+        protected void Remove(string step, CSCSequenceStepHandler handler)
         {
             handlers.TryGetValue(step, out CSCSequenceStepHandler existing);
             handlers[step] = existing - handler;
         }
 
-        /// <inheritdoc/>
-        public event CSCSequenceStepHandler PreLoadExperiment { add => Add(nameof(PreLoadExperiment), value); remove => Remove(nameof(PreLoadExperiment), value); }
-
-        /// <inheritdoc/>
-        public event CSCSequenceStepHandler PostLoadExperiment { add => Add(nameof(PostLoadExperiment), value); remove => Remove(nameof(PostLoadExperiment), value); }
-
-        /// <inheritdoc/>
-        public event CSCSequenceStepHandler PreCloseExperiment { add => Add(nameof(PreCloseExperiment), value); remove => Remove(nameof(PreCloseExperiment), value); }
-
-        /// <inheritdoc/>
-        public event CSCSequenceStepHandler PostCloseExperiment { add => Add(nameof(PostCloseExperiment), value); remove => Remove(nameof(PostCloseExperiment), value); }
+        private void Raise(string step, ICSCContext context, CSCSequenceResult result)
+        {
+            if (handlers.TryGetValue(step, out CSCSequenceStepHandler handler) && handler != null)
+            {
+                result.Steps.Add(step);
+                handler(context);
+            }
+        }
     }
 
     /// <summary>Helpers for the sequence controller.</summary>
@@ -171,30 +406,92 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
     public class SequenceController : ISequenceController, ICSCStates
     {
         private readonly Dictionary<SequenceTypes, Sequence> sequences = new Dictionary<SequenceTypes, Sequence>();
+        private readonly Stack<ICSCContext> running = new Stack<ICSCContext>();
 
         /// <inheritdoc/>
-        public object GetSequence(SequenceTypes type)
+        public ICSCSequence GetSequence(SequenceTypes type)
         {
             if (!sequences.TryGetValue(type, out Sequence sequence))
             {
-                sequences[type] = sequence = new Sequence(type);
+                sequences[type] = sequence = Sequence.Create(type);
+                sequence.Controller = this;
             }
             return sequence;
         }
 
-        /// <summary>Runs the sequence of the type and sets the experiment state it leads to.</summary>
+        /// <inheritdoc/>
+        public ICSCContext CurrentContext => running.Count > 0 ? running.Peek() : null;
+
+        /// <summary>Runs the sequence of the type and sets the state it leads to; returns the steps that had handlers.</summary>
         public List<string> Run(SequenceTypes type)
         {
-            if (type == SequenceTypes.LoadExperiment)
+            return Run(type, null).Steps;
+        }
+
+        /// <summary>Runs the sequence of the type on the platforms (when its context names platforms) and sets the state it leads to.</summary>
+        public CSCSequenceResult Run(SequenceTypes type, IEnumerable<string> affectedPlatforms)
+        {
+            ICSCSequence sequence = GetSequence(type);
+            ICSCContext context = sequence.CreateInitialContext();
+            if (affectedPlatforms != null && context is CSCPlatformsContext platformsContext)
+            {
+                platformsContext.AffectedPlatforms = affectedPlatforms.ToArray();
+            }
+            return sequence.Run(context);
+        }
+
+        /// <summary>Marks the context as running; a load marks the experiment as loaded while it runs.</summary>
+        internal void Enter(ICSCContext context)
+        {
+            running.Push(context);
+            if (context.SequenceType == SequenceTypes.LoadExperiment)
             {
                 IsExperimentLoaded = true;
             }
-            List<string> ran = ((Sequence)GetSequence(type)).Run();
-            if (type == SequenceTypes.CloseExperiment)
+        }
+
+        /// <summary>Ends the running context and sets the state its sequence leads to.</summary>
+        internal void Leave(ICSCContext context, bool success)
+        {
+            running.Pop();
+            bool topLevel = context.Parent == null;
+            switch (context.SequenceType)
             {
-                IsExperimentLoaded = false;
+                case SequenceTypes.LoadExperiment:
+                    IsExperimentLoaded = success;
+                    break;
+                case SequenceTypes.CloseExperiment:
+                    IsExperimentLoaded = !success && IsExperimentLoaded;
+                    break;
+                case SequenceTypes.StartGlobalOnlineCalibration:
+                case SequenceTypes.StartLocalOnlineCalibration when topLevel:
+                    IsOnline |= success;
+                    break;
+                case SequenceTypes.StopGlobalOnlineCalibration:
+                case SequenceTypes.StopLocalOnlineCalibration when topLevel:
+                    IsOnline &= !success;
+                    break;
+                case SequenceTypes.StartGlobalMeasurement:
+                case SequenceTypes.StartLocalMeasurement when topLevel:
+                    IsMeasuring |= success;
+                    break;
+                case SequenceTypes.StopGlobalMeasurement:
+                case SequenceTypes.StopLocalMeasurement when topLevel:
+                    IsMeasuring &= !success;
+                    break;
+                case SequenceTypes.StartDelayedAdjustment:
+                    DelayedAdjustment |= success;
+                    break;
+                case SequenceTypes.StopDelayedAdjustment:
+                    DelayedAdjustment &= !success;
+                    break;
+                case SequenceTypes.StartInternalDelayedAdjustment:
+                    InternalDelayedAdjustment |= success;
+                    break;
+                case SequenceTypes.StopInternalDelayedAdjustment:
+                    InternalDelayedAdjustment &= !success;
+                    break;
             }
-            return ran;
         }
 
         /// <inheritdoc/>

@@ -15,16 +15,12 @@ namespace torneTec.Common.ServiceProviderInterfaces
 
         /// <summary>Removes the service registered under the id.</summary>
         void UnregisterService(Guid guid);
-    }
 
-    /// <summary>Typed access to the service provider.</summary>
-    public static class SpServiceProviderExtensions
-    {
         /// <summary>Gets the service registered under the id of T.</summary>
-        public static T GetService<T>(this ISpServiceProvider provider) where T : class
-        {
-            return provider.GetService(typeof(T).GUID) as T;
-        }
+        T GetService<T>() where T : class;
+
+        /// <summary>Removes the service registered under the id of T.</summary>
+        void UnregisterService<T>();
     }
 
     /// <summary>The host's service provider; every instance shares the one table.</summary>
@@ -48,6 +44,18 @@ namespace torneTec.Common.ServiceProviderInterfaces
             {
                 Services[guid] = service;
             }
+        }
+
+        /// <inheritdoc/>
+        public T GetService<T>() where T : class
+        {
+            return GetService(typeof(T).GUID) as T;
+        }
+
+        /// <inheritdoc/>
+        public void UnregisterService<T>()
+        {
+            UnregisterService(typeof(T).GUID);
         }
 
         /// <inheritdoc/>

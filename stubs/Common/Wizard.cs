@@ -40,6 +40,13 @@ namespace torneTec.Common.Types.Wizard
             return ShowDialog();
         }
 
+        /// <summary>Shows the wizard modally in front of the owner; it ends with OK after the last pane.</summary>
+        public DialogResult ShowWizard(IWin32Window owner)
+        {
+            Show(0);
+            return ShowDialog(owner);
+        }
+
         private void Show(int index)
         {
             if (index >= panes.Count)

@@ -10,8 +10,58 @@ using torneTec.PlatformManagement.Foundation;
 
 namespace torneTec.Common.FeatureManager
 {
+    /// <summary>The host's licence manager: it refuses every licence.</summary>
+    public class HostLicenseManager : ILicenseManager
+    {
+        /// <inheritdoc/>
+        public bool HasValidLicense(string license) => false;
+    }
+
+    /// <summary>The host's command manager: keeps the handler of each command id.</summary>
+    public class HostCommandManager : ICommandManager
+    {
+        private readonly Dictionary<int, IXDeskCommand> handlers = new Dictionary<int, IXDeskCommand>();
+
+        /// <summary>Gets the registered command ids.</summary>
+        public IEnumerable<int> Ids => handlers.Keys;
+
+        /// <summary>Registers a handler for a command id of the host's menus.</summary>
+        public void Register(int id, IXDeskCommand handler) => handlers[id] = handler;
+
+        /// <inheritdoc/>
+        public void Register(CommandId id, IXDeskCommand handler) => Register((int)id, handler);
+
+        /// <inheritdoc/>
+        public void Register(Commands id, IXDeskCommand handler) => Register((int)id, handler);
+
+        /// <inheritdoc/>
+        public void Unregister(CommandId id, IXDeskCommand handler) => Unregister((int)id, handler);
+
+        /// <inheritdoc/>
+        public void Unregister(Commands id, IXDeskCommand handler) => Unregister((int)id, handler);
+
+        /// <summary>Passes the command to its handler; false when none is registered.</summary>
+        public bool Execute(int id)
+        {
+            if (!handlers.TryGetValue(id, out IXDeskCommand handler))
+            {
+                return false;
+            }
+            handler.OnCommand(id);
+            return true;
+        }
+
+        private void Unregister(int id, IXDeskCommand handler)
+        {
+            if (handlers.TryGetValue(id, out IXDeskCommand registered) && registered == handler)
+            {
+                handlers.Remove(id);
+            }
+        }
+    }
+
     /// <summary>The host's coordinator.</summary>
-    public class HostCoordinator : ICoordinatorAccess
+    public class HostCoordinator : IPlatformManagementCoordinator
     {
         /// <summary>Gets or sets the product context names.</summary>
         public string[] ProductContext { get; set; } = { "ControlDesk" };
@@ -21,10 +71,16 @@ namespace torneTec.Common.FeatureManager
 
         /// <inheritdoc/>
         public object PlatformObjectManager { get; set; }
+
+        /// <inheritdoc/>
+        public object CommandManager { get; } = new HostCommandManager();
+
+        /// <inheritdoc/>
+        public ILicenseManager LicenseManager { get; } = new HostLicenseManager();
     }
 
     /// <summary>The host's feature manager.</summary>
-    public class HostFeatureManager : IFeatureManager, IComponentStateEvents, IPlaformManagementEvents, IPlatformObjectEvents
+    public partial class HostFeatureManager : IFeatureManager, IComponentStateEvents, IPlaformManagementEvents, IPlatformObjectEvents
     {
         private readonly Dictionary<string, object> features = new Dictionary<string, object>();
         private readonly Action<string> log;
@@ -39,13 +95,13 @@ namespace torneTec.Common.FeatureManager
         public IEnumerable<KeyValuePair<string, object>> Features => features;
 
         /// <inheritdoc/>
-        public ICoordinatorAccess Coordinator { get; } = new HostCoordinator();
+        public IPlatformManagementCoordinator Coordinator { get; } = new HostCoordinator();
 
         /// <summary>Gets or sets the host's platform object access.</summary>
         public object PlatformObjectAccess { get; set; }
 
         /// <summary>Gets the help ids asked for.</summary>
-        public List<int> HelpRequests { get; } = new List<int>();
+        public List<uint> HelpRequests { get; } = new List<uint>();
 
         /// <summary>Adds a feature of the host itself.</summary>
         public void AddFeature(string name, object feature)
@@ -134,7 +190,7 @@ namespace torneTec.Common.FeatureManager
         }
 
         /// <inheritdoc/>
-        public void DisplayHelpMessage(string helpFile, int helpId, IntPtr parentHandle)
+        public void DisplayHelpMessage(string helpFile, uint helpId, IntPtr parentHandle)
         {
             HelpRequests.Add(helpId);
             log("Help " + helpId);

@@ -62,7 +62,7 @@ namespace Host
                 };
                 states.StateChange += (s, e) => Print("StateChange", e);
                 states.StateChanged += (s, e) => Print("StateChanged", e);
-                states.GlobalNotification += (s, e) => output.WriteLine("GlobalNotification " + (GlobalNotification)e.StateInfo + " " + string.Join(",", e.Infos));
+                states.GlobalNotification += (s, e) => output.WriteLine("GlobalNotification " + (GlobalNotification)e.StateInfo + " " + string.Join(",", e.Params));
             }
             output.WriteLine("Ready. Type help for the commands.");
         }
@@ -115,7 +115,7 @@ namespace Host
                     break;
                 case "state":
                     var result = GlobalStateHelper.SetGlobalState(Parse<GlobalState>(args[0]), int.Parse(args[1]), null, FeatureManager);
-                    output.WriteLine("SetGlobalState " + args[0] + " = " + args[1] + ": " + result);
+                    output.WriteLine("SetGlobalState " + args[0] + " = " + args[1] + ": " + (result == TransitionResult.OK ? "OK" : result == TransitionResult.TransitionError ? "TransitionError" : result.ToString()));
                     break;
                 case "getstate":
                     output.WriteLine("GetGlobalState " + args[0] + ": " + GlobalStateHelper.GetGlobalState(Parse<GlobalState>(args[0]), FeatureManager));

@@ -1,0 +1,4 @@
+// Namespace the files import (NavigatorItemCommandsProvider.cs) that holds no type they need yet.
+namespace torneTec.PlatformManagement.Automation.Internal
+{
+}

@@ -1,0 +1,8 @@
+// Automation namespaces the files import; no type of theirs is used yet.
+namespace torneTec.InterfaceDefinitions.PlatformManagement.Automation
+{
+}
+
+namespace torneTec.InterfaceDefinitions.PlatformManagement.Automation.Async
+{
+}

@@ -1,0 +1,4 @@
+// Imported by the platform management files; no type of its own is used yet.
+namespace torneTec.InterfaceDefinitions.PlatformManagement.Legacy
+{
+}

@@ -1,0 +1,4 @@
+// Foundation messages: no message class of this namespace is used yet; the namespace is named by a using.
+namespace torneTec.PlatformManagement.Foundation.Messages
+{
+}

@@ -1,0 +1,14 @@
+// Hint messages: no hint message class is used yet; the namespace is named by a using.
+namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Messages.Hints
+{
+}
+
+// Warning messages of their own namespace: none is used yet; the namespace is named by a using.
+namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Messages.Warnings
+{
+}
+
+// Messages of the command server: none is used yet; the namespace is named by a using.
+namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Messages.CommandServer
+{
+}

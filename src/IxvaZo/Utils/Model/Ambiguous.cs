@@ -1,0 +1,15 @@
+// Types of this namespace whose place was chosen among several visible namespaces; kept here for review.
+namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Utils.Model
+{
+    /// <summary>
+    /// The model of the default wizard page that shows a wizard page object that is no control.
+    /// </summary>
+    public interface IDefaultWizardPageModel
+    {
+        /// <summary>Gets or sets the title of the page.</summary>
+        string PageTitle { get; set; }
+
+        /// <summary>Sets the page object the page shows.</summary>
+        void SetPageData(object pageData);
+    }
+}

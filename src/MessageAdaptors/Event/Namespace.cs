@@ -1,0 +1,4 @@
+// Namespace the files import (AddPlatformProvider.3.cs) that holds no type they need yet.
+namespace torneTec.PlatformManagement.MessageAdaptors.Event
+{
+}
