@@ -58,10 +58,10 @@ namespace Tests
         {
             using (var run = new HostRun())
             {
-                string output = run.Run("notify PlatformConfigurationChanged a b c", "notify ExperimentChanged");
-                Assert.Contains("GlobalNotification PlatformConfigurationChanged a,b,c", output);
-                Assert.Contains("SendGlobalNotification PlatformConfigurationChanged: True", output);
-                Assert.Contains("GlobalNotification ExperimentChanged ,,", output);
+                string output = run.Run("notify GlobalAction a b c", "notify 7");
+                Assert.Contains("GlobalNotification 100 a,b,c", output);
+                Assert.Contains("SendGlobalNotification GlobalAction: True", output);
+                Assert.Contains("GlobalNotification 7 ,,", output);
             }
         }
     }

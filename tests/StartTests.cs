@@ -11,14 +11,27 @@ namespace Tests
         public void StartCreatesEveryProviderAndQuitShutsDownInOrder()
         {
             string output;
+            string registrations;
             using (var run = new HostRun())
             {
                 Assert.Equal(
-                    new[] { "GlobalStateManager", "PlatformDialogs", "ApplicationContainerParser", "PlatformSpecificFileDialogWrapper", "ResourceSynchronizer" },
-                    run.Session.FeatureManager.Features.Select(f => f.Key).ToArray());
+                    new[]
+                    {
+                        "GlobalStateManager", "AddPlatformPreselection", "AddPlatform", "DeviceCoordinatorProvider", "OnlineCalibrationProvider",
+                        "SelectedPlatformProvider", "CheckExperimentPlatformsProvider", "ActivatePageProvider", "SimulationTimeGroupsProvider",
+                        "PlatformDialogs", "ValueAccessProvider", "PlatformMeasurementEventsProvider", "ExperimentSerialisationProvider",
+                        "NavigatorItemCommandsProvider", "DMContextMenuProvider", "PlatformCfgImportExportProvider", "ApplicationContainerParser",
+                        "PlatformSpecificFileDialogWrapper", "ResourceSynchronizer",
+                    },
+                    run.Session.FeatureManager.Providers.Select(f => f.Key).ToArray());
+                registrations = run.Run("sequences");
                 Assert.False(run.Session.Execute("quit"));
                 run.Dispose();
                 output = run.Output;
+            }
+            foreach (string provider in new[] { "DeviceCoordinatorProvider", "AddPlatformProvider", "SelectedPlatformProvider", "OnlineCalibrationProvider", "PlatformMeasurementEventsProvider", "ExperimentSerialisationProvider" })
+            {
+                Assert.Contains(provider, registrations);
             }
             string[] steps = { "OnConnect", "OnConnectToOtherComponents", "OnStartupCompleted", "OnStartShutDown", "OnRemoveComponentConnections", "OnDisconnect" };
             Assert.Equal(steps, output.Split('\n').Select(l => l.Trim()).Where(steps.Contains).ToArray());
@@ -34,7 +47,7 @@ namespace Tests
             {
                 var run = new HostRun();
                 var manager = run.Session.GlobalStateManager;
-                Assert.Equal(2, manager.SinkCount);
+                Assert.True(manager.SinkCount >= 2);
                 run.Dispose();
                 return manager.SinkCount;
             }

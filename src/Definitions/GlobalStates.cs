@@ -56,12 +56,8 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
     {
         /// <summary>No notification.</summary>
         None = 0,
-        /// <summary>The experiment has changed.</summary>
-        ExperimentChanged = 1,
-        /// <summary>The platform configuration has changed.</summary>
-        PlatformConfigurationChanged = 2,
         /// <summary>A global action of a provider; the infos name the action.</summary>
-        GlobalAction = 3,
+        GlobalAction = 100,
     }
 
     /// <summary>

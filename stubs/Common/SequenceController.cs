@@ -270,6 +270,18 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
         /// <summary>Gets the names of the steps, in the order they run.</summary>
         public IReadOnlyList<string> StepNames => Steps[SequenceType];
 
+        /// <summary>Describes each step that has handlers: the step and the classes of its handlers.</summary>
+        public IEnumerable<string> Describe()
+        {
+            foreach (string step in StepNames.SelectMany(s => new[] { s, s + Rollback }))
+            {
+                if (handlers.TryGetValue(step, out CSCSequenceStepHandler handler) && handler != null)
+                {
+                    yield return SequenceType + "." + step + ": " + string.Join(", ", handler.GetInvocationList().Select(d => d.Method.DeclaringType.Name));
+                }
+            }
+        }
+
         /// <summary>Gets or sets the controller that runs the sequence; it tracks the running contexts and the states.</summary>
         public SequenceController Controller { get; set; }
 
@@ -421,6 +433,12 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
 
         /// <inheritdoc/>
         public ICSCContext CurrentContext => running.Count > 0 ? running.Peek() : null;
+
+        /// <summary>Describes the steps of all sequences that have handlers.</summary>
+        public IEnumerable<string> Describe()
+        {
+            return sequences.OrderBy(s => s.Key.ToString()).SelectMany(s => s.Value.Describe());
+        }
 
         /// <summary>Runs the sequence of the type and sets the state it leads to; returns the steps that had handlers.</summary>
         public List<string> Run(SequenceTypes type)

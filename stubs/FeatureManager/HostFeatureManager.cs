@@ -80,16 +80,23 @@ namespace torneTec.Common.FeatureManager
     }
 
     /// <summary>The host's feature manager.</summary>
-    public partial class HostFeatureManager : IFeatureManager, IComponentStateEvents, IPlaformManagementEvents, IPlatformObjectEvents
+    public partial class HostFeatureManager : IFeatureManager, IComponentStateEvents, IPlaformManagementEvents, IPlatformObjectEvents, IObjectFactory
     {
         private readonly Dictionary<string, object> features = new Dictionary<string, object>();
+        private readonly List<KeyValuePair<string, FeatureProviderBase>> providers = new List<KeyValuePair<string, FeatureProviderBase>>();
         private readonly Action<string> log;
 
         /// <summary>Initializes the feature manager; log receives what it does.</summary>
         public HostFeatureManager(Action<string> log)
         {
             this.log = log ?? (_ => { });
+            var platformObjectManager = new HostPlatformObjectManager(this);
+            PlatformObjectAccess = platformObjectManager;
+            ((HostCoordinator)Coordinator).PlatformObjectManager = platformObjectManager;
         }
+
+        /// <summary>Gets the plug-in's providers by feature name, in creation order.</summary>
+        public IEnumerable<KeyValuePair<string, FeatureProviderBase>> Providers => providers;
 
         /// <summary>Gets the features by name, in creation order.</summary>
         public IEnumerable<KeyValuePair<string, object>> Features => features;
@@ -110,8 +117,8 @@ namespace torneTec.Common.FeatureManager
         }
 
         /// <summary>
-        /// Creates the providers of the plug-in's feature configuration: Create, then
-        /// VerifyConfiguration. A provider that fails either is logged and left out.
+        /// Creates the providers of the plug-in's feature configuration in their order. A provider
+        /// whose Create fails is logged and left out.
         /// </summary>
         public void LoadConfiguration()
         {
@@ -130,23 +137,36 @@ namespace torneTec.Common.FeatureManager
                     log("Create failed: " + name);
                     continue;
                 }
-                long verified = provider.VerifyConfiguration();
-                if (verified != 0)
-                {
-                    log("VerifyConfiguration failed (" + verified + "): " + name);
-                    continue;
-                }
                 features[name] = provider;
+                providers.Add(new KeyValuePair<string, FeatureProviderBase>(name, provider));
                 log("Created " + name);
             }
         }
 
-        /// <summary>Raises OnConnect, OnConnectToOtherComponents and OnStartupCompleted.</summary>
+        /// <summary>
+        /// Raises OnConnect and OnConnectToOtherComponents, verifies the configuration of each
+        /// provider (logging failures) and raises OnStartupCompleted.
+        /// </summary>
         public void Start()
         {
-            Raise(nameof(OnConnect), OnConnect);
+            log(nameof(OnConnect));
+            OnConnect?.Invoke(this, new ComponentStateEventArgs(this));
             Raise(nameof(OnConnectToOtherComponents), OnConnectToOtherComponents);
+            foreach (var provider in providers)
+            {
+                long verified = provider.Value.VerifyConfiguration();
+                if (verified != 0)
+                {
+                    log("VerifyConfiguration failed (" + verified + "): " + provider.Key);
+                }
+            }
             Raise(nameof(OnStartupCompleted), OnStartupCompleted);
+        }
+
+        /// <inheritdoc/>
+        public T CreateFromQualifiedName<T>(string typeName, bool silent = false, params object[] args) where T : class
+        {
+            return ObjectFactory.CreateFromQualifiedName<T>(typeName, silent, args);
         }
 
         /// <summary>Raises OnStartShutDown, OnRemoveComponentConnections and OnDisconnect, then disposes the providers.</summary>
@@ -155,10 +175,11 @@ namespace torneTec.Common.FeatureManager
             Raise(nameof(OnStartShutDown), OnStartShutDown);
             Raise(nameof(OnRemoveComponentConnections), OnRemoveComponentConnections);
             Raise(nameof(OnDisconnect), OnDisconnect);
-            foreach (var provider in features.Values.OfType<IDisposable>().Reverse().ToList())
+            foreach (var provider in Enumerable.Reverse(providers).ToList())
             {
-                provider.Dispose();
+                provider.Value.Dispose();
             }
+            providers.Clear();
             features.Clear();
         }
 

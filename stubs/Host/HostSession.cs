@@ -12,6 +12,7 @@ using torneTec.GlobalStateManagerNXInternalLib;
 using torneTec.InterfaceDefinitions.CDNGPlatformManagement;
 using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.PlatformManagement.FeatureProvider.IxvaZo;
+using torneTec;
 
 namespace Host
 {
@@ -34,6 +35,9 @@ namespace Host
         /// <summary>Gets the global state manager.</summary>
         public GlobalStateManager GlobalStateManager { get; } = new GlobalStateManager();
 
+        /// <summary>Gets the project/experiment support with the navigator tree.</summary>
+        public ProjectExperimentSupportProvider ProjectExperimentSupport { get; private set; }
+
         /// <summary>Gets the sequence controller.</summary>
         public SequenceController SequenceController { get; } = new SequenceController();
 
@@ -48,6 +52,9 @@ namespace Host
             services.RegisterService(GlobalStateManager, typeof(_GlobalStateManager).GUID);
             services.RegisterService(SequenceController, typeof(ISequenceController).GUID);
             FeatureManager = new HostFeatureManager(output.WriteLine);
+            HostProject.Current = new HostProject("Project");
+            ProjectExperimentSupport = new ProjectExperimentSupportProvider();
+            FeatureManager.AddFeature(PlatformManagementConstants.s_FeatureProviderProjectExperimentSupport, ProjectExperimentSupport);
             FeatureManager.LoadConfiguration();
             FeatureManager.Start();
             if (FeatureManager.GetFeature(PlatformManagementConstants.s_FeatureProviderGlobaleStateManager) is IGlobalStateProvider states)
@@ -62,7 +69,7 @@ namespace Host
                 };
                 states.StateChange += (s, e) => Print("StateChange", e);
                 states.StateChanged += (s, e) => Print("StateChanged", e);
-                states.GlobalNotification += (s, e) => output.WriteLine("GlobalNotification " + (GlobalNotification)e.StateInfo + " " + string.Join(",", e.Params));
+                states.GlobalNotification += (s, e) => output.WriteLine("GlobalNotification " + e.StateInfo + " " + string.Join(",", e.Params));
             }
             output.WriteLine("Ready. Type help for the commands.");
         }
@@ -105,10 +112,10 @@ namespace Host
                 case "help":
                     output.WriteLine("features | state <GlobalState> <value> | getstate <GlobalState> | notify <GlobalNotification> [p1 p2 p3] | veto on|off");
                     output.WriteLine("online on|off | measuring on|off | parse <container file> | filedialog <Application,Variables,Data> <directory> [pattern] [multi]");
-                    output.WriteLine("valueaccess | messages | quit");
+                    output.WriteLine("sequences | valueaccess | messages | quit");
                     break;
                 case "features":
-                    foreach (var feature in FeatureManager.Features)
+                    foreach (var feature in FeatureManager.Providers)
                     {
                         output.WriteLine(feature.Key + " = " + feature.Value.GetType().FullName);
                     }
@@ -154,6 +161,12 @@ namespace Host
                 case "valueaccess":
                     var valueAccess = services.GetService(typeof(DSCValueAccess).GUID) as DSCValueAccess;
                     output.WriteLine(valueAccess == null ? "No value access service." : "Value access: started " + valueAccess.IsStarted + ", online " + valueAccess.IsOnline + ", measuring " + valueAccess.IsMeasuring);
+                    break;
+                case "sequences":
+                    foreach (string line in SequenceController.Describe())
+                    {
+                        output.WriteLine(line);
+                    }
                     break;
                 case "messages":
                     MessageLog.Messages.ForEach(m => output.WriteLine(m));

@@ -1,4 +1,0 @@
-// Imported by AddPlatformProvider.3.cs; no type of its own is used yet.
-namespace torneTec.InterfaceDefinitions.PlatformManagement.CDNGPlatformManagement
-{
-}
