@@ -1,11 +1,14 @@
 // The host stand-in: builds the host's services and the feature manager, and carries out the
 // typed commands a user of the host would give through menus, sequences and automation.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using torneTec.CmnDSValueAccess;
 using torneTec.Common.FeatureManager;
 using torneTec.Common.MessageHandler;
+using torneTec.Common.Configuration;
+using torneTec.CmnDSMDMInterfacesLib;
 using torneTec.Common.ServiceProviderInterfaces;
 using torneTec.ControlDeskSequenceController.Interfaces;
 using torneTec.GlobalStateManagerNXInternalLib;
@@ -21,6 +24,7 @@ namespace Host
     {
         private readonly TextWriter output;
         private readonly SpServiceProvider services = new SpServiceProvider();
+        private readonly List<Guid> registered = new List<Guid>();
         private bool veto;
 
         /// <summary>Initializes the session; output receives everything it prints.</summary>
@@ -38,6 +42,9 @@ namespace Host
         /// <summary>Gets the project/experiment support with the navigator tree.</summary>
         public ProjectExperimentSupportProvider ProjectExperimentSupport { get; private set; }
 
+        /// <summary>Gets the product feature switches.</summary>
+        public DSFeatureManager DSFeatureManager { get; } = new DSFeatureManager();
+
         /// <summary>Gets the sequence controller.</summary>
         public SequenceController SequenceController { get; } = new SequenceController();
 
@@ -49,9 +56,26 @@ namespace Host
             NLog.LogManager.Configuration = logging;
             MessageLog.Messages.Clear();
             MessageLog.Submitted += OnMessage;
-            services.RegisterService(GlobalStateManager, typeof(_GlobalStateManager).GUID);
-            services.RegisterService(SequenceController, typeof(ISequenceController).GUID);
             FeatureManager = new HostFeatureManager(output.WriteLine);
+            DSFeatureManager.SetFeatureValue("PlatformManagement.ConfigurePlatforms", true);
+            DSFeatureManager.SetFeatureValue("PlatformManagement.AddPlatforms", true);
+            DSFeatureManager.SetFeatureValue("PlatformManagement.RenamePlatform", true);
+            Register(GlobalStateManager, typeof(_GlobalStateManager));
+            Register(SequenceController, typeof(ISequenceController));
+            Register(DSFeatureManager, typeof(IDSFeatureManager));
+            Register(new HostComponentServices(), typeof(IComponentServices));
+            Register(new SettingsStore(), typeof(IReadSettings));
+            Register(new HostPlatformSystemProvider(), typeof(IPlatformSystemProvider));
+            Register(new HostBookmarkManager(), typeof(IDSMeasurementBookmarkManager));
+            Register(FeatureManager.PlatformObjectAccess, typeof(IPlatformObjectAccess));
+            FeatureManager.AddFeature("PlatformIcons", new HostPlatformIcons());
+            FeatureManager.AddFeature("ProgressbarProvider", new HostProgressProvider());
+            FeatureManager.AddFeature("XGridProvider", new HostXGridProvider());
+            FeatureManager.AddFeature("RefreshInterfaceConnectionProvider", new HostRefreshInterfaceConnectionProvider());
+            FeatureManager.AddFeature("ProposedCalibrationProvider", new HostProposedCalibration());
+            FeatureManager.AddFeature(PlatformManagementConstants.s_FeatureProviderContextmenuProvider, new HostContextMenuProvider());
+            FeatureManager.AddFeature(PlatformManagementConstants.ProductSettingsProvider, new HostProductSettings());
+            FeatureManager.AddFeature(PlatformManagementConstants.s_FeatureProviderNavigator, new HostNavigator());
             HostProject.Current = new HostProject("Project");
             ProjectExperimentSupport = new ProjectExperimentSupportProvider();
             FeatureManager.AddFeature(PlatformManagementConstants.s_FeatureProviderProjectExperimentSupport, ProjectExperimentSupport);
@@ -78,8 +102,7 @@ namespace Host
         public void ShutDown()
         {
             FeatureManager.ShutDown();
-            services.UnregisterService(typeof(_GlobalStateManager).GUID);
-            services.UnregisterService(typeof(ISequenceController).GUID);
+            registered.ForEach(services.UnregisterService);
             MessageLog.Submitted -= OnMessage;
             output.WriteLine("Shut down.");
         }
@@ -176,6 +199,12 @@ namespace Host
                     break;
             }
             return true;
+        }
+
+        private void Register(object service, Type type)
+        {
+            services.RegisterService(service, type.GUID);
+            registered.Add(type.GUID);
         }
 
         private static T Parse<T>(string text) where T : struct
