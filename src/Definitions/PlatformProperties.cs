@@ -271,7 +271,7 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
     public enum PlatformAttribute
     {
         /// <summary>The device must be initialized for the online calibration.</summary>
-        RequiresInitializeForOnlineCalibration = 20,
+        RequiresInitializeForOnlineCalibration = 12,
     }
 
     /// <summary>
