@@ -9,6 +9,7 @@ using torneTec.ExceptionLogger;
 using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.InterfaceDefinitions.PlatformManagement.Internal;
 using torneTec.PlatformManagement.FeatureProvider.IxvaZo.Dialogs;
+using torneTec.PlatformManagement.Foundation.Utils;
 
 namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 {
@@ -154,18 +155,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             {
                 return null;
             }
-            return new DialogOwnerWindow(componentServices.ApplicationWindow);
-        }
-
-        /// <summary>A window handle as dialog owner.</summary>
-        private sealed class DialogOwnerWindow : IWin32Window
-        {
-            public DialogOwnerWindow(IntPtr handle)
-            {
-                Handle = handle;
-            }
-
-            public IntPtr Handle { get; }
+            return new NativeWindowWrapper(componentServices.ApplicationWindow);
         }
 
         /// <summary>A progress bar nobody shows, for a sequence that has none.</summary>

@@ -335,7 +335,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 IComponentServices componentServices = ServiceProviderHelper.ServiceProvider?.GetService(typeof(IComponentServices).GUID) as IComponentServices;
                 if (componentServices != null && componentServices.ApplicationWindow != IntPtr.Zero)
                 {
-                    result = dialog.ShowDialog(new ApplicationWindowOwner(componentServices.ApplicationWindow));
+                    result = dialog.ShowDialog(new Foundation.Utils.NativeWindowWrapper(componentServices.ApplicationWindow));
                 }
                 else
                 {
@@ -343,19 +343,6 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 }
                 return result == System.Windows.Forms.DialogResult.OK ? dialog.FileName : null;
             }
-        }
-
-        /// <summary>
-        /// The application window as owner of the file dialog.
-        /// </summary>
-        private sealed class ApplicationWindowOwner : System.Windows.Forms.IWin32Window
-        {
-            public ApplicationWindowOwner(IntPtr handle)
-            {
-                Handle = handle;
-            }
-
-            public IntPtr Handle { get; }
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.InterfaceDefinitions.PlatformManagement.Internal;
+using torneTec.PlatformManagement.Foundation.Utils;
 
 namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Dialogs
 {
@@ -37,7 +38,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Dialogs
             try
             {
                 DialogResult result = ownerWindow != IntPtr.Zero
-                    ? dialog.ShowDialog(new OwnerWindow(ownerWindow))
+                    ? dialog.ShowDialog(new NativeWindowWrapper(ownerWindow))
                     : dialog.ShowDialog();
                 return result == DialogResult.OK ? dialog.PlatformName : null;
             }
@@ -56,17 +57,6 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Dialogs
                 dialog.Dispose();
                 dialog = null;
             }
-        }
-
-        /// <summary>Wraps a window handle as dialog owner.</summary>
-        private sealed class OwnerWindow : IWin32Window
-        {
-            public OwnerWindow(IntPtr handle)
-            {
-                Handle = handle;
-            }
-
-            public IntPtr Handle { get; }
         }
 
         /// <summary>The dialog: a name box with OK, Cancel and Help.</summary>
