@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using torneTec.Common.Foundation.BasicDataStructureInterfaces.TypeFactories;
 
 namespace torneTec.PlatformManagement.Foundation
 {
@@ -18,7 +19,7 @@ namespace torneTec.PlatformManagement.Foundation
         {
             try
             {
-                Type type = ResolveType(typeName);
+                Type type = Factory.FindType(typeName);
                 if (type == null)
                 {
                     throw new TypeLoadException("Type '" + typeName + "' not found.");
@@ -49,44 +50,6 @@ namespace torneTec.PlatformManagement.Foundation
         public T CreateFromQualifiedName<T>(string typeName) where T : class
         {
             return CreateFromQualifiedName<T>(typeName, false);
-        }
-
-        /// <summary>
-        /// Finds the type: by its (assembly-)qualified name first, then by its full name among the
-        /// loaded assemblies, since the named assembly may be merged into another one.
-        /// </summary>
-        private static Type ResolveType(string typeName)
-        {
-            if (string.IsNullOrEmpty(typeName))
-            {
-                return null;
-            }
-
-            Type type = null;
-            try
-            {
-                type = Type.GetType(typeName, false);
-            }
-            catch (Exception)
-            {
-                type = null;
-            }
-            if (type != null)
-            {
-                return type;
-            }
-
-            int comma = typeName.IndexOf(',');
-            string fullName = (comma < 0 ? typeName : typeName.Substring(0, comma)).Trim();
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                type = assembly.GetType(fullName, false);
-                if (type != null)
-                {
-                    return type;
-                }
-            }
-            return null;
         }
     }
 }

@@ -67,18 +67,29 @@ namespace torneTec.Common.Foundation.BasicDataStructureInterfaces.TypeFactories
     /// <summary>Creates objects from their type names.</summary>
     public static class Factory
     {
-        /// <summary>Creates an object of the named type with the arguments; null when the type is unknown.</summary>
-        public static T CreateObjectQualified<T>(string qualifiedTypeName, params object[] arguments) where T : class
+        /// <summary>
+        /// Creates an object of the named type with the arguments; null when the type is unknown
+        /// (reported on the trace unless silent).
+        /// </summary>
+        public static T CreateObjectQualified<T>(string qualifiedTypeName, bool silent = false, params object[] arguments) where T : class
         {
             Type type = FindType(qualifiedTypeName);
             if (type == null)
             {
+                if (!silent)
+                {
+                    System.Diagnostics.Trace.TraceError("Factory: type '{0}' not found.", qualifiedTypeName);
+                }
                 return null;
             }
-            return Activator.CreateInstance(type, arguments ?? new object[0]) as T;
+            return Activator.CreateInstance(type, arguments == null || arguments.Length == 0 ? null : arguments) as T;
         }
 
-        private static Type FindType(string qualifiedTypeName)
+        /// <summary>
+        /// Finds the type: by its (assembly-)qualified name first, then by its full name among the
+        /// loaded assemblies, since the named assembly may be merged into another one.
+        /// </summary>
+        public static Type FindType(string qualifiedTypeName)
         {
             if (string.IsNullOrEmpty(qualifiedTypeName))
             {
