@@ -453,12 +453,7 @@ namespace torneTec.Common.MessageHandler
 
             public IMessage SubmitChildMessage(int messageCode, Severity severity, DialogFormat dialogFormat, object[] parameters, object context, object parent)
             {
-                var message = new BaseMessage(messageCode, severity, BaseMessage.LookUpText(messageCode), parameters) { DialogFormat = dialogFormat };
-                if (context is MessageWrapper.IContext openContext)
-                {
-                    message.Parent = openContext.ContextMessage;
-                }
-                return SubmitMessage(message, context, parent);
+                return SubmitChildMessage(messageCode, severity, dialogFormat, parameters, context, null, 0, null, parent);
             }
 
             public IMessage SubmitChildMessage(int messageCode, Severity severity, DialogFormat dialogFormat, object[] parameters, object context, string componentName, int subModuleNumber, string moduleName, object parent)
