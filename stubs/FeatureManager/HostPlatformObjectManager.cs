@@ -90,10 +90,10 @@ namespace torneTec.Common.FeatureManager
             return platform as IPlatformSeeker;
         }
 
-        /// <inheritdoc/>
+        /// <summary>Gives the automation collection of the platforms of the filter.</summary>
         public object GetPlatformObjects(PlatformFilter filter)
         {
-            return GetPlatformObjects();
+            return new torneTec.PlatformManagement.PlatformCollection(filter, featureManager);
         }
 
         /// <inheritdoc/>
