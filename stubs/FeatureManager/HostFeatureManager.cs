@@ -98,9 +98,6 @@ namespace torneTec.Common.FeatureManager
         /// <summary>Gets the plug-in's providers by feature name, in creation order.</summary>
         public IEnumerable<KeyValuePair<string, FeatureProviderBase>> Providers => providers;
 
-        /// <summary>Gets the features by name, in creation order.</summary>
-        public IEnumerable<KeyValuePair<string, object>> Features => features;
-
         /// <inheritdoc/>
         public IPlatformManagementCoordinator Coordinator { get; } = new HostCoordinator();
 
