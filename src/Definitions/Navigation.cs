@@ -232,6 +232,14 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
     /// </summary>
     public interface IContextMenuInvoke
     {
+        /// <summary>Gets whether the menu command is enabled for the platform.</summary>
+        bool GetMenuItemEnabled(object source, string nodeType, string platformName, int menuCommand, int menuItemId);
+
+        /// <summary>Gets the text of the menu command.</summary>
+        string GetMenuItemText(string nodeType, string platformName, int menuCommand, int menuItemId);
+
+        /// <summary>Carries out the menu command for the platform.</summary>
+        void InvokeMenuCommand(string nodeType, string platformName, long lMenuCommand, long lMenuItemId);
     }
 
     /// <summary>

@@ -71,6 +71,7 @@ public partial class AddPlatformProvider : FeatureProviderBase,
             {
                 ((IAddPlatformPropertyObject)addPlatformPanelPropertyObject).ShowPropertyPage = true;
                 addPlatformPanelPropertyObject.Controller = controller;
+                SubscribeControlEvents(addPlatformPanelPropertyObject);
                 // 600 and 200 are the values passed to PageInfo with the platform page and the hex
                 // file page; the same pair is used in every branch.
                 PageInfo pageInfo = new PageInfo(addPlatformPanelPropertyObject, 600);
@@ -109,6 +110,7 @@ public partial class AddPlatformProvider : FeatureProviderBase,
             {
                 ((IAddPlatformPropertyObject)addPlatformPanelPropertyObject).ShowPropertyPage = true;
                 addPlatformPanelPropertyObject.Controller = controller;
+                SubscribeControlEvents(addPlatformPanelPropertyObject);
                 PageInfo pageInfo = new PageInfo(addPlatformPanelPropertyObject, 600);
                 e.AddWizardPage(pageInfo);
             }
@@ -519,6 +521,20 @@ public partial class AddPlatformProvider : FeatureProviderBase,
             {
                 FinalizeAddPlatformToExperiment(platformObject);
             }
+        }
+    }
+
+    /// <summary>
+    ///     Lets the page's control events add the platform the user chose.
+    /// </summary>
+    private void SubscribeControlEvents(object page)
+    {
+        if (page is IPlatformManagementControlEvents controlEvents)
+        {
+            controlEvents.ControlInitialize += AddPlatformProvider_ControlInitialize;
+            controlEvents.ControlApply += AddPlatformProvider_ControlApply;
+            controlEvents.ControlCancel += AddPlatformProvider_ControlCancel;
+            controlEvents.ControlCleanUp += AddPlatformProvider_ControlCleanUp;
         }
     }
 

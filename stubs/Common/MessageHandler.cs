@@ -1,5 +1,5 @@
 // Stand-in for the host's message handler: messages are kept in an in-memory log that the host
-// stand-in prints; questions get the answer the host stand-in has set.
+// stand-in prints; questions take the next answer of the host stand-in's answer queue.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -237,13 +237,25 @@ namespace torneTec.Common.MessageHandler
         /// <summary>Gets the submitted messages in order.</summary>
         public static List<BaseMessage> Messages { get; } = new List<BaseMessage>();
 
-        /// <summary>Gets or sets the answer to questions.</summary>
-        public static DialogResultCode Answer { get; set; } = DialogResultCode.Yes;
+        /// <summary>Gets the queued answers to dialogs and questions: the button (ok, cancel, yes, no) and a text or null.</summary>
+        public static Queue<string[]> Answers { get; } = new Queue<string[]>();
+
+        /// <summary>Raised for each answer given to a question: the question and what was answered.</summary>
+        public static event Action<IMessage, string> Answered;
+
+        /// <summary>Answers a question with the next queued answer; with none queued it is answered No.</summary>
+        public static DialogResultCode Answer(IMessage question)
+        {
+            string answer = Answers.Count > 0 ? Answers.Dequeue()[0] : null;
+            var code = answer == null ? DialogResultCode.No : (DialogResultCode)Enum.Parse(typeof(DialogResultCode), answer, true);
+            Answered?.Invoke(question, answer == null ? "no answer queued, answered No" : "answered " + code);
+            return code;
+        }
 
         /// <summary>Raised for each submitted message.</summary>
         public static event Action<BaseMessage> Submitted;
 
-        /// <summary>Logs the message and returns the answer.</summary>
+        /// <summary>Logs the message.</summary>
         public static DialogResultCode Submit(BaseMessage message)
         {
             IMessage context = CurrentContext;
@@ -253,7 +265,14 @@ namespace torneTec.Common.MessageHandler
             }
             Messages.Add(message);
             Submitted?.Invoke(message);
-            return message.Severity == Severity.Question ? Answer : DialogResultCode.OK;
+            return DialogResultCode.OK;
+        }
+
+        /// <summary>Logs the message; a question is answered from the queue.</summary>
+        public static DialogResultCode Ask(BaseMessage message)
+        {
+            Submit(message);
+            return message.Severity == Severity.Question ? Answer(message) : DialogResultCode.OK;
         }
 
         /// <summary>Gets the message of the innermost open context of this thread, or null.</summary>
@@ -375,7 +394,7 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
         /// <inheritdoc/>
         public object Submit(BaseMessage message)
         {
-            return MessageLog.Submit(message);
+            return MessageLog.Ask(message);
         }
 
         /// <inheritdoc/>
@@ -383,7 +402,7 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
         {
             object[] values = parameters == null ? new object[0] : parameters.Cast<object>().ToArray();
             string text = BaseMessage.LookUpText(messageCode) ?? "Message " + messageCode + (values.Length > 0 ? ": " + string.Join(", ", values) : string.Empty);
-            return MessageLog.Submit(new BaseMessage(messageCode, (Severity)severity, text, values));
+            return MessageLog.Ask(new BaseMessage(messageCode, (Severity)severity, text, values));
         }
 
         /// <inheritdoc/>
@@ -468,7 +487,7 @@ namespace torneTec.Common.MessageHandler
 
             public DialogResultCode DisplayMessages(IMessage message, object owner, string componentName)
             {
-                return message != null && message.Severity == Severity.Question ? MessageLog.Answer : DialogResultCode.OK;
+                return message != null && message.Severity == Severity.Question ? MessageLog.Answer(message) : DialogResultCode.OK;
             }
 
             public Handler(string componentName)

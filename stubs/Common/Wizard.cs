@@ -19,6 +19,7 @@ namespace torneTec.Common.Types.Wizard
         {
             var bar = new Panel { Dock = DockStyle.Bottom, Height = 30 };
             bar.Controls.Add(next);
+            bar.Controls.Add(new Button { Text = "Cancel", Dock = DockStyle.Right, DialogResult = DialogResult.Cancel });
             Controls.Add(host);
             Controls.Add(bar);
             next.Click += (s, e) => Show(current + 1);

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using torneTec.InterfaceDefinitions.PlatformManagement;
+using torneTec.InterfaceDefinitions.PlatformManagement.Internal;
 using torneTec.PlatformManagement.Foundation;
 
 namespace torneTec.Common.FeatureManager
@@ -51,6 +52,19 @@ namespace torneTec.Common.FeatureManager
             return true;
         }
 
+        /// <summary>Asks the handler for the state of the command; false when none is registered.</summary>
+        public bool UpdateUi(int id, out bool enabled, out string text)
+        {
+            enabled = false;
+            text = null;
+            if (!handlers.TryGetValue(id, out IXDeskCommand handler))
+            {
+                return false;
+            }
+            handler.OnUpdateCommandUi(id, out enabled, out int check, out bool radio, out text);
+            return true;
+        }
+
         private void Unregister(int id, IXDeskCommand handler)
         {
             if (handlers.TryGetValue(id, out IXDeskCommand registered) && registered == handler)
@@ -60,9 +74,32 @@ namespace torneTec.Common.FeatureManager
         }
     }
 
-    /// <summary>The host's coordinator.</summary>
-    public class HostCoordinator : IPlatformManagementCoordinator
+    /// <summary>The host's coordinator: it prints the platform events the plug-in passes on.</summary>
+    public class HostCoordinator : IPlatformManagementCoordinator, IPlatformManagementCoordinatorInternal
     {
+        /// <summary>Gets or sets what receives the coordinator's events.</summary>
+        public Action<string> Log { get; set; } = _ => { };
+
+        /// <inheritdoc/>
+        public void RaisePlatformAddedEvent(object sender, EventArgs e) => Raise("PlatformAdded", sender);
+
+        /// <inheritdoc/>
+        public void RaisePlatformRemovingEvent(object sender, EventArgs e) => Raise("PlatformRemoving", sender);
+
+        /// <inheritdoc/>
+        public void RaisePlatformRemovedEvent(object sender, EventArgs e) => Raise("PlatformRemoved", sender);
+
+        /// <inheritdoc/>
+        public void RaisePlatformConnectedEvent(object sender, EventArgs e) => Raise("PlatformConnected", sender);
+
+        /// <inheritdoc/>
+        public void RaisePlatformDisconnectedEvent(object sender, EventArgs e) => Raise("PlatformDisconnected", sender);
+
+        private void Raise(string name, object sender)
+        {
+            Log("Coordinator " + name + " " + ((sender as IPlatformObject)?.PoDisplayName ?? sender?.GetType().Name));
+        }
+
         /// <summary>Gets or sets the product context names.</summary>
         public string[] ProductContext { get; set; } = { "ControlDesk" };
 
@@ -93,6 +130,7 @@ namespace torneTec.Common.FeatureManager
             var platformObjectManager = new HostPlatformObjectManager(this);
             PlatformObjectAccess = platformObjectManager;
             ((HostCoordinator)Coordinator).PlatformObjectManager = platformObjectManager;
+            ((HostCoordinator)Coordinator).Log = this.log;
         }
 
         /// <summary>Gets the plug-in's providers by feature name, in creation order.</summary>

@@ -20,12 +20,13 @@ using torneTec;
 namespace Host
 {
     /// <summary>A running host with the plug-in loaded.</summary>
-    public class HostSession
+    public partial class HostSession
     {
         private readonly TextWriter output;
         private readonly SpServiceProvider services = new SpServiceProvider();
         private readonly List<Guid> registered = new List<Guid>();
         private bool veto;
+        private DialogAnswerer answerer;
 
         /// <summary>Initializes the session; output receives everything it prints.</summary>
         public HostSession(TextWriter output)
@@ -56,10 +57,17 @@ namespace Host
             NLog.LogManager.Configuration = logging;
             MessageLog.Messages.Clear();
             MessageLog.Submitted += OnMessage;
+            MessageLog.Answered += OnAnswered;
+            MessageLog.Answers.Clear();
+            answerer = new DialogAnswerer(output);
             FeatureManager = new HostFeatureManager(output.WriteLine);
             DSFeatureManager.SetFeatureValue("PlatformManagement.ConfigurePlatforms", true);
             DSFeatureManager.SetFeatureValue("PlatformManagement.AddPlatforms", true);
             DSFeatureManager.SetFeatureValue("PlatformManagement.RenamePlatform", true);
+            foreach (string action in new[] { "Add", "Configure", "Rename", "Remove" })
+            {
+                DSFeatureManager.SetFeatureValue("PlatformManagement." + action + "SimulationTimeGroups", true);
+            }
             Register(GlobalStateManager, typeof(_GlobalStateManager));
             Register(SequenceController, typeof(ISequenceController));
             Register(DSFeatureManager, typeof(IDSFeatureManager));
@@ -104,6 +112,8 @@ namespace Host
             FeatureManager.ShutDown();
             registered.ForEach(services.UnregisterService);
             MessageLog.Submitted -= OnMessage;
+            MessageLog.Answered -= OnAnswered;
+            answerer.Dispose();
             output.WriteLine("Shut down.");
         }
 
@@ -135,6 +145,8 @@ namespace Host
                 case "help":
                     output.WriteLine("features | state <GlobalState> <value> | getstate <GlobalState> | notify <GlobalNotification> [p1 p2 p3] | veto on|off");
                     output.WriteLine("online on|off | measuring on|off | parse <container file> | filedialog <Application,Variables,Data> <directory> [pattern] [multi]");
+                    output.WriteLine("experiment new <name> | experiment close | tree | command <id> | ui <id> | menu <item> [id] | remove <item> | select <item> | check <item> on|off");
+                    output.WriteLine("detect <PfmPlatformType> <name> | devicemenu <name> [id] | answer ok|cancel|yes|no [text] | automation on|off | feature <flag> on|off | call <feature> <member> [args]");
                     output.WriteLine("sequences | valueaccess | messages | quit");
                     break;
                 case "features":
@@ -195,7 +207,10 @@ namespace Host
                     MessageLog.Messages.ForEach(m => output.WriteLine(m));
                     break;
                 default:
-                    output.WriteLine("Unknown command " + command + ". Type help.");
+                    if (!ExecuteAction(command, args))
+                    {
+                        output.WriteLine("Unknown command " + command + ". Type help.");
+                    }
                     break;
             }
             return true;
@@ -220,6 +235,11 @@ namespace Host
         private void Print(string name, GlobalStateEventArgs e)
         {
             output.WriteLine(name + " " + e.State + " " + e.OldStateInfo + " -> " + e.StateInfo);
+        }
+
+        private void OnAnswered(IMessage question, string answer)
+        {
+            output.WriteLine("Question " + question.MessageCode + ": " + answer);
         }
 
         private void OnMessage(BaseMessage message)

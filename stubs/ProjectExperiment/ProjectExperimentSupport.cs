@@ -71,6 +71,7 @@ namespace torneTec.Common.FeatureManager
         private bool enabled = true;
         private bool hidden;
         private object userData;
+        private int extendedFlags;
 
         /// <summary>Initializes an item of the kind with its name.</summary>
         public HostNavigatorItem(HostNavigatorItemKind kind, string name, string displayName = null)
@@ -78,8 +79,11 @@ namespace torneTec.Common.FeatureManager
             Kind = kind;
             Name = name;
             this.displayName = displayName ?? name;
-            Type = (int)kind;
+            Type = NavigatorItemTypes[(int)kind];
         }
+
+        /// <summary>The host's navigator item type of each kind: frame, experiment, vendor node, plugin node, sync group or none.</summary>
+        private static readonly int[] NavigatorItemTypes = { 0, 2, 1, 0, 3, 4, 5, 0, 0 };
 
         /// <summary>Occurs when a property of the item has changed (the property name).</summary>
         public event Action<HostNavigatorItem, string> Changed;
@@ -97,7 +101,11 @@ namespace torneTec.Common.FeatureManager
         public int Type { get; set; }
 
         /// <summary>Gets or sets the extended flags (check box flags).</summary>
-        public int ExtendedFlags { get; set; }
+        public int ExtendedFlags
+        {
+            get => extendedFlags;
+            set => Set(ref extendedFlags, value, nameof(ExtendedFlags));
+        }
 
         /// <summary>Gets or sets the text mode.</summary>
         public int TextMode { get; set; }
@@ -1038,10 +1046,22 @@ namespace torneTec
         /// <inheritdoc/>
         public void CreateAndDisplayAddPlatformWizard()
         {
-            var args = new ProvideWizardPagesEventArgs(AddPlatformWizardPurpose);
+            RequestWizardPages(AddPlatformWizardPurpose);
+            using (var wizard = new torneTec.Common.Types.Wizard.WizardDialog { Text = "Add Platform/Device" })
+            {
+                LastWizardPages.ForEach(x => wizard.AddWizardPane(x.PropertyObject as System.Windows.Forms.Control));
+                wizard.ShowWizard();
+            }
+        }
+
+        /// <summary>Asks the subscribers for the wizard pages of the purpose; they are kept, highest priority first.</summary>
+        public List<IPageInfo> RequestWizardPages(int purpose)
+        {
+            var args = new ProvideWizardPagesEventArgs(purpose);
             OnProvideWizardPages?.Invoke(ref args);
             LastWizardPages.Clear();
-            LastWizardPages.AddRange(args.WizardPages);
+            LastWizardPages.AddRange(args.WizardPages.OrderByDescending(x => x.Priority));
+            return LastWizardPages;
         }
 
         /// <inheritdoc/>
@@ -1206,6 +1226,10 @@ namespace torneTec
             if (!item.Enabled)
             {
                 text.Append(" disabled");
+            }
+            if ((item.ExtendedFlags & 1024) != 0)
+            {
+                text.Append((item.ExtendedFlags & 2048) != 0 ? " [x]" : " [ ]");
             }
             if (item.Hidden)
             {

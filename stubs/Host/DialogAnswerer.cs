@@ -1,0 +1,159 @@
+// The host stand-in's user at the dialogs: answers each modal form the plug-in opens with the next
+// queued answer (fills the text, presses the button) and prints what the form showed.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using torneTec.Common.MessageHandler;
+
+namespace Host
+{
+    /// <summary>Answers the modal forms that open while a command runs.</summary>
+    public sealed class DialogAnswerer : IDisposable
+    {
+        private static readonly Dictionary<string, DialogResult> Results = new Dictionary<string, DialogResult>
+        {
+            { "ok", DialogResult.OK }, { "cancel", DialogResult.Cancel }, { "yes", DialogResult.Yes }, { "no", DialogResult.No },
+        };
+
+        private readonly Timer timer = new Timer { Interval = 50 };
+        private readonly TextWriter output;
+        private readonly HashSet<Form> answered = new HashSet<Form>();
+
+        /// <summary>Starts watching for modal forms; output receives what they show.</summary>
+        public DialogAnswerer(TextWriter output)
+        {
+            this.output = output;
+            timer.Tick += (s, e) => AnswerTopForm();
+            timer.Start();
+        }
+
+        /// <summary>Stops watching.</summary>
+        public void Dispose()
+        {
+            timer.Dispose();
+        }
+
+        private void AnswerTopForm()
+        {
+            Form form = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && !answered.Contains(f));
+            if (form == null)
+            {
+                return;
+            }
+            answered.Add(form);
+            try
+            {
+                output.WriteLine("Dialog \"" + form.Text + "\": " + string.Join(" | ", Describe(form)));
+                if (MessageLog.Answers.Count == 0)
+                {
+                    output.WriteLine("Dialog \"" + form.Text + "\": no answer queued, cancelled");
+                    form.DialogResult = DialogResult.Cancel;
+                    return;
+                }
+                string[] answer = MessageLog.Answers.Dequeue();
+                if (answer[1] != null)
+                {
+                    Fill(form, answer[1]);
+                }
+                output.WriteLine("Dialog \"" + form.Text + "\": " + answer[0] + (answer[1] == null ? string.Empty : " " + answer[1]));
+                Press(form, Results[answer[0]]);
+            }
+            finally
+            {
+                answered.Remove(form);
+            }
+        }
+
+        /// <summary>Presses the button of the result; OK goes through a wizard's Next buttons to its end.</summary>
+        private static void Press(Form form, DialogResult result)
+        {
+            for (int step = 0; step < 20 && form.Visible && form.DialogResult == DialogResult.None; step++)
+            {
+                var buttons = Controls(form).OfType<Button>().Where(b => b.Visible && b.Enabled).ToList();
+                Button button = buttons.FirstOrDefault(b => b.DialogResult == result)
+                    ?? buttons.FirstOrDefault(b => string.Equals(b.Text.Replace("&", string.Empty), result.ToString(), StringComparison.OrdinalIgnoreCase))
+                    ?? (result == DialogResult.OK ? buttons.FirstOrDefault(b => b.Text == "Finish" || b.Text == "Next") : null);
+                if (button == null)
+                {
+                    form.DialogResult = result;
+                    return;
+                }
+                button.PerformClick();
+            }
+        }
+
+        /// <summary>Selects the list entry that contains the text, or else puts the text into the first text box.</summary>
+        private static void Fill(Form form, string text)
+        {
+            foreach (Control control in Controls(form).Where(c => c.Visible))
+            {
+                if (control is ListBox list && Select(list.Items, text, i => list.SelectedIndex = i))
+                {
+                    return;
+                }
+                if (control is ComboBox combo && Select(combo.Items, text, i => combo.SelectedIndex = i))
+                {
+                    return;
+                }
+            }
+            TextBox box = Controls(form).OfType<TextBox>().FirstOrDefault(t => t.Visible && t.Enabled && !t.ReadOnly);
+            if (box != null)
+            {
+                box.Text = text;
+            }
+        }
+
+        private static bool Select(System.Collections.IList items, string text, Action<int> select)
+        {
+            for (int i = 0; i < items.Count; i++)
+            {
+                if (Convert.ToString(items[i]).IndexOf(text, StringComparison.OrdinalIgnoreCase) >= 0)
+                {
+                    select(i);
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        /// <summary>The texts the form shows: labels, text boxes, list entries (the selected one marked) and check boxes.</summary>
+        private static IEnumerable<string> Describe(Form form)
+        {
+            foreach (Control control in Controls(form).Where(c => c.Visible))
+            {
+                switch (control)
+                {
+                    case ListBox list:
+                        yield return string.Join(", ", list.Items.Cast<object>().Select((x, i) => (list.GetSelected(i) ? "*" : string.Empty) + x));
+                        break;
+                    case ComboBox combo:
+                        yield return string.Join(", ", combo.Items.Cast<object>().Select((x, i) => (combo.SelectedIndex == i ? "*" : string.Empty) + x));
+                        break;
+                    case CheckBox check:
+                        yield return (check.Checked ? "[x] " : "[ ] ") + check.Text;
+                        break;
+                    case TextBox box:
+                        yield return "[" + box.Text + "]";
+                        break;
+                    case Label label when label.Text.Length > 0:
+                        yield return label.Text;
+                        break;
+                }
+            }
+        }
+
+        private static IEnumerable<Control> Controls(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control grandChild in Controls(child))
+                {
+                    yield return grandChild;
+                }
+            }
+        }
+    }
+}
