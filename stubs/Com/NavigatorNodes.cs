@@ -34,10 +34,10 @@ namespace torneTec.Common.InterfaceDefinitions.DeviceInterfacesLib
         /// <summary>The values of the enabled attribute (attribute 1) of a menu item.</summary>
         public enum EnabledAttributeValues
         {
-            /// <summary>Enabled.</summary>
-            enabled = 0,
             /// <summary>Disabled.</summary>
-            disabled = 1,
+            disabled = 0,
+            /// <summary>Enabled (also the simple automation access the platform dialogs ask for).</summary>
+            enabled = 1,
         }
     }
 }

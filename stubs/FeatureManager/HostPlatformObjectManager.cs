@@ -1,5 +1,6 @@
-// Stand-in for the host's platform object manager: the registry of platform objects, the host's
-// platform name server, the register information of real platforms and the assignment manager.
+// Stand-in for the host's platform object manager: the registry of platform objects and of the
+// seekers of the platform types, the host's platform name server, the register information of
+// real platforms and the assignment manager.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +16,9 @@ namespace torneTec.Common.FeatureManager
     /// <summary>The host's platform object manager.</summary>
     public class HostPlatformObjectManager : IPlatformObjectAccess, IPlatformObjectManager2, IPlatformObjectAccessInternal, IPlatformObjectManager
     {
+        private const long SeekerObjectType = 1;
         private readonly Dictionary<string, IPlatformObject> platforms = new Dictionary<string, IPlatformObject>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, IPlatformObject> seekers = new Dictionary<string, IPlatformObject>();
         private readonly HostFeatureManager featureManager;
 
         /// <summary>Initializes the manager of the feature manager.</summary>
@@ -45,6 +48,12 @@ namespace torneTec.Common.FeatureManager
             platforms[platform.PoName] = platform;
         }
 
+        /// <summary>Registers the seeker object of a platform type under its name.</summary>
+        public void AddSeeker(IPlatformObject seeker)
+        {
+            seekers[seeker.PoName] = seeker;
+        }
+
         /// <inheritdoc/>
         public IPlatformObject GetPlatformObject(string name)
         {
@@ -60,7 +69,7 @@ namespace torneTec.Common.FeatureManager
         /// <inheritdoc/>
         public IDictionary<string, IPlatformObject> GetPlatformObjectsByType(long objectType, long platformType)
         {
-            return platforms.Where(p => (long)p.Value.ProvidedPlatformType == platformType).ToDictionary(p => p.Key, p => p.Value);
+            return (objectType == SeekerObjectType ? seekers : platforms).Where(p => (long)p.Value.ProvidedPlatformType == platformType).ToDictionary(p => p.Key, p => p.Value);
         }
 
         /// <inheritdoc/>
@@ -84,10 +93,10 @@ namespace torneTec.Common.FeatureManager
             return GetRegisteredPlatforms(predicate);
         }
 
-        /// <summary>Gives the seeker of the platform: the platform itself when it seeks its hardware.</summary>
+        /// <summary>Gives the seeker registered for the platform's type, or null.</summary>
         public IPlatformSeeker GetSeeker(IPlatformObject platform)
         {
-            return platform as IPlatformSeeker;
+            return seekers.Values.FirstOrDefault(s => s.ProvidedPlatformType == platform?.ProvidedPlatformType) as IPlatformSeeker;
         }
 
         /// <summary>Gives the automation collection of the platforms of the filter.</summary>

@@ -38,7 +38,7 @@ namespace torneTec.Common.FeatureManager
     }
 
     /// <summary>The child items of a navigator item.</summary>
-    public class HostNavigatorItems : IEnumerable<IDSNavigatorItem>
+    public class HostNavigatorItems : IEnumerable<IDSNavigatorItem>, IDSNavigatorItems
     {
         private readonly List<IDSNavigatorItem> items;
 
@@ -53,6 +53,9 @@ namespace torneTec.Common.FeatureManager
 
         /// <summary>Gets the item at the index.</summary>
         public IDSNavigatorItem this[int index] => items[index];
+
+        /// <inheritdoc/>
+        IDSNavigatorItem IDSNavigatorItems.Item(int index) => items[index];
 
         /// <inheritdoc/>
         public IEnumerator<IDSNavigatorItem> GetEnumerator() => items.GetEnumerator();

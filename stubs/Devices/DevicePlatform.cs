@@ -1,0 +1,641 @@
+// Stand-in for the host's devices: one plain platform object that keeps its state in memory (names,
+// connection, plug state, enable state, properties, assignment, calibration memory, measurement,
+// variable description, menu entries) and raises its events when that state changes. The classes
+// named in the platform-types configuration derive from it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading;
+using torneTec.Common.InterfaceDefinitions.DeviceInterfacesEnums;
+using torneTec.Common.InterfaceDefinitions.DeviceInterfacesLib;
+using torneTec.Common.Serialization;
+using torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer;
+using torneTec.ControlDesk.Devices.Application;
+using torneTec.ControlDesk.Devices.Prerequisites;
+using torneTec.ControlDesk.Devices.Raster;
+using torneTec.ControlDesk.Devices.VariableDescription;
+using torneTec.ControlDesk.VariablesManagementInterfaces.Model;
+using torneTec.ControlDeskSequenceController.Interfaces.Context;
+using torneTec.InterfaceDefinitions.CDNGPlatformManagement;
+using torneTec.InterfaceDefinitions.PlatformManagement;
+using torneTec.InterfaceDefinitions.PlatformManagement.Assignment;
+using torneTec.InterfaceDefinitions.PlatformManagement.Internal;
+using torneTec.InterfaceDefinitions.PlatformManagement.PlatformInterfaces;
+using torneTec.PlatformManagement.Automation;
+using torneTec.PlatformManagement.Foundation;
+
+namespace torneTec.PlatformObjects.Devices
+{
+    /// <summary>A device of the host: a platform object that is also its own internal device interfaces.</summary>
+    public class DevicePlatform : IPlatformObject, IPlatformObjectBase, IBasePlatform, IPlatformProperties, IPlatformInformation,
+        IEnablePlatformProperty, IConnectionEvents, ICalibrationEvents, IMeasurementEvents, IPlatformObjectEvents, IPlatformMeasurement,
+        IPlatformCalibration, IPlatformAssignment, IPlatformAssignment2, IPlatformRegister, IAssignedPlatform, IPlatformSerialization,
+        IPlatformSyncGroupMember, IPlatformVerification, IPrepareCalibrationMeasurement, ISupportMeasurementOnly, ILicenseCheck,
+        IRasterServiceProvider, ISupportTransportLayerSwitch, ISupportingCleanUpOnDeleteVariableDescription,
+        _Device, IDeviceState, INavigatorNodes, INavigatorNodes2, IDeviceProperties, IDeviceProperties2, IDevicePrerequisites
+    {
+        // Calibration memory: page 1 is the working page (type 0), page 2 the reference page (type 1).
+        private const int ActivateCommand = 1, UploadCommand = 2, DownloadCommand = 3;
+        private static readonly string[] PageNames = { "WorkingPage", "ReferencePage" };
+        private static int lastDeviceId;
+
+        private readonly PfmPlatformType type;
+        private readonly Dictionary<PlatformProperty, object> properties = new Dictionary<PlatformProperty, object>();
+        private readonly Dictionary<string, object> deviceProperties = new Dictionary<string, object> { ["PredefinedBehavior"] = 1 };
+        private readonly Dictionary<PlatformStates, object> states = new Dictionary<PlatformStates, object>();
+        private readonly Dictionary<int, object> nodeAttributes = new Dictionary<int, object>();
+        private readonly Dictionary<IVDVariableDescription, IRasterService> rasterServices = new Dictionary<IVDVariableDescription, IRasterService>();
+        private readonly string[] dataSetChecksums = { "0", "0" }, ecuChecksums = { "0", "0" };
+        private readonly List<string[]> memoryImages = new List<string[]>();
+        private readonly List<MenuEntry> menu = new List<MenuEntry>();
+        private IFeatureManager featureManager;
+        private IAssignmentInfo assignment;
+        private IPlatformObject assigned;
+        private DevicePlatform user;
+        private object variableDescription, rasters, masterReferenceClock, measurementStart;
+        private string displayName;
+        private bool connected, plugged = true, enabled = true, active = true, polling, resourcesHeld;
+        private PlatformCalibrationState calibration = PlatformCalibrationState.Disabled;
+        private MeasurementState measurement = MeasurementState.Stopped;
+        private int activePage = 1;
+
+        /// <summary>Initializes a device of the type.</summary>
+        protected DevicePlatform(PfmPlatformType type)
+        {
+            this.type = type;
+            DeviceId = Interlocked.Increment(ref lastDeviceId);
+            properties[PlatformProperty.PoDescription] = string.Empty;
+            properties[PlatformProperty.Membership] = DeviceMembershipValue.NotMember;
+            properties[PlatformProperty.DeviceInExperiment] = DeviceMembershipValue.None;
+            properties[PlatformProperty.ModulePlatformMember] = false;
+            properties[PlatformProperty.IsDefaultBoard] = false;
+            properties[PlatformProperty.PPJLog2GlobalStateEntered] = PlatformStateFlags.PSFNone;
+            menu.Add(new MenuEntry(1, "Clear Description", () => SetProperty(PlatformProperty.PoDescription, string.Empty)));
+        }
+
+        /// <summary>Gets or sets whether the device's hardware is plugged; a device that is not plugged cannot connect.</summary>
+        public bool Plugged
+        {
+            get { DevicePlatform hardware = Hardware; return hardware == null || hardware == this ? plugged : hardware.plugged; }
+            set
+            {
+                if (plugged != value)
+                {
+                    plugged = value;
+                    PlugChanged(value);
+                }
+            }
+        }
+
+        // The plug event is raised, an unplugged device disconnects, and the experiment platform that last used the hardware follows.
+        private void PlugChanged(bool value)
+        {
+            (value ? PlatformPlugged : PlatformUnplugged)?.Invoke(this, EventArgs.Empty);
+            if (!value)
+            {
+                Disconnect();
+            }
+            user?.PlugChanged(value);
+            OnChanged();
+        }
+
+        /// <summary>Gets the registration information of a detected device; null for an experiment platform.</summary>
+        public IPlatformRegisterInfo RegisterInfo { get; internal set; }
+
+        /// <summary>Gets the module platform this device is a member of, or null.</summary>
+        internal GenericModulePlatform Parent { get; set; }
+
+        /// <summary>Gets the detected device whose hardware this platform uses, or null.</summary>
+        internal DevicePlatform Hardware => RegisterInfo != null ? this : assigned as DevicePlatform ?? HostDevices.FindHardware(featureManager, assignment?.SerialNumber);
+
+        /// <summary>Gets the tree icon: the one set as node attribute 2 (the disabled icon), else 1 when connected and 0 when not.</summary>
+        internal int TreeIcon => nodeAttributes.TryGetValue(2, out object icon) ? Convert.ToInt32(icon) : connected ? 1 : 0;
+
+        /// <summary>Gets the state overlay: 5 connected, 6 unplugged, 0 otherwise.</summary>
+        internal int StateOverlay => connected ? 5 : !Plugged ? 6 : 0;
+
+        /// <summary>Gets the entries of the device's context menu.</summary>
+        internal IReadOnlyList<MenuEntry> MenuEntries => menu;
+
+        /// <summary>Gets the assignment informations of the members; none for a single device.</summary>
+        protected virtual IEnumerable<IAssignmentInfo> MemberAssignments => new IAssignmentInfo[0];
+
+        /// <summary>Describes the device's own hardware (a detected device).</summary>
+        internal IPlatformRegisterInfo DescribeHardware() => new PlatformRegisterInfo
+        {
+            Name = PoName, PlatformType = type.ToString(), BoardName = type.ToString(), SerialNumber = "SN" + DeviceId.ToString("D4"),
+        };
+
+        /// <summary>Called after the names, the connection, the plug or the enable state changed.</summary>
+        protected virtual void OnChanged()
+        {
+        }
+
+        /// <inheritdoc/>
+        public string PoName { get; set; } = string.Empty;
+
+        /// <inheritdoc/>
+        public string PoExperimentName { get; set; } = string.Empty;
+
+        /// <summary>Gets or sets whether the platform is active; a member tells its module platform.</summary>
+        public bool PoActive
+        {
+            get => active;
+            set { active = value; Parent?.MemberVisibilityChanged(this); }
+        }
+
+        /// <inheritdoc/>
+        public string PoDisplayName
+        {
+            get => displayName;
+            set { displayName = value; OnChanged(); }
+        }
+
+        /// <inheritdoc/>
+        public object PoInternalInterfaces => this;
+
+        /// <inheritdoc/>
+        public PfmPlatformType ProvidedPlatformType => type;
+
+        /// <inheritdoc/>
+        public bool Create(IFeatureManager featureManager, object configuration)
+        {
+            this.featureManager = featureManager;
+            return true;
+        }
+
+        /// <summary>Gives the configuration page: the device description in a text box.</summary>
+        public object[] ProvideWizardPages(WizardPurpose purpose, int subPurpose) => new object[] { new DevicePage(this) };
+
+        /// <inheritdoc/>
+        public void Dispose()
+        {
+            Disconnect();
+            SetAssignedPlatform(null);
+        }
+
+        /// <summary>Connects to the hardware (the detected device, the assigned one or the one of the assignment); fails when it is missing or unplugged.</summary>
+        public virtual void Connect()
+        {
+            DevicePlatform hardware = Hardware;
+            if (hardware == null || !hardware.plugged)
+            {
+                throw new COMException("No plugged hardware is found for " + PoDisplayName + ".");
+            }
+            if (hardware != this && assigned == null)
+            {
+                SetAssignedPlatform(hardware);
+            }
+            if (!connected)
+            {
+                connected = true;
+                PlatformConnected?.Invoke(this, EventArgs.Empty);
+                OnChanged();
+            }
+        }
+
+        /// <summary>Disconnects; calibration and measurement stop with it.</summary>
+        public virtual void Disconnect()
+        {
+            if (connected)
+            {
+                ((IPlatformMeasurement)this).StopMeasurement(null);
+                ((IPlatformCalibration)this).StopCalibration();
+                connected = false;
+                PlatformDisconnected?.Invoke(this, EventArgs.Empty);
+                OnChanged();
+            }
+        }
+
+        dynamic IBasePlatform.GetPlatformState(PlatformStates state)
+        {
+            switch (state)
+            {
+                case PlatformStates.Connection:
+                    return connected ? ConnectionState.Connected : ConnectionState.EN100CS_CONNECTION_STATE_DISCONNECTED;
+                case PlatformStates.Calibration:
+                case PlatformStates.Mode:
+                case PlatformStates.CalibrationActiveState:
+                    return calibration;
+                case PlatformStates.Measurement:
+                    return measurement;
+                case PlatformStates.PlugHealth:
+                    return !polling ? PfmPlugState.PlugHealthStatePollingDisabled : Plugged ? PfmPlugState.PlugHealthStatePlugged : PfmPlugState.PlugHealthStateUnplugged;
+                default:
+                    return states.TryGetValue(state, out object value) ? value : null;
+            }
+        }
+
+        void IBasePlatform.SetPlatformState(PlatformStates state, object value) => states[state] = value;
+        void IBasePlatform.HandleRessources(bool acquire) => resourcesHeld = acquire;
+        void IPlatformVerification.Verify() => polling = true;
+
+        /// <inheritdoc/>
+        public bool GetProperty(PlatformProperty property, out object value) => properties.TryGetValue(property, out value);
+
+        /// <summary>Writes the property; a new description makes the platform dirty.</summary>
+        public bool SetProperty(PlatformProperty property, object value)
+        {
+            properties[property] = value;
+            if (property == PlatformProperty.PoDescription)
+            {
+                Dirty();
+            }
+            return true;
+        }
+
+        // Device properties: EnablePlatform is the enable state, IsDeviceInExperiment the DeviceInExperiment property.
+        private object ReadDeviceProperty(string name) =>
+            name == "EnablePlatform" ? enabled : name == "IsDeviceInExperiment" ? properties[PlatformProperty.DeviceInExperiment] : deviceProperties.TryGetValue(name, out object value) ? value : null;
+
+        void IDeviceProperties.GetProperty(string name, out object value) => value = ReadDeviceProperty(name);
+        void IDeviceProperties2.GetProperty(string name, out object value) => value = ReadDeviceProperty(name);
+        int IDeviceProperties2.IsProperty(string name) => ReadDeviceProperty(name) != null ? 1 : 0;
+        void IDeviceProperties.SetProperty(string name, object value)
+        {
+            if (name == "IsDeviceInExperiment")
+            {
+                properties[PlatformProperty.DeviceInExperiment] = value;
+            }
+            else
+            {
+                deviceProperties[name] = value;
+            }
+        }
+
+        bool IPlatformInformation.HasPlatformInformation(PlatformInformation information) => information == PlatformInformation.PI_ROOT_ICON
+            || information == PlatformInformation.ImplicitCalibration || information == PlatformInformation.ConnectionMode || information == PlatformInformation.VariableDescription;
+
+        object IPlatformInformation.GetPlatformInformation(PlatformInformation information) =>
+            information == PlatformInformation.PI_ROOT_ICON ? TreeIcon : information == PlatformInformation.VariableDescription ? variableDescription
+            : information == PlatformInformation.ImplicitCalibration || information == PlatformInformation.ConnectionMode ? (object)true : null;
+
+        /// <summary>Always false: the licence of no device allows the online transition.</summary>
+        public bool IsLicenseValidForOnlineTransition => false;
+        bool ISupportMeasurementOnly.MeasurementOnlyModeEnabled { get; set; }
+
+        // A device is offline while its variable description is replaced.
+        bool IDevicePrerequisites.MustDisconnectBeforeVariableDescriptionReplacement => true;
+
+        /// <summary>Gets or sets whether the platform is enabled; enabling drops the disabled icon.</summary>
+        public bool EnablePlatform
+        {
+            get => enabled;
+            set
+            {
+                if (enabled != value)
+                {
+                    enabled = value;
+                    if (value)
+                    {
+                        nodeAttributes.Remove(2);
+                    }
+                    EnablePlatformChanged?.Invoke(this, new EnablePlatformEventArgs(this));
+                    Dirty();
+                    OnChanged();
+                }
+            }
+        }
+
+        // The enable state can be changed while the platform is not online.
+        bool IEnablePlatformProperty.EnablePlatformEditable => calibration == PlatformCalibrationState.Disabled;
+
+        /// <summary>Gets or sets the assignment; a detected device describes its own hardware.</summary>
+        public IAssignmentInfo AssignmentInfo
+        {
+            get => assignment ?? (RegisterInfo == null ? new DeviceAssignment() : new DeviceAssignment
+            {
+                Mode = Parent != null ? PfmAssignmentMode.Assigned : PfmAssignmentMode.PfmAssignmentModeSerialNumber,
+                BoardName = RegisterInfo.BoardName, SerialNumber = RegisterInfo.SerialNumber, ProcessorName = RegisterInfo.Name,
+                PlatformType = RegisterInfo.PlatformType, Children = MemberAssignments,
+            });
+            set => assignment = value;
+        }
+
+        /// <inheritdoc/>
+        public IPlatformObject AssignedPlatform => assigned;
+
+        /// <summary>Gets or sets the experiment platform assigned to this device's hardware.</summary>
+        public object AssociatedExtension { get; set; }
+
+        /// <summary>Takes the assignment of the registered hardware; null register information changes nothing.</summary>
+        public void AssignFromRegisterInfo(PfmAssignmentMode mode, IPlatformRegisterInfo registerInfo)
+        {
+            if (registerInfo != null && registerInfo != RegisterInfo)
+            {
+                assignment = HostDevices.FindHardware(featureManager, registerInfo.SerialNumber)?.AssignmentInfo
+                    ?? new DeviceAssignment { Mode = mode, BoardName = registerInfo.BoardName, SerialNumber = registerInfo.SerialNumber, ProcessorName = registerInfo.Name, PlatformType = registerInfo.PlatformType };
+                Dirty();
+            }
+        }
+
+        /// <summary>Assigns the platform to the hardware of a detected device; null drops the assignment.</summary>
+        public void SetAssignedPlatform(IPlatformObject platform)
+        {
+            if (assigned is DevicePlatform old && old.AssociatedExtension == this)
+            {
+                old.AssociatedExtension = null;
+            }
+            assigned = platform;
+            if (platform is DevicePlatform hardware)
+            {
+                hardware.AssociatedExtension = this;
+                hardware.user = this;
+                assignment = hardware.AssignmentInfo;
+            }
+        }
+
+        // Going online is refused while disconnected and because the licence refuses the online transition.
+        void IPlatformCalibration.StartCalibration()
+        {
+            if (calibration != PlatformCalibrationState.Calibrated)
+            {
+                PlatformOnlineCalibrationStarting?.Invoke(this, EventArgs.Empty);
+                if (!connected || !IsLicenseValidForOnlineTransition)
+                {
+                    PlatformOnlineCalibrationStartingFailed?.Invoke(this, EventArgs.Empty);
+                    return;
+                }
+                calibration = PlatformCalibrationState.Calibrated;
+                PlatformOnlineCalibrationStarted?.Invoke(this, EventArgs.Empty);
+                EnablePlatformEditableChanged?.Invoke(this, new EnablePlatformEventArgs(this));
+            }
+        }
+
+        void IPlatformCalibration.StopCalibration()
+        {
+            if (calibration == PlatformCalibrationState.Calibrated)
+            {
+                calibration = PlatformCalibrationState.Disabled;
+                PlatformOnlineCalibrationStopped?.Invoke(this, EventArgs.Empty);
+                EnablePlatformEditableChanged?.Invoke(this, new EnablePlatformEventArgs(this));
+            }
+        }
+
+        void IPlatformCalibration.Upload() => ExecuteMemoryCommand(UploadCommand, -1);
+        void IPlatformCalibration.Download() => ExecuteMemoryCommand(DownloadCommand, -1);
+        void IPlatformCalibration.ExecuteCalibrationMemoryCmd(int commandId, int pageType) => ExecuteMemoryCommand(commandId, pageType);
+
+        // Activate makes the page of the type active; Upload copies the ECU into the data set, Download the other way (-1: every page).
+        private void ExecuteMemoryCommand(int commandId, int pageType)
+        {
+            for (int page = 0; page < PageNames.Length; page++)
+            {
+                if (pageType == -1 || pageType == page)
+                {
+                    activePage = commandId == ActivateCommand ? page + 1 : activePage;
+                    dataSetChecksums[page] = commandId == UploadCommand ? ecuChecksums[page] : dataSetChecksums[page];
+                    ecuChecksums[page] = commandId == DownloadCommand ? dataSetChecksums[page] : ecuChecksums[page];
+                }
+            }
+        }
+
+        bool IPlatformCalibration.IsCalibrationMemoryConsistent => dataSetChecksums.SequenceEqual(ecuChecksums);
+        int IPlatformCalibration.ActiveCalibrationMemoryPage => activePage;
+        bool IPlatformCalibration.ReadCalibrationMemoryPage(int pageIndex, out string pageName, out int pageType)
+        {
+            bool exists = pageIndex >= 1 && pageIndex <= PageNames.Length;
+            pageName = exists ? PageNames[pageIndex - 1] : string.Empty;
+            pageType = exists ? pageIndex - 1 : -1;
+            return exists;
+        }
+
+        // 0 when the page's checksums agree (no command applies), 1 otherwise.
+        int IPlatformCalibration.ReadCalibrationMemoryPageState(int pageIndex, int pageType) =>
+            pageType >= 0 && pageType < PageNames.Length && dataSetChecksums[pageType] != ecuChecksums[pageType] ? 1 : 0;
+
+        // Upload and Download for the device (index 0) and its pages, Activate for the pages; Upload is preselected while inconsistent.
+        void IPlatformCalibration.ReadCalibrationMemoryCommands(int pageIndex, out int[] commandIds, out string[] commandNames, out string[] commandDescriptions, out int selectedCommandId)
+        {
+            bool page = pageIndex >= 1 && pageIndex <= PageNames.Length;
+            commandIds = page ? new[] { ActivateCommand, UploadCommand, DownloadCommand } : new[] { UploadCommand, DownloadCommand };
+            commandNames = commandIds.Select(id => id == ActivateCommand ? "Activate" : id == UploadCommand ? "Upload" : "Download").ToArray();
+            commandDescriptions = commandNames.Select(name => name + (page ? " the page" : " the memory")).ToArray();
+            selectedCommandId = dataSetChecksums.SequenceEqual(ecuChecksums) ? -1 : UploadCommand;
+        }
+
+        void IPlatformCalibration.ReadCalibrationMemoryChecksums(int pageIndex, int pageType, out string dataSetChecksum, out string ecuChecksum)
+        {
+            bool known = pageType >= 0 && pageType < PageNames.Length;
+            dataSetChecksum = known ? dataSetChecksums[pageType] : string.Empty;
+            ecuChecksum = known ? ecuChecksums[pageType] : string.Empty;
+        }
+
+        // A memory image is {page it fills, data set checksum it replaced}; working images fill the working page.
+        bool IPlatformCalibration.AddMemoryImage(int memoryClass, int requestedIndex, out int index)
+        {
+            memoryImages.Add(new[] { memoryClass == (int)PlatformMemoryClassification.PfmMemWorking ? "0" : "1", null });
+            index = memoryImages.Count - 1;
+            return true;
+        }
+
+        // A hex file of the format is loaded; its checksum becomes the data set checksum of the image's page.
+        bool IPlatformCalibration.LoadMemoryImage(int index, string fileName, HexFileFormats format)
+        {
+            string text = index >= 0 && index < memoryImages.Count && File.Exists(fileName) ? File.ReadAllText(fileName).TrimStart() : string.Empty;
+            if (!text.StartsWith(format == HexFileFormats.IntelHex ? ":" : "S", StringComparison.Ordinal))
+            {
+                return false;
+            }
+            int page = int.Parse(memoryImages[index][0]);
+            memoryImages[index][1] = memoryImages[index][1] ?? dataSetChecksums[page];
+            dataSetChecksums[page] = text.Sum(c => (long)c).ToString("X");
+            return true;
+        }
+
+        // The page gets back the checksum it had before the image was loaded.
+        bool IPlatformCalibration.RemoveMemoryImage(int index)
+        {
+            if (index < 0 || index >= memoryImages.Count)
+            {
+                return false;
+            }
+            int page = int.Parse(memoryImages[index][0]);
+            dataSetChecksums[page] = memoryImages[index][1] ?? dataSetChecksums[page];
+            memoryImages.RemoveAt(index);
+            return true;
+        }
+
+        void IPlatformMeasurement.PreStartMeasurement(string rasterName) => PlatformMeasurementStarting?.Invoke(this, EventArgs.Empty);
+
+        // Measuring is refused while disconnected and because the licence refuses the online transition.
+        void IPlatformMeasurement.StartMeasurement(string rasterName)
+        {
+            if (!connected || !IsLicenseValidForOnlineTransition)
+            {
+                PlatformMeasurementStartingFailed?.Invoke(this, EventArgs.Empty);
+                return;
+            }
+            measurement = MeasurementState.Running;
+            PlatformMeasurementStarted?.Invoke(this, EventArgs.Empty);
+        }
+
+        void IPlatformMeasurement.PostStartMeasurement(object startTime, string rasterName) => measurementStart = startTime;
+        void IPlatformMeasurement.StopMeasurement(string rasterName)
+        {
+            if (measurement == MeasurementState.Running)
+            {
+                measurement = MeasurementState.Stopped;
+                PlatformMeasurementStopped?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        // The device measures in memory: there is nothing to synchronize, fetch or prepare.
+        void IPlatformMeasurement.Synchronize() { }
+        void IPlatformMeasurement.FetchData() { }
+        void IPrepareCalibrationMeasurement.PreparePlatform() { }
+        MeasurementState IPlatformMeasurement.GetMeasurementState() => measurement;
+        object _Device.VariableDescription => variableDescription;
+        void _Device.PutVariableDescription(object variableDescription, object context) => this.variableDescription = variableDescription;
+        void IPrepareCalibrationMeasurement.InsertVariableDescription(object variableDescription) => this.variableDescription = variableDescription;
+        void _Device.UpdateRasters(object variableDescription) => rasters = variableDescription;
+
+        // The rasters are dropped; UpdateRasters rebuilds them for the new transport layer.
+        void ISupportTransportLayerSwitch.SwitchTransportLayer(ICSCContextChangeTransportLayer context) => rasters = null;
+        void ISupportingCleanUpOnDeleteVariableDescription.CleanUpOnDeleteVariableDescription(ICSCContextDeleteVariableDescription context) => variableDescription = rasters = null;
+        void IRasterServiceProvider.CreateRasterService(IVDVariableDescription variableDescription, ICSCContextCreateRasterService context) =>
+            rasterServices[variableDescription] = context.RasterService = new RasterService();
+
+        void IRasterServiceProvider.RemoveRasterService(IVDVariableDescription variableDescription) => rasterServices.Remove(variableDescription);
+
+        /// <inheritdoc/>
+        public int DeviceId { get; }
+
+        string _Device.DeviceName => string.IsNullOrEmpty(PoExperimentName) ? PoName : PoExperimentName;
+
+        // The licence command (135) is refused.
+        void _Device.ExecuteCommand(int command, ref object instance, ref object result, ref object param1, ref object param2) =>
+            result = command == 135 ? (object)IsLicenseValidForOnlineTransition : null;
+
+        // States: 0 communication, 1 hex file, 8 features, 16 monitoring, 17 recorder (int); 2 simulation sub-state, 3 simulation state (uint).
+        void IDeviceState.GetState(int stateIndex, out object state)
+        {
+            bool measuring = measurement == MeasurementState.Running;
+            state = stateIndex == 0 ? (connected ? (int)DeviceStateCommIndexNames.DeviceStateCommOnline : 0)
+                : stateIndex == 1 ? (memoryImages.Count > 0 ? 4 : 0)
+                : stateIndex == 2 ? (uint)DEVICESTATE_SIMSUBSTATE.SS_NO_SIMULATION
+                : stateIndex == 3 ? (uint)(measuring ? DEVICESTATE_SIMSTATE.SS_SIMULATION : DEVICESTATE_SIMSTATE.SS_INIT_SIMULATION)
+                : stateIndex == (int)PfmAreaMonitoring.Monitoring ? (!connected ? 0 : calibration == PlatformCalibrationState.Calibrated ? 256 : 1280)
+                : stateIndex == (int)PfmAreaRecorder.Recording ? (int)(measuring ? PfmRecorderState.PfmRecRecording : connected ? PfmRecorderState.PfmRecReady : PfmRecorderState.PfmRecIdle)
+                : (object)0;
+        }
+
+        // Global state changes and notifications leave the device as it is; a notification succeeds (0).
+        void IDeviceState.PreNotifyGlobalState(int stateId, int newValue, int oldValue, object param1, object param2, object param3) { }
+        void IDeviceState.NotifyGlobalState(int stateId, int newValue, int oldValue, object param1, object param2, object param3) { }
+        void IDeviceState.PostNotifyGlobalState(int stateId, int newValue, int oldValue, object param1, object param2, object param3) { }
+        int IDeviceState.PerformGlobalNotification(int globalState, object param1, object param2, object param3) => 0;
+        void INavigatorNodes.GetNodeTreeIcon(string nodeType, out int icon) => icon = TreeIcon;
+        void INavigatorNodes.GetNodeStateOverlay(string nodeType, out int stateOverlay) => stateOverlay = StateOverlay;
+        void INavigatorNodes.SetNodeAttribute(string nodeType, int subNodeId, object value) => nodeAttributes[subNodeId] = value;
+
+        // Menu entries count from 1; attributes: 0 text, 1 enabled state, 3 type (a command), 5 command id.
+        void INavigatorNodes2.GetMenuItemAttribute(string nodeType, int menuItemId, int attribute, out object value)
+        {
+            MenuEntry entry = menuItemId >= 1 && menuItemId <= menu.Count ? menu[menuItemId - 1] : null;
+            var enabledValue = entry?.Enabled == true ? NavigatorCommandsImporter.EnabledAttributeValues.enabled : NavigatorCommandsImporter.EnabledAttributeValues.disabled;
+            value = entry == null ? null : attribute == 0 ? entry.DisplayText : attribute == 1 ? (int)enabledValue
+                : attribute == 3 ? (int)NavigatorCommandsImporter.TypeAttributeValues.command : attribute == 5 ? (object)entry.CommandID : null;
+        }
+
+        // The handler of the entry runs; no wizard follows (promptName false).
+        void INavigatorNodes2.CallMenuItemHandler(string nodeType, int menuItemId, ref object promptName, ref object handlerProgId, ref object resource, ref object resourceId)
+        {
+            if (menuItemId >= 1 && menuItemId <= menu.Count)
+            {
+                menu[menuItemId - 1].Handler();
+            }
+            promptName = false;
+        }
+
+        void INavigatorNodes2.GetFirstMenuItem(string nodeType, out int menuItemIndex) => menuItemIndex = nodeType == "Device" && menu.Count > 0 ? 1 : -1;
+        void INavigatorNodes2.GetFirstSubMenuItem(string nodeType, int menuItemIndex, out int subMenuItemIndex) => subMenuItemIndex = -1;
+        void INavigatorNodes2.GetNextMenuItem(string nodeType, ref int menuItemIndex) => menuItemIndex = menuItemIndex >= 1 && menuItemIndex < menu.Count ? menuItemIndex + 1 : -1;
+        bool IPlatformSyncGroupMember.SyncGroupMaster { get; set; }
+
+        bool IPlatformSyncGroupMember.SyncGroupMember { get; set; }
+
+        bool IPlatformSyncGroupMember.UseSimTimestamps { get; set; }
+
+        bool IPlatformSyncGroupMember.UseTimeStampRounding { get; set; }
+
+        // The reference clock is the master's one while the device follows it, else the device itself.
+        object IPlatformSyncGroupMember.getReferenceClock() => masterReferenceClock ?? this;
+        void IPlatformSyncGroupMember.enableMasterReferenceClock(object referenceClock) => masterReferenceClock = referenceClock;
+        void IPlatformSyncGroupMember.disableMasterReferenceClock() => masterReferenceClock = null;
+
+        // A Device section (name, type, display name, description, enable state, hardware) is written into the DeviceFactory section.
+        bool IPlatformSerialization.Serialize(IDSSerialize stream, object context)
+        {
+            string factory = "DeviceFactory";
+            if (stream == null || stream.OpenSection(ref factory) != 0)
+            {
+                return false;
+            }
+            bool written = stream.NewSection("Device") == 0;
+            if (written)
+            {
+                IAssignmentInfo info = AssignmentInfo;
+                var data = new Dictionary<string, object>
+                {
+                    ["DeviceName"] = PoExperimentName, ["DeviceType"] = PlatformObjectTypeConverter.GetDeviceType((long)type), ["DisplayName"] = PoDisplayName,
+                    ["Description"] = properties[PlatformProperty.PoDescription], ["Enabled"] = enabled, ["BoardName"] = info.BoardName,
+                    ["SerialNumber"] = info.SerialNumber, ["ProcessorName"] = info.ProcessorName,
+                };
+                written = data.Where(d => d.Value != null).All(d => stream.WriteData(d.Key, d.Value) == 0);
+                stream.CloseSection();
+            }
+            stream.CloseSection();
+            return written;
+        }
+
+        // Description, enable state and hardware are read from the Device section the stream stands in.
+        bool IPlatformSerialization.Deserialize(IDSSerialize stream)
+        {
+            if (stream?.SectionName != "Device")
+            {
+                return false;
+            }
+            string Read(string key) => stream.ReadData(ref key, out object value) == 0 ? value as string : null;
+            properties[PlatformProperty.PoDescription] = Read("Description") ?? properties[PlatformProperty.PoDescription];
+            EnablePlatform = !bool.TryParse(Read("Enabled"), out bool on) || on;
+            string serialNumber = Read("SerialNumber");
+            if (!string.IsNullOrEmpty(serialNumber) && RegisterInfo == null)
+            {
+                assignment = HostDevices.FindHardware(featureManager, serialNumber)?.AssignmentInfo
+                    ?? new DeviceAssignment { Mode = PfmAssignmentMode.PfmAssignmentModeSerialNumber, SerialNumber = serialNumber, BoardName = Read("BoardName"), ProcessorName = Read("ProcessorName") };
+            }
+            return true;
+        }
+
+        /// <inheritdoc/>
+        public event EventHandler PlatformConnected, PlatformDisconnected, PlatformPlugged, PlatformUnplugged;
+
+        /// <inheritdoc/>
+        public event EventHandler<EventArgs> PlatformOnlineCalibrationStarted, PlatformOnlineCalibrationStarting, PlatformOnlineCalibrationStartingFailed, PlatformOnlineCalibrationStopped;
+
+        /// <summary>The measurement events; the device loses no data in memory, so the data loss events are never raised.</summary>
+        public event EventHandler PlatformMeasurementStarted, PlatformMeasurementStarting, PlatformMeasurementStartingFailed, PlatformMeasurementStopped, PlatformMeasurementDataLost;
+
+        /// <summary>Never raised: the device loses no data in memory.</summary>
+        public event MeasurementEventHandler PlatformMeasurementDataLossDetected;
+
+        /// <inheritdoc/>
+        public event EventHandler<EnablePlatformEventArgs> EnablePlatformChanged, EnablePlatformEditableChanged;
+
+        /// <inheritdoc/>
+        public event EventHandler<PlatformDirtyEventArgs> OnPlatformDirty;
+
+        private void Dirty() => OnPlatformDirty?.Invoke(this, new PlatformDirtyEventArgs { PlatformObject = this });
+
+        /// <summary>The raster service of a variable description.</summary>
+        private sealed class RasterService : IRasterService
+        {
+            public void Dispose()
+            {
+            }
+        }
+    }
+}
