@@ -123,7 +123,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             var coordinatorInternal = FeatureManager.Coordinator as IPlatformManagementCoordinatorInternal;
             if (coordinatorInternal != null)
             {
-                coordinatorInternal.RaisePlatformRemovedEvent(this, null);
+                coordinatorInternal.RaisePlatformRemovedEvent(platform, null);
             }
         }
 

@@ -170,6 +170,13 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             }
             else
             {
+              // A detected device has no experiment name yet: it gets a new id and the name chosen
+              // for it in the experiment.
+              if (String.IsNullOrEmpty(platform.PoExperimentName) && !String.IsNullOrEmpty(experimentPlatformName))
+              {
+                platform.PoExperimentName = nameServer.CreatePlatformId();
+                platform.PoDisplayName = nameServer.CreatePlatformName(experimentPlatformName, "experiment", true);
+              }
               string displayName = null;
               if (!ContainsPlatform(platform))
               {

@@ -17,9 +17,28 @@ namespace torneTec.PlatformObjects.Devices
     public static class HostDevices
     {
         /// <summary>
+        /// Makes the host's platform types known: the supported platforms ({licence, description,
+        /// category, class}) and a seeker for each type that has one.
+        /// </summary>
+        public static void Install(HostFeatureManager featureManager)
+        {
+            var reader = new ConfigurationReader(featureManager.Coordinator.GetProductContext());
+            foreach (int key in reader.SupportedPlatforms.Keys)
+            {
+                var info = (LocalPlatformInfo)reader.SupportedPlatforms[key];
+                var type = (PfmPlatformType)key;
+                featureManager.AddSupportedPlatform(type, info.GetLicense(), info.CreationInfo.GetInfo("Description"), info.CreationInfo.GetCategoryPath(), info.CreationInfo.GetClassName());
+                if (info.HasSeeker())
+                {
+                    ((HostPlatformObjectManager)featureManager.PlatformObjectAccess).AddSeeker(new DeviceSeeker(featureManager, type));
+                }
+            }
+        }
+
+        /// <summary>
         /// Detects a device of the type under the name (a module platform with the named member
         /// processors), registers it with its register information in the platform object manager,
-        /// registers the seeker of the type and announces the new platform.
+        /// and announces the new platform.
         /// </summary>
         public static IPlatformObject Detect(HostFeatureManager featureManager, PfmPlatformType type, string name, params string[] memberNames)
         {
@@ -30,10 +49,6 @@ namespace torneTec.PlatformObjects.Devices
             foreach (string memberName in memberNames)
             {
                 ((GenericModulePlatform)device).AddMember(Create(featureManager, reader.GetPlatformInfo(PfmPlatformType.eRapidProtoPlatformRTI1006), memberName));
-            }
-            if (info.HasSeeker() && pom.GetPlatformObjectsByType(DeviceSeeker.SeekerObjectType, (long)type).Count == 0)
-            {
-                pom.AddSeeker(new DeviceSeeker(featureManager, type));
             }
             pom.AddPlatformObject(device);
             pom.PlatformRegisterInfoServer.AddRegisterInfo(device.RegisterInfo);

@@ -14,6 +14,7 @@ using torneTec.ControlDeskSequenceController.Enums;
 using torneTec.ControlDeskSequenceController.Interfaces;
 using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.InterfaceDefinitions.PlatformManagement.Internal;
+using torneTec.PlatformObjects.Devices;
 
 
 namespace Host
@@ -60,7 +61,7 @@ namespace Host
                     output.WriteLine("Checkbox " + args[0] + ": " + ((checkItem.ExtendedFlags & CheckedFlag) != 0 ? "on" : "off"));
                     return true;
                 case "detect":
-                    IPlatformObject device = null; throw new NotImplementedException();
+                    IPlatformObject device = HostDevices.Detect(FeatureManager, Parse<PfmPlatformType>(args[0]), args[1], args.Skip(2).ToArray());
                     output.WriteLine("Detected " + device.ProvidedPlatformType + " " + device.PoName);
                     return true;
                 case "devicemenu":
@@ -141,7 +142,10 @@ namespace Host
             FeatureManager.SelectedPlatform = name;
             string nodeType = platform is IPlatformGroup ? "MpSystem" : "ProcessorBoard";
             var menus = ((HostContextMenuProvider)FeatureManager.GetFeature(PlatformManagementConstants.s_FeatureProviderContextmenuProvider)).RequestMenu(new HostHardwareNode(nodeType)).MenuItems;
-            output.WriteLine("Device menu " + name + ":");
+            if (id == null)
+            {
+                output.WriteLine("Device menu " + name + ":");
+            }
             foreach (var menu in menus)
             {
                 var invoke = (IContextMenuInvoke)menu.Key;

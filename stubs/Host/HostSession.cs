@@ -61,6 +61,7 @@ namespace Host
             MessageLog.Answers.Clear();
             answerer = new DialogAnswerer(output);
             FeatureManager = new HostFeatureManager(output.WriteLine);
+            torneTec.PlatformObjects.Devices.HostDevices.Install(FeatureManager);
             DSFeatureManager.SetFeatureValue("PlatformManagement.ConfigurePlatforms", true);
             DSFeatureManager.SetFeatureValue("PlatformManagement.AddPlatforms", true);
             DSFeatureManager.SetFeatureValue("PlatformManagement.RenamePlatform", true);
@@ -146,7 +147,7 @@ namespace Host
                     output.WriteLine("features | state <GlobalState> <value> | getstate <GlobalState> | notify <GlobalNotification> [p1 p2 p3] | veto on|off");
                     output.WriteLine("online on|off | measuring on|off | parse <container file> | filedialog <Application,Variables,Data> <directory> [pattern] [multi]");
                     output.WriteLine("experiment new <name> | experiment close | tree | command <id> | ui <id> | menu <item> [id] | remove <item> | select <item> | check <item> on|off");
-                    output.WriteLine("detect <PfmPlatformType> <name> | devicemenu <name> [id] | answer ok|cancel|yes|no [text] | automation on|off | feature <flag> on|off | call <feature> <member> [args]");
+                    output.WriteLine("detect <PfmPlatformType> <name> [members] | devicemenu <name> [id] | answer ok|cancel|yes|no [text] | automation on|off | feature <flag> on|off | call <feature> <member> [args]");
                     output.WriteLine("sequences | valueaccess | messages | quit");
                     break;
                 case "features":

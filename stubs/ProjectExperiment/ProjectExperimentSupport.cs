@@ -563,7 +563,7 @@ namespace torneTec
             return result;
         }
 
-        /// <summary>The user removes the item: a custom-remove item goes only when a subscriber agrees.</summary>
+        /// <summary>The user removes the item: with subscribers (and always for a custom-remove item) it goes only when one agrees.</summary>
         public bool RequestRemove(HostNavigatorItem item)
         {
             if (item == null || item.NoRemove)
@@ -574,7 +574,7 @@ namespace torneTec
             {
                 var args = new RemoveItemEventArgs(item);
                 OnRemoveItem?.Invoke(ref args);
-                if (item.CustomRemove && args.Result == 0)
+                if (args.Result == 0)
                 {
                     return false;
                 }
