@@ -66,7 +66,8 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
     }
 
     /// <summary>
-    /// Which platforms an access returns; the values are flags and may be combined.
+    /// Which platforms an access returns; the values are flags and may be combined. Each scope that
+    /// lists platforms is a part of the experiment's platforms and so contains the Experiment flag.
     /// </summary>
     [Flags]
     public enum ExperimentPlatformAccessScope
@@ -76,23 +77,23 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         /// <summary>The platforms of the experiment.</summary>
         Experiment = 0x0001,
         /// <summary>The hardware platforms.</summary>
-        Hardware = 0x0002,
+        Hardware = 0x0002 | Experiment,
         /// <summary>The items of hardware containers.</summary>
-        HardwareContainerItems = 0x0004,
+        HardwareContainerItems = 0x0004 | Experiment,
         /// <summary>The platforms without hierarchy.</summary>
-        FlatPlatforms = 0x0008,
+        FlatPlatforms = 0x0008 | Experiment,
         /// <summary>The online platforms.</summary>
-        Online = 0x0010,
+        Online = 0x0010 | Experiment,
         /// <summary>The main platforms.</summary>
-        Main = 0x0020,
+        Main = 0x0020 | Experiment,
         /// <summary>The available platforms.</summary>
-        Available = 0x0040,
+        Available = 0x0040 | Experiment,
         /// <summary>The active platforms.</summary>
-        Active = 0x0080,
+        Active = 0x0080 | Experiment,
         /// <summary>The root platforms of the experiment tree.</summary>
-        Root = 0x0100,
+        Root = 0x0100 | Experiment,
         /// <summary>The platforms no sequence supervises.</summary>
-        UnSupervised = 0x0200,
+        UnSupervised = 0x0200 | Experiment,
         /// <summary>All platforms.</summary>
         All = 0x0FFF,
         /// <summary>All platform objects, platforms and other objects.</summary>
