@@ -279,18 +279,6 @@ namespace torneTec.Common.FeatureManager
     /// <summary>The host's assignment manager: reads the assignment of a platform from its configuration.</summary>
     public class HostAssignmentManager : IAssignmentManager
     {
-        private sealed class AssignmentInfo : IAssignmentInfo
-        {
-            public PfmAssignmentMode Mode { get; set; }
-            public PfmInterfaceConnectionType ConnectionType { get; set; }
-            public string NetClient { get; set; }
-            public string BoardName { get; set; }
-            public int PortAddress { get; set; }
-            public string SerialNumber { get; set; }
-            public string ProcessorName { get; set; }
-            public IEnumerable<IAssignmentInfo> Children { get; set; } = new IAssignmentInfo[0];
-        }
-
         /// <summary>Reads the assignment values of the current section of the source.</summary>
         public IAssignmentInfo CreateAssignmentInfoFromSource(PfmPlatformType platformType, IDSSerializeExt source)
         {
@@ -303,7 +291,7 @@ namespace torneTec.Common.FeatureManager
                 return source.ReadData(ref key, out object value) == 0 ? value as string : null;
             }
             string serialNumber = Read("SerialNumber");
-            return new AssignmentInfo
+            return new torneTec.PlatformObjects.Devices.DeviceAssignment
             {
                 Mode = string.IsNullOrEmpty(serialNumber) ? PfmAssignmentMode.PfmAssignmentModeBoard : PfmAssignmentMode.PfmAssignmentModeSerialNumber,
                 NetClient = Read("NetClient"),
