@@ -457,7 +457,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
                         {
                             // if the platform is connected it allows to disconnect this platform. Otherwise
                             // a connect functionality is provided
-                            if (PfmConnectionState.Disconnected == connectionState)
+                            if (PfmConnectionState.Disconnected != connectionState)
                             {
                                 // Ids and Commands are filled in different orders in this block.
                                 // Only the list lengths have to stay equal.
@@ -748,10 +748,17 @@ namespace torneTec.PlatformManagement.FeatureProvider
         }
 
         /// <summary>
-        /// This handler is attached but does nothing. Commands are handled elsewhere.
+        /// Hands a device-defined entry (its menu index in the upper 16 bits, see
+        /// InsertDeviceSpecificCommands) to the platform dialogs. Other commands are handled elsewhere.
         /// </summary>
         private void peEventsProvider_OnCommand(ref CommandEventArgs e)
         {
+            if (e.CommandID >> 16 > 0 && e.PlatformObject != null
+                && FeatureManager.GetFeature(PlatformManagementConstants.s_FeatureProviderPlatformDialogs) is IPlatformDialogs dialogs)
+            {
+                dialogs.HandleDeviceContextMenuEntry(e.PlatformObject, "Device", e.CommandID >> 16);
+                e.CommandHandled = true;
+            }
         }
 
         #endregion

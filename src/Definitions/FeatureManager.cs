@@ -187,8 +187,8 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
             DirectRemoval,
             /// <summary>A platform was added (other name of Added).</summary>
             PlatformAdded = Added,
-            /// <summary>A platform was removed (other name of Removed).</summary>
-            PlatformRemoved = Removed,
+            /// <summary>A platform was removed from the experiment (other name of RemovedFromExperiment).</summary>
+            PlatformRemoved = RemovedFromExperiment,
             /// <summary>A platform group was added.</summary>
             PlatformGroupAdded,
             /// <summary>A platform group was removed.</summary>

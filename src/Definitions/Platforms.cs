@@ -83,8 +83,8 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         FlatPlatforms = 0x0008,
         /// <summary>The online platforms.</summary>
         Online = 0x0010,
-        /// <summary>The main platforms.</summary>
-        Main = 0x0020,
+        /// <summary>The main platforms (of the experiment, so it holds WithinExperiment).</summary>
+        Main = 0x0020 | Experiment,
         /// <summary>The available platforms.</summary>
         Available = 0x0040,
         /// <summary>The active platforms.</summary>

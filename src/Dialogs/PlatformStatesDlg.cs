@@ -84,7 +84,7 @@ namespace torneTec.PlatformManagement.Dialogs
             }
         }
 
-        /// <summary>Adds the messages (with their child messages) that the details show.</summary>
+        /// <summary>Adds the messages (with their child messages) that the details show; the child messages are listed as rows too.</summary>
         public void AddDetails(List<IMessage> messages)
         {
             if (messages != null)
@@ -94,6 +94,10 @@ namespace torneTec.PlatformManagement.Dialogs
                     if (message != null)
                     {
                         details.Add(message);
+                        foreach (IMessage child in message.Children ?? new IMessage[0])
+                        {
+                            listPlatforms.Items.Add(new ListViewItem(new[] { string.Empty, string.Empty, child.GetMessageText() }));
+                        }
                     }
                 }
             }

@@ -285,10 +285,10 @@ public partial class AddPlatformProvider : FeatureProviderBase,
                                     // already free.
                                     nameServer.RemovePlatformNames(displayNames);
                                     nameServer.RemovePlatformIds(experimentNames);
+                                    // Raised while the platform still holds the id its subscribers compare with.
+                                    RaiseInternalPlatformRemovedEvents(platformObject, navigatorItem);
                                     RemoveObsoletePlatform(platformObject.PoExperimentName);
                                     projectExperimentHelper.SetNavigatorItemUserDataUnknown(navigatorItem);
-
-                                    RaiseInternalPlatformRemovedEvents(platformObject, navigatorItem);
 
                                     // The same payload is sent again with slot 0 switched from
                                     // Control to Hardware, so listeners get a control notice

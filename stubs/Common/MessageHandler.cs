@@ -148,6 +148,10 @@ namespace torneTec.Common.MessageHandler
             }
             set
             {
+                if (value == this)
+                {
+                    return;
+                }
                 if (parent is BaseMessage oldParent)
                 {
                     lock (oldParent.children)

@@ -73,6 +73,7 @@ namespace torneTec.PlatformObjects.Devices
             properties[PlatformProperty.IsDefaultBoard] = false;
             properties[PlatformProperty.PPJLog2GlobalStateEntered] = PlatformStateFlags.PSFNone;
             menu.Add(new MenuEntry(1, "Clear Description", () => SetProperty(PlatformProperty.PoDescription, string.Empty)));
+            menu.Add(new MenuEntry(2, "Edit Description...", () => { }) { ShowsWizard = true });
         }
 
         /// <summary>Gets or sets whether the device's hardware is plugged; a device that is not plugged cannot connect.</summary>
@@ -100,6 +101,9 @@ namespace torneTec.PlatformObjects.Devices
             user?.PlugChanged(value);
             OnChanged();
         }
+
+        /// <summary>Gets or sets whether a simulation runs on the device (its simulation sub-state).</summary>
+        public bool SimulationRunning { get; set; }
 
         /// <summary>Gets the registration information of a detected device; null for an experiment platform.</summary>
         public IPlatformRegisterInfo RegisterInfo { get; internal set; }
@@ -182,6 +186,8 @@ namespace torneTec.PlatformObjects.Devices
             DevicePlatform hardware = Hardware;
             if (hardware == null || !hardware.plugged)
             {
+                // The device reports the failure in the message context of the caller, then throws.
+                torneTec.Common.MessageHandler.MessageLog.Submit(new torneTec.Common.MessageHandler.BaseMessage(1001, torneTec.Common.MessageHandler.Severity.Error, "No plugged hardware is found for {0}.", PoDisplayName));
                 throw new COMException("No plugged hardware is found for " + PoDisplayName + ".");
             }
             if (hardware != this && assigned == null)
@@ -515,7 +521,7 @@ namespace torneTec.PlatformObjects.Devices
             bool measuring = measurement == MeasurementState.Running;
             state = stateIndex == 0 ? (connected ? (int)DeviceStateCommIndexNames.DeviceStateCommOnline : 0)
                 : stateIndex == 1 ? (memoryImages.Count > 0 ? 4 : 0)
-                : stateIndex == 2 ? (uint)DEVICESTATE_SIMSUBSTATE.SS_NO_SIMULATION
+                : stateIndex == 2 ? (uint)(SimulationRunning ? DEVICESTATE_SIMSUBSTATE.SS_SIMULATION : DEVICESTATE_SIMSUBSTATE.SS_NO_SIMULATION)
                 : stateIndex == 3 ? (uint)(measuring ? DEVICESTATE_SIMSTATE.SS_SIMULATION : DEVICESTATE_SIMSTATE.SS_INIT_SIMULATION)
                 : stateIndex == (int)PfmAreaMonitoring.Monitoring ? (!connected ? 0 : calibration == PlatformCalibrationState.Calibrated ? 256 : 1280)
                 : stateIndex == (int)PfmAreaRecorder.Recording ? (int)(measuring ? PfmRecorderState.PfmRecRecording : connected ? PfmRecorderState.PfmRecReady : PfmRecorderState.PfmRecIdle)
@@ -531,23 +537,24 @@ namespace torneTec.PlatformObjects.Devices
         void INavigatorNodes.GetNodeStateOverlay(string nodeType, out int stateOverlay) => stateOverlay = StateOverlay;
         void INavigatorNodes.SetNodeAttribute(string nodeType, int subNodeId, object value) => nodeAttributes[subNodeId] = value;
 
-        // Menu entries count from 1; attributes: 0 text, 1 enabled state, 3 type (a command), 5 command id.
+        // Menu entries count from 1; attributes: 0 text, 1 enabled state, 3 type (a command; 4 when a wizard follows its handler), 5 command id (the wizard purpose).
         void INavigatorNodes2.GetMenuItemAttribute(string nodeType, int menuItemId, int attribute, out object value)
         {
             MenuEntry entry = menuItemId >= 1 && menuItemId <= menu.Count ? menu[menuItemId - 1] : null;
             var enabledValue = entry?.Enabled == true ? NavigatorCommandsImporter.EnabledAttributeValues.enabled : NavigatorCommandsImporter.EnabledAttributeValues.disabled;
             value = entry == null ? null : attribute == 0 ? entry.DisplayText : attribute == 1 ? (int)enabledValue
-                : attribute == 3 ? (int)NavigatorCommandsImporter.TypeAttributeValues.command : attribute == 5 ? (object)entry.CommandID : null;
+                : attribute == 3 ? (entry.ShowsWizard ? 4 : (int)NavigatorCommandsImporter.TypeAttributeValues.command) : attribute == 5 ? (object)entry.CommandID : null;
         }
 
-        // The handler of the entry runs; no wizard follows (promptName false).
+        // The handler of the entry runs; a wizard follows (promptName true) for an entry that shows one.
         void INavigatorNodes2.CallMenuItemHandler(string nodeType, int menuItemId, ref object promptName, ref object handlerProgId, ref object resource, ref object resourceId)
         {
-            if (menuItemId >= 1 && menuItemId <= menu.Count)
+            bool entryFound = menuItemId >= 1 && menuItemId <= menu.Count;
+            if (entryFound)
             {
                 menu[menuItemId - 1].Handler();
             }
-            promptName = false;
+            promptName = entryFound && menu[menuItemId - 1].ShowsWizard;
         }
 
         void INavigatorNodes2.GetFirstMenuItem(string nodeType, out int menuItemIndex) => menuItemIndex = nodeType == "Device" && menu.Count > 0 ? 1 : -1;

@@ -187,7 +187,7 @@ namespace torneTec.PlatformObjects.Devices
         }
     }
 
-    /// <summary>An experiment tree application: shows itself as the root node of its own tree.</summary>
+    /// <summary>An experiment tree application: shows itself as the root node of its own tree, with its loaded application below.</summary>
     public class ExperimentTreePlatform : DevicePlatform, IExperimentTree, IHardwareTree
     {
         private readonly ExperimentNode root;
@@ -195,41 +195,45 @@ namespace torneTec.PlatformObjects.Devices
         /// <summary>Initializes the platform.</summary>
         public ExperimentTreePlatform() : base(PfmPlatformType.ExperimentTreeApplication)
         {
-            root = new ExperimentNode(this);
+            root = new ExperimentNode(this, "Extension", new ExperimentNode(this, "LoadableApplication"));
         }
 
         /// <inheritdoc/>
         public IExperimentNode Root => root;
 
-        /// <summary>Gets the nodes the predicate accepts; the tree has its root node only.</summary>
-        public IEnumerable<IExperimentNode> FindNodes(Func<IExperimentNode, bool> predicate) => new IExperimentNode[] { root }.Where(predicate).ToList();
+        /// <summary>Gets the nodes the predicate accepts: the root node and the application node.</summary>
+        public IEnumerable<IExperimentNode> FindNodes(Func<IExperimentNode, bool> predicate) => new IExperimentNode[] { root }.Concat(root.Children).Where(predicate).ToList();
 
         /// <summary>Tells the root node's subscribers that name, icons or enable state changed.</summary>
         protected override void OnChanged() => root?.RaiseModified();
 
-        /// <summary>The root node: shows the platform, with the device's menu entries as context menu.</summary>
+        /// <summary>A node: the root shows the platform, the application node its application; both have the device's menu entries as context menu.</summary>
         private sealed class ExperimentNode : IExperimentNode, IExperimentNodeContextMenu
         {
             private readonly ExperimentTreePlatform platform;
+            private readonly ExperimentNode[] children;
 
-            public ExperimentNode(ExperimentTreePlatform platform)
+            public ExperimentNode(ExperimentTreePlatform platform, string nodeType, params ExperimentNode[] children)
             {
                 this.platform = platform;
+                NodeType = nodeType;
+                this.children = children;
             }
 
             public event EventHandler<ExperimentNodeModifiedEventArgs> NodeModified;
             public int NodeIcon => platform.TreeIcon;
             public int StateIcon => platform.StateOverlay == 5 ? 1 : platform.StateOverlay == 6 ? 2 : 0;
-            public IEnumerable<IExperimentNode> Children => new IExperimentNode[0];
+            public IEnumerable<IExperimentNode> Children => children;
             public IExperimentNodeContextMenu ContextMenu => this;
             public IEnumerable<IExperimentNodeContextMenuItem> MenuItems => platform.MenuEntries;
             public bool EnabledState => platform.EnablePlatform;
-            public string NodeDisplayText => platform.PoDisplayName;
-            public string NodeType => "Extension";
+            private bool IsRoot => NodeType == "Extension";
+            public string NodeDisplayText => IsRoot ? platform.PoDisplayName : "Application";
+            public string NodeType { get; }
             public IPlatformObject OwnerExtension => platform;
-            public object Source => platform;
-            public string Name => platform.PoExperimentName;
-            public string UniqueID => "Node" + platform.DeviceId;
+            public object Source => IsRoot ? platform : null;
+            public string Name => IsRoot ? platform.PoExperimentName : "Application";
+            public string UniqueID => (IsRoot ? "Node" : "Application") + platform.DeviceId;
             public void RaiseModified() => NodeModified?.Invoke(this, new ExperimentNodeModifiedEventArgs(this, null, null));
         }
     }
@@ -260,6 +264,7 @@ namespace torneTec.PlatformObjects.Devices
         }
 
         public Action Handler { get; }
+        public bool ShowsWizard { get; set; }
         public IEnumerable<IExperimentNodeContextMenuItem> SubItems => new IExperimentNodeContextMenuItem[0];
         public int CommandID { get; }
         public string DisplayText { get; }

@@ -81,19 +81,27 @@ namespace torneTec.Common.FeatureManager
         /// <summary>Gets the object shown.</summary>
         public object SelectedObject { get; private set; }
 
+        /// <summary>Gets or sets what receives the objects shown.</summary>
+        public Action<string> Log { get; set; } = _ => { };
+
         /// <inheritdoc/>
         public void SetSelectedObject(object selectedObject, string typeName)
         {
             SelectedObject = selectedObject;
+            Log("Property grid: " + typeName + " " + ((selectedObject as IPlatformObject)?.PoDisplayName ?? selectedObject?.GetType().Name));
         }
     }
 
     /// <summary>The host's interface connections: a refresh is reported to the subscribers.</summary>
     public class HostRefreshInterfaceConnectionProvider : IRefreshInterfaceConnectionProvider
     {
+        /// <summary>Gets or sets what receives the refreshes.</summary>
+        public Action<string> Log { get; set; } = _ => { };
+
         /// <inheritdoc/>
         public void RefreshInterfaceConnections(IEnumerable<IPlatformObject> platforms)
         {
+            Log("Host RefreshInterfaceConnections");
             InterfaceConnectionsRefreshed?.Invoke(this, new RefreshInterfaceConnectionEventArgs());
         }
 
@@ -169,10 +177,14 @@ namespace torneTec.Common.FeatureManager
         /// <summary>Gets how often the dialog was asked for.</summary>
         public int DialogRequests { get; private set; }
 
+        /// <summary>Gets or sets what receives the dialog requests.</summary>
+        public Action<string> Log { get; set; } = _ => { };
+
         /// <inheritdoc/>
         public void OpenAddMultiplePlatformsDialog()
         {
             DialogRequests++;
+            Log("Host OpenAddMultiplePlatformsDialog");
         }
     }
 

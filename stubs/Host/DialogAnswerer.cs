@@ -131,6 +131,9 @@ namespace Host
                     case ComboBox combo:
                         yield return string.Join(", ", combo.Items.Cast<object>().Select((x, i) => (combo.SelectedIndex == i ? "*" : string.Empty) + x));
                         break;
+                    case ListView view:
+                        yield return string.Join(", ", view.Items.Cast<ListViewItem>().Select(x => string.Join(" ", x.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).Where(t => t.Length > 0))));
+                        break;
                     case CheckBox check:
                         yield return (check.Checked ? "[x] " : "[ ] ") + check.Text;
                         break;

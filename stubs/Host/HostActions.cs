@@ -83,7 +83,7 @@ namespace Host
                     output.WriteLine(args[0] + "." + args[1] + ": " + Show(Call(FeatureManager.GetFeature(args[0]) ?? throw new ArgumentException("No feature " + args[0]), args[1], args.Skip(2).ToArray())));
                     return true;
             }
-            return false;
+            return ExecutePlatform(command, args);
         }
 
         /// <summary>Opens a new experiment or closes the active one through the host's sequences.</summary>

@@ -90,6 +90,7 @@ namespace Host
             FeatureManager.AddFeature(PlatformManagementConstants.s_FeatureProviderProjectExperimentSupport, ProjectExperimentSupport);
             FeatureManager.LoadConfiguration();
             FeatureManager.Start();
+            StartPlatform();
             if (FeatureManager.GetFeature(PlatformManagementConstants.s_FeatureProviderGlobaleStateManager) is IGlobalStateProvider states)
             {
                 states.StateChanging += (s, e) =>
@@ -147,7 +148,7 @@ namespace Host
                     output.WriteLine("features | state <GlobalState> <value> | getstate <GlobalState> | notify <GlobalNotification> [p1 p2 p3] | veto on|off");
                     output.WriteLine("online on|off | measuring on|off | parse <container file> | filedialog <Application,Variables,Data> <directory> [pattern] [multi]");
                     output.WriteLine("experiment new <name> | experiment close | tree | command <id> | ui <id> | menu <item> [id] | remove <item> | select <item> | check <item> on|off");
-                    output.WriteLine("detect <PfmPlatformType> <name> [members] | devicemenu <name> [id] | answer ok|cancel|yes|no [text] | automation on|off | feature <flag> on|off | call <feature> <member> [args]");
+                    output.WriteLine("detect <PfmPlatformType> <name> [members] | devicemenu <name> [id] | answer ok|cancel|yes|no [text] | automation on|off | feature <flag> on|off | call <feature> <member> [args] | device <name> <property> <value>");
                     output.WriteLine("sequences | valueaccess | messages | quit");
                     break;
                 case "features":

@@ -1043,6 +1043,8 @@ namespace torneTec
             if (item != null && platformName != null)
             {
                 item.RestoreInfoDisplayNames[platformName] = displayName;
+                // A sync-group member is shown under the name its restore information gives the platform.
+                item.DisplayName = item.Kind == HostNavigatorItemKind.SyncGroupChild && item.Name == platformName ? displayName : item.DisplayName;
             }
         }
 
@@ -1254,6 +1256,10 @@ namespace torneTec
             {
                 text.Append(" targets=").Append(string.Join(",", item.Targets));
             }
+            if (item.TextMode != 0)
+            {
+                text.Append(" text=").Append((TextMode)item.TextMode);
+            }
             text.AppendLine();
             foreach (var child in item.Children)
             {
@@ -1353,7 +1359,8 @@ namespace torneTec
             item.UniqueID = Convert.ToString(node.UniqueID);
             item.Icon = iconOffset + node.NodeIcon;
             item.StateIcon = stateIconOffset + node.StateIcon;
-            foreach (IExperimentNode child in node.Children ?? Enumerable.Empty<IExperimentNode>())
+            // The items of the root's children are added by the plug-in itself.
+            foreach (IExperimentNode child in item.Kind == HostNavigatorItemKind.Platform ? Enumerable.Empty<IExperimentNode>() : node.Children ?? Enumerable.Empty<IExperimentNode>())
             {
                 item.AddChild(NewNodeItem(child, iconOffset, stateIconOffset));
             }

@@ -172,12 +172,12 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Messages
         }
     }
 
-    /// <summary>Renaming is not possible in the current global state.</summary>
+    /// <summary>Renaming is not possible for a platform of the project (a global platform).</summary>
     public class IDS_RENAME_IMPOSSIBLE_GLOBAL : PlatformManagementMessage
     {
         /// <summary>Initializes the message.</summary>
         public IDS_RENAME_IMPOSSIBLE_GLOBAL()
-            : base(22, Severity.Error, "The platform cannot be renamed while the experiment is online.")
+            : base(22, Severity.Error, "The platform cannot be renamed because it belongs to the project.")
         {
         }
     }
@@ -222,12 +222,12 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Messages
         }
     }
 
-    /// <summary>Connecting the platform is not possible while online.</summary>
+    /// <summary>Connecting the platform is not possible while it is disabled.</summary>
     public class IDS_CONNECT_IMPOSSIBLE2 : PlatformManagementMessage
     {
         /// <summary>Initializes the message.</summary>
         public IDS_CONNECT_IMPOSSIBLE2()
-            : base(27, Severity.Error, "The platform cannot be connected because the experiment is online.")
+            : base(27, Severity.Error, "The platform cannot be connected because it is disabled.")
         {
         }
     }

@@ -26,7 +26,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Utils
         /// </summary>
         public WaitFormHelper(IWin32Window owner, Point location, string text)
         {
-            this.owner = owner;
+            this.owner = owner != null && owner.Handle != IntPtr.Zero ? owner : null;
             this.location = location;
             this.text = text ?? string.Empty;
         }
