@@ -123,7 +123,7 @@ namespace Tests
         }
 
         [Fact]
-        public void NavigatorMenusOfeachItemKindRunToTheirHandlers()
+        public void NavigatorMenusOfEachItemKindRunToTheirHandlers()
         {
             using (var run = new HostRun())
             {
