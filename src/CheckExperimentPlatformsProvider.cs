@@ -77,6 +77,8 @@ namespace torneTec.PlatformManagement.FeatureProvider
                 cse.OnStartupCompleted += new EventHandler<ComponentStateEventArgs>(poStates_OnStartupCompleted);
                 cse.OnStartShutDown += new EventHandler<ComponentStateEventArgs>(poStates_OnStartShutDown);
                 cse.OnConnectToOtherComponents += poStates_OnConnectToOtherComponents;
+                cse.OnInsertGUIElements += poStates_OnInsertGUIElements;
+                cse.OnRemoveGUIElements += poStates_OnRemoveGUIElements;
             }
             else
             {
@@ -108,6 +110,22 @@ namespace torneTec.PlatformManagement.FeatureProvider
                 // progress provider exists.
                 progressActivity = progressProvider.AttachToGlobalActivity(350, Properties.Resources.IDS_CHECK_DEVICES, 100);
             }
+        }
+
+        /// <summary>
+        /// Registers the check command with the command manager when the GUI elements are inserted.
+        /// </summary>
+        private void poStates_OnInsertGUIElements(object sender, ComponentStateEventArgs e)
+        {
+            (this.FeatureManager.Coordinator.CommandManager as ICommandManager)?.Register((CommandId)41017, this);
+        }
+
+        /// <summary>
+        /// Unregisters the check command when the GUI elements are removed.
+        /// </summary>
+        private void poStates_OnRemoveGUIElements(object sender, ComponentStateEventArgs e)
+        {
+            (this.FeatureManager.Coordinator.CommandManager as ICommandManager)?.Unregister((CommandId)41017, this);
         }
 
         /// <summary>

@@ -313,7 +313,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 if ((prerequisites is IDevicePrerequisites) && (basePlatform is IBasePlatform))
                 {
                     if (prerequisites.MustDisconnectBeforeVariableDescriptionReplacement &&
-                        ((ConnectionState)basePlatform.GetPlatformState(PlatformStates.None) == ConnectionState.Connected))
+                        ((ConnectionState)basePlatform.GetPlatformState(PlatformStates.Connection) == ConnectionState.Connected))
                     {
                         mustReconnect = true;
                         // disconnect;

@@ -2075,10 +2075,6 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                                     }
                                 }
                             }
-                            // Added for every opened data group, matching or not, with the count
-                            // reached so far; the value read back afterwards is the one the
-                            // property store keeps.
-                            deviceProperties.AddProperty("TimeTraceCount", numberOfMeasureGroup);
 
                             if (dataGroupIsOpen)
                             {
@@ -2086,6 +2082,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                             }
                         }
                     }
+                    // Added once, after all data groups, with the number of matching groups.
+                    deviceProperties.AddProperty("TimeTraceCount", numberOfMeasureGroup);
                     if (appServerManagerWasOpen)
                     {
                         iStream.CloseSection(); //CloseSection AppServerManager
@@ -2258,9 +2256,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                             //temporary config to activate the TimeStamping for any applicable SingleShootChannels (alwasy used with TimeTracing)
                             object ttCount;
                             deviceProperties.GetProperty("TimeTraceCount", out ttCount);
-                            // TimeTraceCount is added once per matching data group section, so the
-                            // value read back bounds the loop; a missing or non-int value gives
-                            // zero iterations.
+                            // TimeTraceCount, the number of matching data groups, bounds the loop;
+                            // a missing or non-int value gives zero iterations.
                             int numberTimeTracing = (ttCount != null && ttCount is int) ? (int)ttCount : 0;
 
                             for (int i = 1; i <= numberTimeTracing; i++)

@@ -323,7 +323,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             }
 
             using (System.Windows.Forms.FileDialog dialog = import
-                ? (System.Windows.Forms.FileDialog)new System.Windows.Forms.OpenFileDialog { CheckFileExists = true }
+                ? (System.Windows.Forms.FileDialog)new System.Windows.Forms.OpenFileDialog { CheckFileExists = false }
                 : new System.Windows.Forms.SaveFileDialog { OverwritePrompt = true })
             {
                 dialog.Title = import ? "Import Platform Configuration" : "Export Platform Configuration";

@@ -38,15 +38,15 @@ namespace torneTec.Common.InterfaceDefinitions.DeviceInterfacesEnums
     {
     }
 
-    /// <summary>The device types of the host.</summary>
+    /// <summary>The device types of the host; a device type is the number of the platform type the device becomes.</summary>
     public enum DeviceTypes
     {
         /// <summary>A desk device.</summary>
         dsDeviceDS = 1,
-        /// <summary>A DS1104 board.</summary>
-        dsDeviceDS1104 = 1104,
-        /// <summary>A DS1401 board.</summary>
-        dsDeviceDS1401 = 1401,
+        /// <summary>A DS1104 board: a rapid prototyping unit.</summary>
+        dsDeviceDS1104 = 5,
+        /// <summary>A DS1401 board: a rapid prototyping unit.</summary>
+        dsDeviceDS1401 = 5,
     }
 
     /// <summary>The indices of the device states.</summary>

@@ -54,7 +54,7 @@ namespace torneTec.Common.InterfaceDefinitions.DeviceInterfacesLib
         /// <summary>Sets a property, adding it when missing.</summary>
         void SetProperty(string name, object value);
 
-        /// <summary>Writes the device with its properties as a new section of the stream; 0 on success.</summary>
+        /// <summary>Writes the device with its properties as a new Device section in the stream's DeviceFactory section; 0 on success.</summary>
         int SerializeDeviceStream(string deviceName, int deviceType, torneTec.Common.Serialization.IDSSerialize stream, int flags);
     }
 
@@ -97,8 +97,9 @@ namespace torneTec.Common.InterfaceDefinitions.DeviceInterfacesLib
             {
                 return 1;
             }
-            int result = stream.NewSection(deviceName);
-            if (result != 0)
+            string factory = "DeviceFactory";
+            int result = stream.OpenSection(ref factory);
+            if (result != 0 || (result = stream.NewSection("Device")) != 0)
             {
                 return result;
             }
@@ -118,7 +119,7 @@ namespace torneTec.Common.InterfaceDefinitions.DeviceInterfacesLib
                     result = stream.WriteData(property.Key, property.Value);
                 }
             }
-            int closed = stream.CloseSection();
+            int closed = stream.CloseSection() | stream.CloseSection();
             return result != 0 ? result : closed;
         }
     }

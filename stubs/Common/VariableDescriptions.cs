@@ -37,4 +37,29 @@ namespace torneTec.ControlDesk.VariablesManagementInterfaces.Model
         /// <summary>Gets the wrapper by which the description is known to the platforms.</summary>
         IVDVariableDescription VarDescWrapper { get; }
     }
+
+    /// <summary>A variable description of the host, known by its name; it is its own wrapper and information.</summary>
+    public sealed class HostVariableDescription : IVariableDescription, IVDVariableDescription, IVDInformation
+    {
+        /// <summary>Initializes the description of the name.</summary>
+        public HostVariableDescription(string name)
+        {
+            Name = name;
+        }
+
+        /// <inheritdoc/>
+        public string Name { get; }
+
+        /// <inheritdoc/>
+        public bool IsMultiCore => false;
+
+        /// <inheritdoc/>
+        public IVDVariableDescription VarDescWrapper => this;
+
+        /// <inheritdoc/>
+        public IVDInformation Information => this;
+
+        /// <inheritdoc/>
+        public override string ToString() => Name;
+    }
 }

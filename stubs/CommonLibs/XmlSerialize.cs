@@ -1,11 +1,13 @@
 // Stand-in for the host's serialization streams: nested named sections holding key/value data,
-// kept as XML in a store shared by stream name; the XML serializer also reads and writes the
-// stream as a file when its name is a file path.
+// kept as XML (a section is an element of its name, a value an element of its key holding the
+// text) in a store shared by stream name; the XML serializer also reads and writes the stream as a
+// file when its name is a file path.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Xml;
 using System.Xml.Linq;
 using torneTec.Common.Serialization;
 
@@ -16,23 +18,33 @@ namespace torneTec.Common.Serialization
     {
         private static readonly Dictionary<string, XElement> Store = new Dictionary<string, XElement>();
         private readonly Dictionary<XElement, int> subsectionPositions = new Dictionary<XElement, int>();
+        private readonly Dictionary<XElement, int> openPositions = new Dictionary<XElement, int>();
         private XElement current;
         private string streamName;
         private bool writing;
 
         /// <inheritdoc/>
-        public string SectionName => current?.Parent == null ? string.Empty : (string)current.Attribute("Name") ?? string.Empty;
+        public string SectionName => current?.Parent == null ? string.Empty : XmlConvert.DecodeName(current.Name.LocalName);
 
-        /// <summary>Opens the stream: reading loads the stored or the file's content, writing starts an empty one.</summary>
+        // A name that is a path (rooted or with an extension) is a file; other names are kept in the store.
+        private bool IsFile => Path.IsPathRooted(streamName) || Path.GetExtension(streamName).Length > 0;
+
+        /// <summary>Opens the stream: reading loads the file's or the stored content, writing starts an empty one.</summary>
         public int OpenStream(StreamMode mode, string name)
         {
             streamName = name;
             writing = (mode & (StreamMode.Write | StreamMode.WriteDynamic | StreamMode.WriteStaticOnClose)) != 0;
             subsectionPositions.Clear();
+            openPositions.Clear();
             if (writing)
             {
                 current = new XElement("Stream");
                 return 0;
+            }
+            if (IsFile)
+            {
+                current = File.Exists(name) ? XElement.Load(name) : null;
+                return current == null ? 1 : 0;
             }
             lock (Store)
             {
@@ -42,16 +54,11 @@ namespace torneTec.Common.Serialization
                     return 0;
                 }
             }
-            if (File.Exists(name))
-            {
-                current = XElement.Load(name);
-                return 0;
-            }
             current = null;
             return 1;
         }
 
-        /// <summary>Closes the stream; a written stream is stored under its name and saved when the name is a file path.</summary>
+        /// <summary>Closes the stream; a written stream is saved to its file, or else stored under its name.</summary>
         public int CloseStream()
         {
             if (current == null)
@@ -59,15 +66,15 @@ namespace torneTec.Common.Serialization
                 return 1;
             }
             XElement root = current.AncestorsAndSelf().Last();
-            if (writing)
+            if (writing && IsFile)
+            {
+                root.Save(streamName);
+            }
+            else if (writing)
             {
                 lock (Store)
                 {
                     Store[streamName] = new XElement(root);
-                }
-                if (Path.IsPathRooted(streamName) || Path.GetExtension(streamName).Length > 0)
-                {
-                    root.Save(streamName);
                 }
             }
             current = null;
@@ -80,26 +87,40 @@ namespace torneTec.Common.Serialization
             CloseStream();
         }
 
-        /// <summary>Opens the named section; a null or empty name opens the first one. Writing creates a missing section.</summary>
+        /// <summary>Opens the named section; a null or empty name opens the next subsection not yet opened that way and gives its name. Writing creates a missing section.</summary>
         public int OpenSection(ref string sectionName)
         {
             if (current == null)
             {
                 return 1;
             }
-            string name = sectionName;
-            XElement section = current.Elements("Section").FirstOrDefault(e => string.IsNullOrEmpty(name) || (string)e.Attribute("Name") == name);
-            if (section == null)
+            XElement section;
+            if (string.IsNullOrEmpty(sectionName))
             {
-                if (!writing || string.IsNullOrEmpty(name))
+                openPositions.TryGetValue(current, out int position);
+                section = current.Elements().Where(e => e.HasElements).Skip(position).FirstOrDefault();
+                if (section == null)
                 {
                     return 1;
                 }
-                section = new XElement("Section", new XAttribute("Name", name));
-                current.Add(section);
+                openPositions[current] = position + 1;
             }
-            sectionName = (string)section.Attribute("Name");
+            else
+            {
+                section = current.Element(XmlConvert.EncodeLocalName(sectionName));
+                if (section == null)
+                {
+                    if (!writing)
+                    {
+                        return 1;
+                    }
+                    section = new XElement(XmlConvert.EncodeLocalName(sectionName));
+                    current.Add(section);
+                }
+            }
             current = section;
+            sectionName = SectionName;
+            openPositions.Remove(section);
             return 0;
         }
 
@@ -110,7 +131,7 @@ namespace torneTec.Common.Serialization
             {
                 return 1;
             }
-            var section = new XElement("Section", new XAttribute("Name", sectionName));
+            var section = new XElement(XmlConvert.EncodeLocalName(sectionName));
             current.Add(section);
             current = section;
             return 0;
@@ -135,21 +156,20 @@ namespace torneTec.Common.Serialization
                 return 1;
             }
             subsectionPositions.TryGetValue(current, out int position);
-            XElement section = current.Elements("Section").Skip(position).FirstOrDefault();
+            XElement section = current.Elements().Where(e => e.HasElements).Skip(position).FirstOrDefault();
             if (section == null)
             {
                 return 1;
             }
             subsectionPositions[current] = position + 1;
-            sectionName = (string)section.Attribute("Name");
+            sectionName = XmlConvert.DecodeName(section.Name.LocalName);
             return 0;
         }
 
         /// <summary>Reads the value of the key as text; non-zero when the key is missing.</summary>
         public int ReadData(ref string key, out object value)
         {
-            string name = key;
-            XElement data = current?.Elements("Data").FirstOrDefault(e => (string)e.Attribute("Key") == name);
+            XElement data = current?.Elements(XmlConvert.EncodeLocalName(key)).FirstOrDefault(e => !e.HasElements);
             value = data?.Value;
             return data == null ? 1 : 0;
         }
@@ -161,8 +181,8 @@ namespace torneTec.Common.Serialization
             {
                 return 1;
             }
-            current.Elements("Data").Where(e => (string)e.Attribute("Key") == key).Remove();
-            current.Add(new XElement("Data", new XAttribute("Key", key), Convert.ToString(value, CultureInfo.InvariantCulture)));
+            current.Elements(XmlConvert.EncodeLocalName(key)).Where(e => !e.HasElements).Remove();
+            current.Add(new XElement(XmlConvert.EncodeLocalName(key), Convert.ToString(value, CultureInfo.InvariantCulture)));
             return 0;
         }
     }

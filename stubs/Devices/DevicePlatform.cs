@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
+using torneTec.Common.FeatureManager;
 using torneTec.Common.InterfaceDefinitions.DeviceInterfacesEnums;
 using torneTec.Common.InterfaceDefinitions.DeviceInterfacesLib;
 using torneTec.Common.Serialization;
@@ -488,17 +489,47 @@ namespace torneTec.PlatformObjects.Devices
         void IPrepareCalibrationMeasurement.PreparePlatform() { }
         MeasurementState IPlatformMeasurement.GetMeasurementState() => measurement;
         object _Device.VariableDescription => variableDescription;
-        void _Device.PutVariableDescription(object variableDescription, object context) => this.variableDescription = variableDescription;
         void IPrepareCalibrationMeasurement.InsertVariableDescription(object variableDescription) => this.variableDescription = variableDescription;
-        void _Device.UpdateRasters(object variableDescription) => rasters = variableDescription;
+
+        // What the sequences hand the device for its variable description is shown on the host's output.
+        void _Device.PutVariableDescription(object variableDescription, object context)
+        {
+            this.variableDescription = variableDescription;
+            Show("variable description " + (variableDescription ?? "none"));
+        }
+
+        void _Device.UpdateRasters(object variableDescription)
+        {
+            rasters = variableDescription;
+            Show("rasters of " + variableDescription);
+        }
 
         // The rasters are dropped; UpdateRasters rebuilds them for the new transport layer.
-        void ISupportTransportLayerSwitch.SwitchTransportLayer(ICSCContextChangeTransportLayer context) => rasters = null;
-        void ISupportingCleanUpOnDeleteVariableDescription.CleanUpOnDeleteVariableDescription(ICSCContextDeleteVariableDescription context) => variableDescription = rasters = null;
-        void IRasterServiceProvider.CreateRasterService(IVDVariableDescription variableDescription, ICSCContextCreateRasterService context) =>
-            rasterServices[variableDescription] = context.RasterService = new RasterService();
+        void ISupportTransportLayerSwitch.SwitchTransportLayer(ICSCContextChangeTransportLayer context)
+        {
+            rasters = null;
+            Show("transport layer switched");
+        }
 
-        void IRasterServiceProvider.RemoveRasterService(IVDVariableDescription variableDescription) => rasterServices.Remove(variableDescription);
+        void ISupportingCleanUpOnDeleteVariableDescription.CleanUpOnDeleteVariableDescription(ICSCContextDeleteVariableDescription context)
+        {
+            variableDescription = rasters = null;
+            Show("variable description deleted");
+        }
+
+        void IRasterServiceProvider.CreateRasterService(IVDVariableDescription variableDescription, ICSCContextCreateRasterService context)
+        {
+            rasterServices[variableDescription] = context.RasterService = new RasterService();
+            Show("raster service of " + variableDescription + " created");
+        }
+
+        void IRasterServiceProvider.RemoveRasterService(IVDVariableDescription variableDescription)
+        {
+            rasterServices.Remove(variableDescription);
+            Show("raster service of " + variableDescription + " removed");
+        }
+
+        private void Show(string received) => (featureManager?.Coordinator as HostCoordinator)?.Log("Device " + PoDisplayName + ": " + received);
 
         /// <inheritdoc/>
         public int DeviceId { get; }
@@ -566,7 +597,7 @@ namespace torneTec.PlatformObjects.Devices
         void IPlatformSyncGroupMember.enableMasterReferenceClock(object referenceClock) => masterReferenceClock = referenceClock;
         void IPlatformSyncGroupMember.disableMasterReferenceClock() => masterReferenceClock = null;
 
-        // A Device section (name, type, display name, description, enable state, hardware) is written into the DeviceFactory section.
+        // A Device section (name, type, display name, description, enable state, hardware, real-time mode of a simulator) is written into the DeviceFactory section.
         bool IPlatformSerialization.Serialize(IDSSerialize stream, object context)
         {
             string factory = "DeviceFactory";
@@ -583,6 +614,7 @@ namespace torneTec.PlatformObjects.Devices
                     ["DeviceName"] = PoExperimentName, ["DeviceType"] = PlatformObjectTypeConverter.GetDeviceType((long)type), ["DisplayName"] = PoDisplayName,
                     ["Description"] = properties[PlatformProperty.PoDescription], ["Enabled"] = enabled, ["BoardName"] = info.BoardName,
                     ["SerialNumber"] = info.SerialNumber, ["ProcessorName"] = info.ProcessorName,
+                    ["ModelIsExecutedInRealTime"] = (this as IVirtualValidationProperties)?.ModelIsExecutedInRealTime,
                 };
                 written = data.Where(d => d.Value != null).All(d => stream.WriteData(d.Key, d.Value) == 0);
                 stream.CloseSection();
@@ -591,7 +623,7 @@ namespace torneTec.PlatformObjects.Devices
             return written;
         }
 
-        // Description, enable state and hardware are read from the Device section the stream stands in.
+        // Description, enable state, hardware and real-time mode are read from the Device section the stream stands in.
         bool IPlatformSerialization.Deserialize(IDSSerialize stream)
         {
             if (stream?.SectionName != "Device")
@@ -601,6 +633,10 @@ namespace torneTec.PlatformObjects.Devices
             string Read(string key) => stream.ReadData(ref key, out object value) == 0 ? value as string : null;
             properties[PlatformProperty.PoDescription] = Read("Description") ?? properties[PlatformProperty.PoDescription];
             EnablePlatform = !bool.TryParse(Read("Enabled"), out bool on) || on;
+            if (this is IVirtualValidationProperties validation && bool.TryParse(Read("ModelIsExecutedInRealTime"), out bool realTime))
+            {
+                validation.ModelIsExecutedInRealTime = realTime;
+            }
             string serialNumber = Read("SerialNumber");
             if (!string.IsNullOrEmpty(serialNumber) && RegisterInfo == null)
             {

@@ -58,7 +58,8 @@ namespace Host
                     Fill(form, answer[1]);
                 }
                 output.WriteLine("Dialog \"" + form.Text + "\": " + answer[0] + (answer[1] == null ? string.Empty : " " + answer[1]));
-                Press(form, Results[answer[0]]);
+                // Pressed once this tick is over, so that the ticks answer a dialog the button opens (a file dialog's overwrite question).
+                form.BeginInvoke((Action)(() => Press(form, Results[answer[0]])));
             }
             finally
             {
@@ -66,7 +67,7 @@ namespace Host
             }
         }
 
-        /// <summary>Presses the button of the result; OK goes through a wizard's Next buttons to its end.</summary>
+        /// <summary>Presses the button of the result; OK goes through a wizard's Next buttons to its end, or presses the accept button (a file dialog's Save/Open).</summary>
         private static void Press(Form form, DialogResult result)
         {
             for (int step = 0; step < 20 && form.Visible && form.DialogResult == DialogResult.None; step++)
@@ -74,7 +75,7 @@ namespace Host
                 var buttons = Controls(form).OfType<Button>().Where(b => b.Visible && b.Enabled).ToList();
                 Button button = buttons.FirstOrDefault(b => b.DialogResult == result)
                     ?? buttons.FirstOrDefault(b => string.Equals(b.Text.Replace("&", string.Empty), result.ToString(), StringComparison.OrdinalIgnoreCase))
-                    ?? (result == DialogResult.OK ? buttons.FirstOrDefault(b => b.Text == "Finish" || b.Text == "Next") : null);
+                    ?? (result == DialogResult.OK ? buttons.FirstOrDefault(b => b.Text == "Finish" || b.Text == "Next") ?? form.AcceptButton as Button : null);
                 if (button == null)
                 {
                     form.DialogResult = result;
@@ -84,7 +85,7 @@ namespace Host
             }
         }
 
-        /// <summary>Selects the list entry that contains the text, or else puts the text into the first text box.</summary>
+        /// <summary>Selects the list entry that contains the text, or else puts the text into the first text box (or editable combo box, as a file name).</summary>
         private static void Fill(Form form, string text)
         {
             foreach (Control control in Controls(form).Where(c => c.Visible))
@@ -98,7 +99,8 @@ namespace Host
                     return;
                 }
             }
-            TextBox box = Controls(form).OfType<TextBox>().FirstOrDefault(t => t.Visible && t.Enabled && !t.ReadOnly);
+            Control box = Controls(form).OfType<TextBox>().FirstOrDefault(t => t.Visible && t.Enabled && !t.ReadOnly)
+                ?? (Control)Controls(form).OfType<ComboBox>().FirstOrDefault(c => c.Visible && c.Enabled && c.DropDownStyle != ComboBoxStyle.DropDownList);
             if (box != null)
             {
                 box.Text = text;
@@ -118,7 +120,7 @@ namespace Host
             return false;
         }
 
-        /// <summary>The texts the form shows: labels, text boxes, list entries (the selected one marked) and check boxes.</summary>
+        /// <summary>The texts the form shows: labels, text boxes, list entries (the selected one marked), list view rows and check boxes.</summary>
         private static IEnumerable<string> Describe(Form form)
         {
             foreach (Control control in Controls(form).Where(c => c.Visible))
@@ -130,6 +132,9 @@ namespace Host
                         break;
                     case ComboBox combo:
                         yield return string.Join(", ", combo.Items.Cast<object>().Select((x, i) => (combo.SelectedIndex == i ? "*" : string.Empty) + x));
+                        break;
+                    case ListView view:
+                        yield return string.Join(", ", view.Items.Cast<ListViewItem>().Select(i => string.Join(" / ", i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text))));
                         break;
                     case CheckBox check:
                         yield return (check.Checked ? "[x] " : "[ ] ") + check.Text;

@@ -29,6 +29,10 @@ namespace Host
 
         private bool ExecuteAction(string command, string[] args)
         {
+            if (ExecuteData(command, args))
+            {
+                return true;
+            }
             switch (command)
             {
                 case "experiment":
@@ -185,9 +189,9 @@ namespace Host
                 .Where(m => m.Name == member || m.Name == "get_" + member)
                 .Where(m => m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
                 .OrderBy(m => m.GetParameters().Length).ToList();
-            MethodInfo method = candidates.FirstOrDefault() ?? throw new MissingMemberException(type.Name, member);
-            ParameterInfo[] parameters = method.GetParameters();
-            object[] values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+            // The first candidate whose parameters take the typed arguments is called.
+            object[] values = null;
+            MethodInfo method = candidates.FirstOrDefault(m => (values = Arguments(m, args)) != null) ?? throw new MissingMemberException(type.Name, member);
             try
             {
                 return method.Invoke(target, values);
@@ -198,6 +202,19 @@ namespace Host
             }
         }
 
+        /// <summary>Converts the typed arguments to the method's parameters (defaults for the rest); null when one does not convert.</summary>
+        private object[] Arguments(MethodInfo method, string[] args)
+        {
+            try
+            {
+                return method.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+            }
+            catch (Exception ex) when (ex is ArgumentException || ex is FormatException || ex is InvalidCastException)
+            {
+                return null;
+            }
+        }
+
         /// <summary>Converts a typed argument to the parameter type: text, number, bool, enum name, platform name, comma list.</summary>
         private object Convert(string text, Type type)
         {
@@ -205,17 +222,18 @@ namespace Host
             {
                 return null;
             }
-            if (type.IsArray)
+            if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>)))
             {
+                Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
                 string[] parts = text.Split(',');
-                Array array = Array.CreateInstance(type.GetElementType(), parts.Length);
+                Array array = Array.CreateInstance(element, parts.Length);
                 for (int i = 0; i < parts.Length; i++)
                 {
-                    array.SetValue(Convert(parts[i], type.GetElementType()), i);
+                    array.SetValue(Convert(parts[i], element), i);
                 }
                 return array;
             }
-            if (type.IsEnum)
+            if (type.IsEnum && (!text.Contains(",") || type.IsDefined(typeof(FlagsAttribute), false)))
             {
                 return Enum.Parse(type, text, true);
             }

@@ -379,8 +379,8 @@ namespace torneTec.Common.FeatureManager
         /// <inheritdoc/>
         public string Name { get; }
 
-        /// <inheritdoc/>
-        public string WorkingRoot { get; }
+        /// <summary>Gets or sets the folder the experiment's file is in.</summary>
+        public string WorkingRoot { get; set; }
 
         /// <summary>Gets the experiment item.</summary>
         public HostNavigatorItem RootItem { get; }
@@ -433,9 +433,10 @@ namespace torneTec.Common.FeatureManager
         /// <summary>Gets how often the project was saved.</summary>
         public int SaveCount { get; private set; }
 
-        /// <summary>Adds an experiment; activate makes it the active one.</summary>
+        /// <summary>Adds an experiment (in place of one of the same name); activate makes it the active one.</summary>
         public HostExperiment AddExperiment(string name, bool activate)
         {
+            experiments.RemoveAll(x => x.Name == name);
             var experiment = new HostExperiment(name);
             experiments.Add(experiment);
             if (activate || ActiveExperiment == null)
@@ -491,6 +492,9 @@ namespace torneTec
 
         /// <summary>Gets the project (null: none is open).</summary>
         public HostProject Project => fixedProject ?? HostProject.Current;
+
+        /// <summary>Gets or sets how the host finds the platform of a stored item by its name when no item holds it.</summary>
+        public Func<string, IPlatformObject> PlatformByName { get; set; }
 
         /// <summary>Gets the pages of the last add-platform wizard.</summary>
         public List<IPageInfo> LastWizardPages { get; } = new List<IPageInfo>();
@@ -1286,7 +1290,7 @@ namespace torneTec
             {
                 return null;
             }
-            return AllItems().Where(x => x.Platform != null && x.Platform.PoExperimentName == name).Select(x => x.Platform).FirstOrDefault();
+            return AllItems().Where(x => x.Platform != null && x.Platform.PoExperimentName == name).Select(x => x.Platform).FirstOrDefault() ?? PlatformByName?.Invoke(name);
         }
 
         private HostExperiment ExperimentOf(object experiment)
