@@ -597,7 +597,8 @@ namespace torneTec.PlatformObjects.Devices
         void IPlatformSyncGroupMember.enableMasterReferenceClock(object referenceClock) => masterReferenceClock = referenceClock;
         void IPlatformSyncGroupMember.disableMasterReferenceClock() => masterReferenceClock = null;
 
-        // A Device section (name, type, display name, description, enable state, hardware, real-time mode of a simulator) is written into the DeviceFactory section.
+        // A Device section (name, type, display name, description, enable state, hardware, real-time mode of a simulator,
+        // number of time traces) is written into the DeviceFactory section.
         bool IPlatformSerialization.Serialize(IDSSerialize stream, object context)
         {
             string factory = "DeviceFactory";
@@ -615,6 +616,7 @@ namespace torneTec.PlatformObjects.Devices
                     ["Description"] = properties[PlatformProperty.PoDescription], ["Enabled"] = enabled, ["BoardName"] = info.BoardName,
                     ["SerialNumber"] = info.SerialNumber, ["ProcessorName"] = info.ProcessorName,
                     ["ModelIsExecutedInRealTime"] = (this as IVirtualValidationProperties)?.ModelIsExecutedInRealTime,
+                    ["TimeTraceCount"] = deviceProperties.TryGetValue("TimeTraceCount", out object traces) ? traces : null,
                 };
                 written = data.Where(d => d.Value != null).All(d => stream.WriteData(d.Key, d.Value) == 0);
                 stream.CloseSection();
@@ -623,7 +625,7 @@ namespace torneTec.PlatformObjects.Devices
             return written;
         }
 
-        // Description, enable state, hardware and real-time mode are read from the Device section the stream stands in.
+        // Description, enable state, hardware, real-time mode and number of time traces are read from the Device section the stream stands in.
         bool IPlatformSerialization.Deserialize(IDSSerialize stream)
         {
             if (stream?.SectionName != "Device")
@@ -633,6 +635,10 @@ namespace torneTec.PlatformObjects.Devices
             string Read(string key) => stream.ReadData(ref key, out object value) == 0 ? value as string : null;
             properties[PlatformProperty.PoDescription] = Read("Description") ?? properties[PlatformProperty.PoDescription];
             EnablePlatform = !bool.TryParse(Read("Enabled"), out bool on) || on;
+            if (Read("TimeTraceCount") is string traceCount)
+            {
+                deviceProperties["TimeTraceCount"] = traceCount;
+            }
             if (this is IVirtualValidationProperties validation && bool.TryParse(Read("ModelIsExecutedInRealTime"), out bool realTime))
             {
                 validation.ModelIsExecutedInRealTime = realTime;

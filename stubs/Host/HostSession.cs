@@ -148,6 +148,7 @@ namespace Host
                     output.WriteLine("online on|off | measuring on|off | parse <container file> | filedialog <Application,Variables,Data> <directory> [pattern] [multi]");
                     output.WriteLine("experiment new <name> | experiment close | tree | command <id> | ui <id> | menu <item> [id] | remove <item> | select <item> | check <item> on|off");
                     output.WriteLine("detect <PfmPlatformType> <name> [members] | devicemenu <name> [id] | answer ok|cancel|yes|no [text] | automation on|off | feature <flag> on|off | call <feature> <member> [args]");
+                    output.WriteLine("experiment save|load|legacy <file> | project add <platform> | project save|load <file> | sequence <SequenceType> [platform] [Property=value...]");
                     output.WriteLine("sequences | valueaccess | messages | quit");
                     break;
                 case "features":
