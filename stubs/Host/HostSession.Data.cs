@@ -118,7 +118,7 @@ namespace Host
             }
         }
 
-        /// <summary>Opens a project file: the open experiment closes, the project is read in the LoadProject sequence's LoadProject step.</summary>
+        /// <summary>Opens a project file: the open experiment and project close, the project is read in the LoadProject sequence's LoadProject step.</summary>
         private void LoadProject(string file)
         {
             XMLSerializeClass stream = Open(file);
@@ -126,6 +126,7 @@ namespace Host
             {
                 Experiment("close", null);
             }
+            output.WriteLine("CloseProject " + HostProject.Current.Name + ": " + (SequenceController.Run(SequenceTypes.CloseProject, null).Success ? "done" : "failed"));
             HostProject.Current = new HostProject(Read(stream, "Name") ?? Path.GetFileNameWithoutExtension(file));
             CSCSequenceStepHandler read = context => ReadFile(stream, false, HostProject.Current.PlatformRoot);
             var steps = (ICSCSequenceEventsLoadProject)SequenceController.GetSequence(SequenceTypes.LoadProject);
