@@ -186,13 +186,13 @@ namespace torneTec.PlatformManagement.Automation
             return result;
         }
 
-        /// <summary>Renames the platform of the name or position.</summary>
+        /// <summary>Renames the platform of the name or position as automation does (refused when not allowed or online).</summary>
         public void Rename(object index, string newName)
         {
             IPlatformObject platform = (IPlatformObject)Item(index);
-            if (FeatureManager.GetFeature("AddPlatform") is IAddPlatformProviderInternal addPlatform)
+            if (FeatureManager.GetFeature("AddPlatform") is FeatureProvider.IxvaZo.AddPlatformProvider addPlatform)
             {
-                addPlatform.InternalRenamePlatform(platform, newName);
+                addPlatform.RenamePlatformDisplaynameInternal(platform, newName);
             }
         }
 

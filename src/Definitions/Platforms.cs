@@ -71,8 +71,8 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
     [Flags]
     public enum ExperimentPlatformAccessScope
     {
-        /// <summary>The live collection of the experiment.</summary>
-        LiveCollection = 0,
+        /// <summary>The live collection of the experiment (other name of Experiment).</summary>
+        LiveCollection = Experiment,
         /// <summary>The platforms of the experiment.</summary>
         Experiment = 0x0001,
         /// <summary>The hardware platforms.</summary>

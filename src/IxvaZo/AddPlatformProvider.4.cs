@@ -171,11 +171,12 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             else
             {
               // A detected device has no experiment name yet: it gets a new id and the name chosen
-              // for it in the experiment.
-              if (String.IsNullOrEmpty(platform.PoExperimentName) && !String.IsNullOrEmpty(experimentPlatformName))
+              // for it in the experiment, if any.
+              if (String.IsNullOrEmpty(platform.PoExperimentName))
               {
                 platform.PoExperimentName = nameServer.CreatePlatformId();
-                platform.PoDisplayName = nameServer.CreatePlatformName(experimentPlatformName, "experiment", true);
+                if (!String.IsNullOrEmpty(experimentPlatformName))
+                  platform.PoDisplayName = nameServer.CreatePlatformName(experimentPlatformName, "experiment", true);
               }
               string displayName = null;
               if (!ContainsPlatform(platform))

@@ -572,7 +572,12 @@ public partial class AddPlatformProvider : FeatureProviderBase,
 
             CreateProjectExperimentNodeForPlatformObject(platformObject);
 
-           
+            // VEOS user-interface platforms also have to be known to the sync group manager.
+            if (PfmPlatformType.VEOSUserInterface == platformObject.ProvidedPlatformType)
+            {
+                this.SyncGroupManager.OnCreateVEOSPlatform(platformObject);
+            }
+
             // Create experiment nodes for MP members as well.
             IMPConfiguration mpministrator = platformObject as IMPConfiguration;
             if (mpministrator != null)

@@ -480,6 +480,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             if (addplatformProvider != null)
             {
               (addplatformProvider as AddPlatformProvider).SyncGroupManager.AddSyncGroup(null);
+              commandEventArgs.CommandHandled = true;
             }                 
             break;
           }
@@ -490,6 +491,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             if (addplatformProvider != null)
             {
               (addplatformProvider as AddPlatformProvider).SyncGroupManager.ConfigureSyncGroup(ref commandEventArgs);
+              commandEventArgs.CommandHandled = true;
             }
             break;
           }
@@ -500,6 +502,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             if (addplatformProvider != null)
             {
               (addplatformProvider as AddPlatformProvider).SyncGroupManager.DeleteSyncGroup(ref commandEventArgs);
+              commandEventArgs.CommandHandled = true;
             }
             break;
           }
@@ -510,6 +513,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             if (addplatformProvider != null)
             {
               (addplatformProvider as AddPlatformProvider).SyncGroupManager.RenameSyncGroup(ref commandEventArgs);
+              commandEventArgs.CommandHandled = true;
             }
             break;
           }

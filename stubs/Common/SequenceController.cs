@@ -307,6 +307,14 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
             return Run(CreateInitialContext()).Steps;
         }
 
+        /// <summary>Raises one step alone with a new context; returns whether the sequence would go on after it.</summary>
+        public bool RunStep(string step)
+        {
+            ICSCContext context = CreateInitialContext();
+            Raise(step, context, new CSCSequenceResult());
+            return context.ContinueSequence;
+        }
+
         /// <summary>
         /// Runs the steps in order. A step fails when a handler throws or sets ContinueSequence to
         /// false; then the rollbacks of the steps done before it run in reverse order (and the

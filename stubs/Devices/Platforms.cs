@@ -71,7 +71,8 @@ namespace torneTec.PlatformObjects.Devices
         public bool ModelIsExecutedInRealTimeEditable => true;
     }
 
-    /// <summary>A module platform: a group of member processors.</summary>
+    /// <summary>A module platform: a group of member processors; an experiment holds one.</summary>
+    [MaximumOfExperimentInstances(1)]
     public class GenericModulePlatform : DevicePlatform, IPlatformGroup, IPlatformGroupEvents, IMPConfiguration, IMultiprocessorPlatform
     {
         private readonly List<DevicePlatform> members = new List<DevicePlatform>();

@@ -19,6 +19,7 @@ namespace torneTec.Common.FeatureManager
         private const long SeekerObjectType = 1;
         private readonly Dictionary<string, IPlatformObject> platforms = new Dictionary<string, IPlatformObject>(StringComparer.OrdinalIgnoreCase);
         private readonly Dictionary<string, IPlatformObject> seekers = new Dictionary<string, IPlatformObject>();
+        private readonly Dictionary<PlatformFilter, object> collections = new Dictionary<PlatformFilter, object>();
         private readonly HostFeatureManager featureManager;
 
         /// <summary>Initializes the manager of the feature manager.</summary>
@@ -99,10 +100,14 @@ namespace torneTec.Common.FeatureManager
             return seekers.Values.FirstOrDefault(s => s.ProvidedPlatformType == platform?.ProvidedPlatformType) as IPlatformSeeker;
         }
 
-        /// <summary>Gives the automation collection of the platforms of the filter.</summary>
+        /// <summary>Gives the automation collection of the platforms of the filter, made on the first request and kept.</summary>
         public object GetPlatformObjects(PlatformFilter filter)
         {
-            return new torneTec.PlatformManagement.PlatformCollection(filter, featureManager);
+            if (!collections.TryGetValue(filter, out object collection))
+            {
+                collections[filter] = collection = new torneTec.PlatformManagement.PlatformCollection(filter, featureManager);
+            }
+            return collection;
         }
 
         /// <inheritdoc/>

@@ -84,8 +84,25 @@ namespace Host
             }
         }
 
-        /// <summary>Selects the list entry that contains the text, or else puts the text into the first text box.</summary>
+        /// <summary>Fills in each ";"-separated part: a part that is the text of a button presses it, any other is filled in.</summary>
         private static void Fill(Form form, string text)
+        {
+            foreach (string part in text.Split(';'))
+            {
+                Button button = Controls(form).OfType<Button>().FirstOrDefault(b => b.Visible && b.Enabled && part.Length > 0 && b.Text == part);
+                if (button != null)
+                {
+                    button.PerformClick();
+                }
+                else
+                {
+                    FillPart(form, part);
+                }
+            }
+        }
+
+        /// <summary>Selects the list entry that contains the text, or else puts the text into the first text box.</summary>
+        private static void FillPart(Form form, string text)
         {
             foreach (Control control in Controls(form).Where(c => c.Visible))
             {

@@ -80,7 +80,7 @@ namespace Host
                     output.WriteLine("Feature " + args[0] + " " + DSFeatureManager.IsFeatureEnabled(args[0]));
                     return true;
                 case "call":
-                    output.WriteLine(args[0] + "." + args[1] + ": " + Show(Call(FeatureManager.GetFeature(args[0]) ?? throw new ArgumentException("No feature " + args[0]), args[1], args.Skip(2).ToArray())));
+                    output.WriteLine(args[0] + "." + args[1] + ": " + Show(Call(CallTarget(args[0]), args[1], args.Skip(2).ToArray())));
                     return true;
             }
             return false;
@@ -176,21 +176,24 @@ namespace Host
                 ?? throw new ArgumentException("No navigator item " + name);
         }
 
-        /// <summary>Calls a public member of the object (or of an interface it implements) as an automation client does.</summary>
+        /// <summary>Calls a member of an interface the object implements (or else a public member) as an automation client does.</summary>
         private object Call(object target, string member, string[] args)
         {
             var type = target.GetType();
-            var candidates = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
-                .Concat(type.GetInterfaces().SelectMany(i => i.GetMethods()))
+            var candidates = type.GetInterfaces().SelectMany(i => i.GetMethods())
+                .Concat(type.GetMethods(BindingFlags.Public | BindingFlags.Instance))
                 .Where(m => m.Name == member || m.Name == "get_" + member)
-                .Where(m => m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
+                .Where(m => m.GetParameters().Count(p => !p.IsOptional && !p.IsOut) <= args.Length && m.GetParameters().Length >= args.Length)
                 .OrderBy(m => m.GetParameters().Length).ToList();
             MethodInfo method = candidates.FirstOrDefault() ?? throw new MissingMemberException(type.Name, member);
             ParameterInfo[] parameters = method.GetParameters();
-            object[] values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+            object[] values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.IsOut ? null : p.DefaultValue).ToArray();
             try
             {
-                return method.Invoke(target, values);
+                object result = method.Invoke(target, values);
+                // A method that answers through one out parameter gives that value.
+                ParameterInfo[] outs = parameters.Where(p => p.IsOut).ToArray();
+                return method.ReturnType == typeof(void) && outs.Length == 1 ? values[outs[0].Position] : result;
             }
             catch (TargetInvocationException ex)
             {
@@ -224,7 +227,11 @@ namespace Host
                 return ((IExperimentPlatformAccess)FeatureManager.GetFeature("AddPlatform")).GetPlatform(text)
                     ?? ((IPlatformObjectAccess)FeatureManager.PlatformObjectAccess).GetPlatformObject(text);
             }
-            return type == typeof(object) ? text : System.Convert.ChangeType(text, type.IsByRef ? type.GetElementType() : type);
+            if (type == typeof(object))
+            {
+                return int.TryParse(text, out int number) ? number : (object)text;
+            }
+            return System.Convert.ChangeType(text, type.IsByRef ? type.GetElementType() : type);
         }
 
         /// <summary>Prints a returned value: a platform by its names, a list or dictionary by its entries.</summary>
@@ -242,6 +249,13 @@ namespace Host
                     return "{" + string.Join("; ", dictionary.Keys.Cast<object>().Select(k => k + "=" + Show(dictionary[k]))) + "}";
                 case IEnumerable list:
                     return "[" + string.Join(", ", list.Cast<object>().Select(Show)) + "]";
+                case IEnumerator items:
+                    var shown = new List<string>();
+                    while (items.MoveNext())
+                    {
+                        shown.Add(Show(items.Current));
+                    }
+                    return "[" + string.Join(", ", shown) + "]";
                 default:
                     return value.ToString();
             }

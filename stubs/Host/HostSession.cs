@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using torneTec.CmnDSValueAccess;
 using torneTec.Common.FeatureManager;
 using torneTec.Common.MessageHandler;
@@ -90,6 +91,7 @@ namespace Host
             FeatureManager.AddFeature(PlatformManagementConstants.s_FeatureProviderProjectExperimentSupport, ProjectExperimentSupport);
             FeatureManager.LoadConfiguration();
             FeatureManager.Start();
+            FollowPlatformRenames();
             if (FeatureManager.GetFeature(PlatformManagementConstants.s_FeatureProviderGlobaleStateManager) is IGlobalStateProvider states)
             {
                 states.StateChanging += (s, e) =>
@@ -121,7 +123,7 @@ namespace Host
         /// <summary>Carries out one command; false for quit.</summary>
         public bool Execute(string line)
         {
-            string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] words = Regex.Matches(line, "\"([^\"]*)\"|\\S+").Cast<Match>().Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Value).ToArray();
             if (words.Length == 0)
             {
                 return true;
@@ -147,7 +149,8 @@ namespace Host
                     output.WriteLine("features | state <GlobalState> <value> | getstate <GlobalState> | notify <GlobalNotification> [p1 p2 p3] | veto on|off");
                     output.WriteLine("online on|off | measuring on|off | parse <container file> | filedialog <Application,Variables,Data> <directory> [pattern] [multi]");
                     output.WriteLine("experiment new <name> | experiment close | tree | command <id> | ui <id> | menu <item> [id] | remove <item> | select <item> | check <item> on|off");
-                    output.WriteLine("detect <PfmPlatformType> <name> [members] | devicemenu <name> [id] | answer ok|cancel|yes|no [text] | automation on|off | feature <flag> on|off | call <feature> <member> [args]");
+                    output.WriteLine("detect <PfmPlatformType> <name> [members] | devicemenu <name> [id] | answer ok|cancel|yes|no [text;button;...] | automation on|off | feature <flag> on|off");
+                    output.WriteLine("call <feature|PlatformObjectManager|SequenceController>[.member[:arg...]...] <member> [args]   (\"quoted words\" may hold blanks)");
                     output.WriteLine("sequences | valueaccess | messages | quit");
                     break;
                 case "features":

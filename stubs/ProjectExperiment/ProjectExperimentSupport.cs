@@ -579,7 +579,7 @@ namespace torneTec
                     return false;
                 }
             }
-            RemoveNavigatorItem(item);
+            Detach(item);
             return true;
         }
 
@@ -1012,6 +1012,17 @@ namespace torneTec
             {
                 return;
             }
+            // A platform item goes only when the subscribers agree, as when the user removes it.
+            if (item.Kind == HostNavigatorItemKind.Platform)
+            {
+                RequestRemove(item);
+                return;
+            }
+            Detach(item);
+        }
+
+        private void Detach(HostNavigatorItem item)
+        {
             item.Detach();
             if (item.Kind == HostNavigatorItemKind.Platform)
             {
@@ -1043,6 +1054,11 @@ namespace torneTec
             if (item != null && platformName != null)
             {
                 item.RestoreInfoDisplayNames[platformName] = displayName;
+                // An item that stands for the platform shows the name it is restored with.
+                if (item.Name == platformName)
+                {
+                    item.DisplayName = displayName;
+                }
             }
         }
 

@@ -70,9 +70,9 @@ namespace torneTec.PlatformManagement
 
     private void addPlatformProvider_PlatformAddedToExperiment(PlatformObjectEventArgs e)
     {
-      // Only direct additions are mirrored; events with other reasons leave the list untouched. A
-      // full reload is handled by AddAllPlatforms after an experiment load.
-      if (e.Reason == PlatformObjectEventArgs.EventReason.DirectAddition)
+      // Only direct additions (reason Added: the platform itself, not a member added to a group
+      // already there) are mirrored. A full reload is handled by AddAllPlatforms after an experiment load.
+      if (e.Reason == PlatformObjectEventArgs.EventReason.Added)
       {
         this.AddPlatformToList(e.PlatformObject);
       }
@@ -108,8 +108,8 @@ namespace torneTec.PlatformManagement
 
     private void addPlatformProvider_PlatformRemovedFromExperiment(PlatformObjectEventArgs e)
     {
-      // Only direct removals are mirrored, matching the addition handler.
-      if (e.Reason == PlatformObjectEventArgs.EventReason.DirectRemoval)
+      // Direct removals (reason RemovedFromExperiment, the one the provider raises) are mirrored.
+      if (e.Reason == PlatformObjectEventArgs.EventReason.RemovedFromExperiment)
       {
         this.RemovePlatformFromList(e.PlatformObject);
       }
