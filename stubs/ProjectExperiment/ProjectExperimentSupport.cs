@@ -583,7 +583,7 @@ namespace torneTec
                     return false;
                 }
             }
-            RemoveNavigatorItem(item);
+            Detach(item);
             return true;
         }
 
@@ -1016,6 +1016,17 @@ namespace torneTec
             {
                 return;
             }
+            // A platform item goes only when the subscribers agree, as when the user removes it.
+            if (item.Kind == HostNavigatorItemKind.Platform)
+            {
+                RequestRemove(item);
+                return;
+            }
+            Detach(item);
+        }
+
+        private void Detach(HostNavigatorItem item)
+        {
             item.Detach();
             if (item.Kind == HostNavigatorItemKind.Platform)
             {
@@ -1047,8 +1058,11 @@ namespace torneTec
             if (item != null && platformName != null)
             {
                 item.RestoreInfoDisplayNames[platformName] = displayName;
-                // A sync-group member is shown under the name its restore information gives the platform.
-                item.DisplayName = item.Kind == HostNavigatorItemKind.SyncGroupChild && item.Name == platformName ? displayName : item.DisplayName;
+                // An item that stands for the platform shows the name it is restored with.
+                if (item.Name == platformName)
+                {
+                    item.DisplayName = displayName;
+                }
             }
         }
 
