@@ -42,7 +42,7 @@ namespace Tests
                 string output = run.Run("detect SimGeneric Sim1", "detect SimGeneric Sim2", "experiment new E1", Platforms + "AddExistingPlatform Sim2",
                     Platforms + "AddExistingPlatform 0", Platforms + "AddExistingPlatform Sim2", Platforms + "GetEnumerator");
                 Assert.Contains("AddExistingPlatform: True\nCoordinator PlatformAdded Sim1", output.Replace("\r", string.Empty));
-                Assert.Contains("Error: Value does not fall within the expected range.", output);
+                Assert.Contains("Error: Platform is already in use", output);
                 Assert.Matches("GetEnumerator: \\[Sim2 \\([0-9a-f-]{36}\\), Sim1 \\([0-9a-f-]{36}\\)\\]", output);
             }
         }
@@ -56,7 +56,7 @@ namespace Tests
                     Platforms + "AddExistingWithCustomName Sim1 MySim", Platforms + "AddExistingWithCustomName Sim1 Other", Platforms + "Item MySim", "tree");
                 Assert.Contains("Error: Value does not fall within the expected range.", output);
                 Assert.Contains("AddExistingWithCustomName: True", output);
-                Assert.Contains("AddExistingWithCustomName: False", output);
+                Assert.Contains("Error: Platform is already in use", output);
                 Assert.Contains("Item: Sim1 (MySim)", output);
                 Assert.Contains("[Platform] MySim \"Sim1\"", output);
             }
