@@ -223,7 +223,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
             else if( (int)Commands.MNU_STOP_ONLINECALIBRATION == e.CommandID) {
             
                 // call method
-                ((IOnlineCalibrationProvider)this).StopMeasurement(e.PlatformObject);
+                ((IOnlineCalibrationProvider)this).StopOnlineCalibration(e.PlatformObject);
                 e.CommandHandled = true;
             }
         }

@@ -29,10 +29,10 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         OnlineEx = 9,
         /// <summary>Measuring (extended).</summary>
         MeasuringEx = 10,
-        /// <summary>Online state (a BoolState).</summary>
-        OnlineState = 11,
-        /// <summary>Measurement state (a MeasureState).</summary>
-        MeasurementState = 12,
+        /// <summary>Online state (a BoolState; other name of Online).</summary>
+        OnlineState = Online,
+        /// <summary>Measurement state (a MeasureState; other name of Measuring).</summary>
+        MeasurementState = Measuring,
         /// <summary>Measuring (other name).</summary>
         Measurement = Measuring,
         /// <summary>A measurement is being prepared.</summary>

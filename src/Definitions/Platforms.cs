@@ -66,7 +66,9 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
     }
 
     /// <summary>
-    /// Which platforms an access returns; the values are flags and may be combined.
+    /// Which platforms an access returns; the values are flags and may be combined. The access
+    /// filters only on the experiment (AddPlatformProvider.GetPlatforms), and its events carry the
+    /// experiment scope, so the narrower scopes are the experiment scope.
     /// </summary>
     [Flags]
     public enum ExperimentPlatformAccessScope
@@ -76,23 +78,23 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         /// <summary>The platforms of the experiment.</summary>
         Experiment = 0x0001,
         /// <summary>The hardware platforms.</summary>
-        Hardware = 0x0002,
+        Hardware = Experiment,
         /// <summary>The items of hardware containers.</summary>
-        HardwareContainerItems = 0x0004,
+        HardwareContainerItems = Experiment,
         /// <summary>The platforms without hierarchy.</summary>
-        FlatPlatforms = 0x0008,
+        FlatPlatforms = Experiment,
         /// <summary>The online platforms.</summary>
-        Online = 0x0010,
+        Online = Experiment,
         /// <summary>The main platforms.</summary>
-        Main = 0x0020,
+        Main = Experiment,
         /// <summary>The available platforms.</summary>
-        Available = 0x0040,
+        Available = Experiment,
         /// <summary>The active platforms.</summary>
-        Active = 0x0080,
+        Active = Experiment,
         /// <summary>The root platforms of the experiment tree.</summary>
-        Root = 0x0100,
+        Root = Experiment,
         /// <summary>The platforms no sequence supervises.</summary>
-        UnSupervised = 0x0200,
+        UnSupervised = Experiment,
         /// <summary>All platforms.</summary>
         All = 0x0FFF,
         /// <summary>All platform objects, platforms and other objects.</summary>

@@ -151,10 +151,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 {
                     cscSequenceEventsLoadExperiment.PreLoadExperiment -= SequenceLoadExperiment_PreLoadExperiment;
                     cscSequenceEventsLoadExperiment.LoadExperiment -= SequenceLoadExperiment_LoadExperiment;
-                    // LoadExperimentInitializePlatforms is served by
-                    // SequenceLoadExperiment_NotifyPlatforms, so the event name and the handler
-                    // name differ on purpose.
-                    cscSequenceEventsLoadExperiment.LoadExperimentInitializePlatforms -= SequenceLoadExperiment_NotifyPlatforms;
+                    cscSequenceEventsLoadExperiment.LoadExperimentNotifyPlatforms -= SequenceLoadExperiment_NotifyPlatforms;
                 }
                 var cscSequenceEventsCloseExperiment = sccProvider.GetSequence(torneTec.ControlDeskSequenceController.Enums.SequenceTypes.CloseExperiment) as torneTec.ControlDeskSequenceController.Interfaces.ICSCSequenceEventsCloseExperiment;
                 if (cscSequenceEventsCloseExperiment != null)
@@ -176,6 +173,17 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     cscSequenceEventsCloseProject.PreCloseProject -= SequenceCloseProject_PreCloseProject;
                     cscSequenceEventsCloseProject.CloseProject -= SequenceCloseProject_CloseProject;
                     cscSequenceEventsCloseProject.PostCloseProject -= SequenceCloseProject_PostCloseProject;
+                }
+                var cscSequenceEventsStartDelayedAdjustment = sccProvider.GetSequence(torneTec.ControlDeskSequenceController.Enums.SequenceTypes.StartDelayedAdjustment) as torneTec.ControlDeskSequenceController.Interfaces.ICSCSequenceEventsStartDelayedAdjustment;
+                if (cscSequenceEventsStartDelayedAdjustment != null)
+                {
+                    cscSequenceEventsStartDelayedAdjustment.StartDelayedAdjustment -= SequenceStartDelayedAdjustment_StartDelayedAdjustment;
+                }
+                var cscSequenceEventsStopDelayedAdjustment = sccProvider.GetSequence(torneTec.ControlDeskSequenceController.Enums.SequenceTypes.StopDelayedAdjustment) as torneTec.ControlDeskSequenceController.Interfaces.ICSCSequenceEventsStopDelayedAdjustment;
+                if (cscSequenceEventsStopDelayedAdjustment != null)
+                {
+                    cscSequenceEventsStopDelayedAdjustment.StopDelayedAdjustment -= SequenceStopDelayedAdjustment_StopDelayedAdjustment;
+                    cscSequenceEventsStopDelayedAdjustment.FinalizeDelayedAdjustment -= SequenceStopDelayedAdjustment_FinalizeDelayedAdjustment;
                 }
                 var cscSequenceEventsstartInternalDelayedAdjustment = sccProvider.GetSequence(torneTec.ControlDeskSequenceController.Enums.SequenceTypes.InternalDelayedAdjustmentStart) as torneTec.ControlDeskSequenceController.Interfaces.ICSCSequenceEventsStartInternalDelayedAdjustment;
                 if (cscSequenceEventsstartInternalDelayedAdjustment != null)

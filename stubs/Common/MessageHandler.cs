@@ -380,6 +380,16 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
         public HostMessageWrapper(string component, int subModuleNumber, string moduleName)
         {
             Component = component;
+            ModuleName = moduleName;
+        }
+
+        /// <summary>Gets the module whose name the messages carry when they name none.</summary>
+        public string ModuleName { get; }
+
+        private BaseMessage Stamp(BaseMessage message)
+        {
+            message.ModuleName = message.ModuleName ?? ModuleName;
+            return message;
         }
 
         /// <summary>Gets the component.</summary>
@@ -388,13 +398,13 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
         /// <inheritdoc/>
         public void SubmitAndForget(BaseMessage message)
         {
-            MessageLog.Submit(message);
+            MessageLog.Submit(Stamp(message));
         }
 
         /// <inheritdoc/>
         public object Submit(BaseMessage message)
         {
-            return MessageLog.Ask(message);
+            return MessageLog.Ask(Stamp(message));
         }
 
         /// <inheritdoc/>
@@ -408,13 +418,13 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
         /// <inheritdoc/>
         public IContext CreateContext(BaseMessage message)
         {
-            return new Context(message, false);
+            return new Context(Stamp(message), false);
         }
 
         /// <inheritdoc/>
         public IContext CreateLazyContext(BaseMessage message)
         {
-            return new Context(message, true);
+            return new Context(Stamp(message), true);
         }
     }
 }

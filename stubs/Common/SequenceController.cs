@@ -236,7 +236,7 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
             { SequenceTypes.CloseProject, new[] { "PreCloseProject", "CloseProject", "PostCloseProject" } },
             { SequenceTypes.StartGlobalOnlineCalibration, new[] { "AnnounceGlobalOnlineCalibrationStarting", "PrepareGlobalOnlineCalibrationStart", "StartOnlineCalibrationOnPlatforms", "FinalizeGlobalOnlineCalibrationStart" } },
             { SequenceTypes.StopGlobalOnlineCalibration, new[] { "StopOnlineCalibrationOnPlatforms", "FinalizeGlobalOnlineCalibrationStop" } },
-            { SequenceTypes.StartLocalOnlineCalibration, new[] { "PrepareLocalOnlineCalibrationStart", "EnsurePlatformConnection", "CheckOnlineState", "ActivateCalibration", "PerformMemorySynchronization", "SynchronizeClocks", "DisplayOnlineCalibrationStartSuccess", "FinalizeLocalOnlineCalibrationStart" } },
+            { SequenceTypes.StartLocalOnlineCalibration, new[] { "PrepareLocalOnlineCalibrationStart", "EnsurePlatformConnection", "ActivateCalibration", "PerformMemorySynchronization", "CheckOnlineState", "SynchronizeClocks", "DisplayOnlineCalibrationStartSuccess", "FinalizeLocalOnlineCalibrationStart" } },
             { SequenceTypes.StopLocalOnlineCalibration, new[] { "PrepareLocalOnlineCalibrationStop", "DeactivateCalibration", "FinalizeLocalOnlineCalibrationStop" } },
             { SequenceTypes.StartGlobalMeasurement, new[] { "AnnounceGlobalMeasurementStarting", "PrepareGlobalMeasurementStart", "StartMeasurementOnPlatforms", "StartDataCollectionTimer" } },
             { SequenceTypes.StopGlobalMeasurement, new[] { "StopMeasurementOnPlatforms", "StopDataCollectionTimer" } },
@@ -361,6 +361,7 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
             finally
             {
                 Controller?.Leave(context, result.Success);
+                Controller?.Log?.Invoke("Sequence " + SequenceType + ": " + (result.Success ? "done" : "failed") + " (" + string.Join(", ", result.Steps) + ")" + (result.Error == null ? string.Empty : ": " + result.Error.GetType().Name + " " + result.Error.Message));
             }
             return result;
         }
@@ -433,6 +434,9 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
 
         /// <inheritdoc/>
         public ICSCContext CurrentContext => running.Count > 0 ? running.Peek() : null;
+
+        /// <summary>Gets or sets what receives a line for each sequence run: its result and the steps that had handlers.</summary>
+        public Action<string> Log { get; set; }
 
         /// <summary>Describes the steps of all sequences that have handlers.</summary>
         public IEnumerable<string> Describe()

@@ -1,5 +1,5 @@
 // Stand-in for the host's common data types library: the string and object collections
-// (StringsClass, UnknownsClass) the plug-in creates and hands to the host.
+// (StringsClass, LongsClass, UnknownsClass) the plug-in and the host hand to each other.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -62,6 +62,29 @@ namespace torneTec.Common.DataTypes
         {
             return GetEnumerator();
         }
+    }
+
+    /// <summary>The host's number collection.</summary>
+    public class LongsClass : ILongs
+    {
+        private readonly List<int> items;
+
+        /// <summary>Initializes the collection with the numbers.</summary>
+        public LongsClass(IEnumerable<int> items)
+        {
+            this.items = new List<int>(items);
+        }
+
+        /// <inheritdoc/>
+        public int Count => items.Count;
+
+        /// <inheritdoc/>
+        public int Item(int index) => items[index];
+
+        /// <inheritdoc/>
+        public IEnumerator<int> GetEnumerator() => items.GetEnumerator();
+
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     /// <summary>A collection of objects.</summary>

@@ -396,7 +396,8 @@ namespace DevExpress.XtraTreeList.Nodes
         /// <summary>Gets or sets the image shown when the node is focused.</summary>
         public int SelectImageIndex { get; set; } = -1;
 
-        internal List<TreeListNode> Nodes { get; } = new List<TreeListNode>();
+        /// <summary>Gets the child nodes.</summary>
+        public List<TreeListNode> Nodes { get; } = new List<TreeListNode>();
 
         internal int Level { get; }
 

@@ -10,6 +10,7 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using torneTec.Common.InterfaceDefinitions.DeviceInterfacesEnums;
 using torneTec.Common.InterfaceDefinitions.DeviceInterfacesLib;
+using torneTec.Common.MessageHandler;
 using torneTec.Common.Serialization;
 using torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer;
 using torneTec.ControlDesk.Devices.Application;
@@ -17,6 +18,8 @@ using torneTec.ControlDesk.Devices.Prerequisites;
 using torneTec.ControlDesk.Devices.Raster;
 using torneTec.ControlDesk.Devices.VariableDescription;
 using torneTec.ControlDesk.VariablesManagementInterfaces.Model;
+using torneTec.ControlDesk.StateChanges;
+using torneTec.ControlDeskSequenceController.Interfaces;
 using torneTec.ControlDeskSequenceController.Interfaces.Context;
 using torneTec.InterfaceDefinitions.CDNGPlatformManagement;
 using torneTec.InterfaceDefinitions.PlatformManagement;
@@ -34,10 +37,12 @@ namespace torneTec.PlatformObjects.Devices
         IPlatformCalibration, IPlatformAssignment, IPlatformAssignment2, IPlatformRegister, IAssignedPlatform, IPlatformSerialization,
         IPlatformSyncGroupMember, IPlatformVerification, IPrepareCalibrationMeasurement, ISupportMeasurementOnly, ILicenseCheck,
         IRasterServiceProvider, ISupportTransportLayerSwitch, ISupportingCleanUpOnDeleteVariableDescription,
-        _Device, IDeviceState, INavigatorNodes, INavigatorNodes2, IDeviceProperties, IDeviceProperties2, IDevicePrerequisites
+        _Device, IDeviceState, INavigatorNodes, INavigatorNodes2, IDeviceProperties, IDeviceProperties2, IDevicePrerequisites,
+        IDelayedAdjustmentStateChanges
     {
-        // Calibration memory: page 1 is the working page (type 0), page 2 the reference page (type 1).
-        private const int ActivateCommand = 1, UploadCommand = 2, DownloadCommand = 3;
+        // Calibration memory: page 1 is the working page (type 0), page 2 the reference page (type 1); the ECU keeps
+        // what it was flashed with ("E") until an upload or download makes it match the data set.
+        private const int ActivateCommand = 1, UploadCommand = 2, DownloadCommand = 3, LicenceRefused = 9135;
         private static readonly string[] PageNames = { "WorkingPage", "ReferencePage" };
         private static int lastDeviceId;
 
@@ -47,7 +52,7 @@ namespace torneTec.PlatformObjects.Devices
         private readonly Dictionary<PlatformStates, object> states = new Dictionary<PlatformStates, object>();
         private readonly Dictionary<int, object> nodeAttributes = new Dictionary<int, object>();
         private readonly Dictionary<IVDVariableDescription, IRasterService> rasterServices = new Dictionary<IVDVariableDescription, IRasterService>();
-        private readonly string[] dataSetChecksums = { "0", "0" }, ecuChecksums = { "0", "0" };
+        private readonly string[] dataSetChecksums = { "0", "0" }, ecuChecksums = { "E", "E" };
         private readonly List<string[]> memoryImages = new List<string[]>();
         private readonly List<MenuEntry> menu = new List<MenuEntry>();
         private IFeatureManager featureManager;
@@ -355,12 +360,22 @@ namespace torneTec.PlatformObjects.Devices
                 PlatformOnlineCalibrationStarting?.Invoke(this, EventArgs.Empty);
                 if (!connected || !IsLicenseValidForOnlineTransition)
                 {
+                    Refused("online calibration");
                     PlatformOnlineCalibrationStartingFailed?.Invoke(this, EventArgs.Empty);
                     return;
                 }
                 calibration = PlatformCalibrationState.Calibrated;
                 PlatformOnlineCalibrationStarted?.Invoke(this, EventArgs.Empty);
                 EnablePlatformEditableChanged?.Invoke(this, new EnablePlatformEventArgs(this));
+            }
+        }
+
+        // A connected device reports that its licence refuses the transition.
+        private void Refused(string transition)
+        {
+            if (connected)
+            {
+                MessageLog.Submit(new BaseMessage(LicenceRefused, Severity.Warning, "{0}: the licence refuses the {1}.", PoDisplayName, transition) { ModuleName = PoDisplayName });
             }
         }
 
@@ -378,7 +393,7 @@ namespace torneTec.PlatformObjects.Devices
         void IPlatformCalibration.Download() => ExecuteMemoryCommand(DownloadCommand, -1);
         void IPlatformCalibration.ExecuteCalibrationMemoryCmd(int commandId, int pageType) => ExecuteMemoryCommand(commandId, pageType);
 
-        // Activate makes the page of the type active; Upload copies the ECU into the data set, Download the other way (-1: every page).
+        // Activate makes the page of the type active; Upload copies the ECU into the data set, Download the other way (-1: every page); the device tells the host.
         private void ExecuteMemoryCommand(int commandId, int pageType)
         {
             for (int page = 0; page < PageNames.Length; page++)
@@ -388,6 +403,7 @@ namespace torneTec.PlatformObjects.Devices
                     activePage = commandId == ActivateCommand ? page + 1 : activePage;
                     dataSetChecksums[page] = commandId == UploadCommand ? ecuChecksums[page] : dataSetChecksums[page];
                     ecuChecksums[page] = commandId == DownloadCommand ? dataSetChecksums[page] : ecuChecksums[page];
+                    Tell((commandId == ActivateCommand ? "Activate " : commandId == UploadCommand ? "Upload " : commandId == DownloadCommand ? "Download " : "Skip ") + PageNames[page]);
                 }
             }
         }
@@ -465,6 +481,7 @@ namespace torneTec.PlatformObjects.Devices
         {
             if (!connected || !IsLicenseValidForOnlineTransition)
             {
+                Refused("measurement");
                 PlatformMeasurementStartingFailed?.Invoke(this, EventArgs.Empty);
                 return;
             }
@@ -522,11 +539,27 @@ namespace torneTec.PlatformObjects.Devices
                 : (object)0;
         }
 
-        // Global state changes and notifications leave the device as it is; a notification succeeds (0).
-        void IDeviceState.PreNotifyGlobalState(int stateId, int newValue, int oldValue, object param1, object param2, object param3) { }
-        void IDeviceState.NotifyGlobalState(int stateId, int newValue, int oldValue, object param1, object param2, object param3) { }
-        void IDeviceState.PostNotifyGlobalState(int stateId, int newValue, int oldValue, object param1, object param2, object param3) { }
-        int IDeviceState.PerformGlobalNotification(int globalState, object param1, object param2, object param3) => 0;
+        // Global state changes and notifications leave the device as it is; it tells the host what it was told. A notification succeeds (0).
+        void IDeviceState.PreNotifyGlobalState(int stateId, int newValue, int oldValue, object param1, object param2, object param3) => Told("PreNotifyGlobalState", stateId, oldValue, newValue);
+        void IDeviceState.NotifyGlobalState(int stateId, int newValue, int oldValue, object param1, object param2, object param3) => Told("NotifyGlobalState", stateId, oldValue, newValue);
+        void IDeviceState.PostNotifyGlobalState(int stateId, int newValue, int oldValue, object param1, object param2, object param3) => Told("PostNotifyGlobalState", stateId, oldValue, newValue);
+        int IDeviceState.PerformGlobalNotification(int globalState, object param1, object param2, object param3)
+        {
+            Tell("PerformGlobalNotification " + globalState + " " + string.Join(",", param1, param2, param3));
+            return 0;
+        }
+
+        // The device holds back its adjustments while a delayed adjustment runs; it tells the host of each step.
+        void IDelayedAdjustmentStateChanges.StartDelayedAdjustment(ICSCContext context) => Tell("StartDelayedAdjustment");
+        void IDelayedAdjustmentStateChanges.StopDelayedAdjustment(ICSCContext context) => Tell("StopDelayedAdjustment");
+        void IDelayedAdjustmentStateChanges.CleanupDelayedAdjustment(ICSCContext context) => Tell("CleanupDelayedAdjustment");
+        void IDelayedAdjustmentStateChanges.StartInternalDelayedAdjustment(ICSCContext context) => Tell("StartInternalDelayedAdjustment");
+        void IDelayedAdjustmentStateChanges.StopInternalDelayedAdjustment(ICSCContext context) => Tell("StopInternalDelayedAdjustment");
+        void IDelayedAdjustmentStateChanges.CleanupInternalDelayedAdjustment(ICSCContext context) => Tell("CleanupInternalDelayedAdjustment");
+
+        private void Told(string call, int stateId, int oldValue, int newValue) => Tell(call + " " + (GlobalState)stateId + " " + oldValue + " -> " + newValue);
+
+        private void Tell(string what) => HostDevices.Log?.Invoke("Device " + PoDisplayName + ": " + what);
         void INavigatorNodes.GetNodeTreeIcon(string nodeType, out int icon) => icon = TreeIcon;
         void INavigatorNodes.GetNodeStateOverlay(string nodeType, out int stateOverlay) => stateOverlay = StateOverlay;
         void INavigatorNodes.SetNodeAttribute(string nodeType, int subNodeId, object value) => nodeAttributes[subNodeId] = value;
@@ -616,11 +649,23 @@ namespace torneTec.PlatformObjects.Devices
         /// <inheritdoc/>
         public event EventHandler<EventArgs> PlatformOnlineCalibrationStarted, PlatformOnlineCalibrationStarting, PlatformOnlineCalibrationStartingFailed, PlatformOnlineCalibrationStopped;
 
-        /// <summary>The measurement events; the device loses no data in memory, so the data loss events are never raised.</summary>
+        /// <summary>The measurement events; the data loss events come only when the hardware loses data (LoseData).</summary>
         public event EventHandler PlatformMeasurementStarted, PlatformMeasurementStarting, PlatformMeasurementStartingFailed, PlatformMeasurementStopped, PlatformMeasurementDataLost;
 
-        /// <summary>Never raised: the device loses no data in memory.</summary>
+        /// <summary>Raised when the hardware loses data (LoseData).</summary>
         public event MeasurementEventHandler PlatformMeasurementDataLossDetected;
+
+        /// <summary>The hardware loses measurement data at the time stamp: the device reports the loss and that it detected it.</summary>
+        public void LoseData(double timestamp)
+        {
+            PlatformMeasurementDataLost?.Invoke(this, EventArgs.Empty);
+            PlatformMeasurementDataLossDetected?.Invoke(this, new DataLoss { Timestamp = timestamp });
+        }
+
+        private sealed class DataLoss : IMeasurementEventArgs
+        {
+            public double Timestamp { get; set; }
+        }
 
         /// <inheritdoc/>
         public event EventHandler<EnablePlatformEventArgs> EnablePlatformChanged, EnablePlatformEditableChanged;

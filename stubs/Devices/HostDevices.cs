@@ -16,6 +16,9 @@ namespace torneTec.PlatformObjects.Devices
     /// <summary>The devices the host detects.</summary>
     public static class HostDevices
     {
+        /// <summary>Gets or sets what receives the global states and notifications the devices are told of.</summary>
+        public static Action<string> Log { get; set; }
+
         /// <summary>
         /// Makes the host's platform types known: the supported platforms ({licence, description,
         /// category, class}) and a seeker for each type that has one.

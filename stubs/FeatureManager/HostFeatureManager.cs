@@ -180,7 +180,7 @@ namespace torneTec.Common.FeatureManager
 
         /// <summary>
         /// Raises OnConnect and OnConnectToOtherComponents, verifies the configuration of each
-        /// provider (logging failures) and raises OnStartupCompleted.
+        /// provider (logging failures), raises OnStartupCompleted and OnInsertGUIElements.
         /// </summary>
         public void Start()
         {
@@ -196,6 +196,7 @@ namespace torneTec.Common.FeatureManager
                 }
             }
             Raise(nameof(OnStartupCompleted), OnStartupCompleted);
+            InsertGUIElements();
         }
 
         /// <inheritdoc/>
@@ -204,11 +205,12 @@ namespace torneTec.Common.FeatureManager
             return ObjectFactory.CreateFromQualifiedName<T>(typeName, silent, args);
         }
 
-        /// <summary>Raises OnStartShutDown, OnRemoveComponentConnections and OnDisconnect, then disposes the providers.</summary>
+        /// <summary>Raises OnStartShutDown, OnRemoveComponentConnections, OnRemoveGUIElements and OnDisconnect, then disposes the providers.</summary>
         public void ShutDown()
         {
             Raise(nameof(OnStartShutDown), OnStartShutDown);
             Raise(nameof(OnRemoveComponentConnections), OnRemoveComponentConnections);
+            RemoveGUIElements();
             Raise(nameof(OnDisconnect), OnDisconnect);
             foreach (var provider in Enumerable.Reverse(providers).ToList())
             {

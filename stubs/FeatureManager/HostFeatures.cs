@@ -182,10 +182,14 @@ namespace torneTec.Common.FeatureManager
         /// <summary>Gets the bookmarks set: caption and description.</summary>
         public List<string> Bookmarks { get; } = new List<string>();
 
+        /// <summary>Gets or sets what receives each bookmark set.</summary>
+        public Action<string> Log { get; set; }
+
         /// <inheritdoc/>
         public void SetBookmark(string caption, string description, int kind, object timestamp)
         {
             Bookmarks.Add(caption + ": " + description);
+            Log?.Invoke("Bookmark " + kind + " at " + timestamp + ": " + caption + ": " + description);
         }
     }
 }

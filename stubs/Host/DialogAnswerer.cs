@@ -118,7 +118,7 @@ namespace Host
             return false;
         }
 
-        /// <summary>The texts the form shows: labels, text boxes, list entries (the selected one marked) and check boxes.</summary>
+        /// <summary>The texts the form shows: labels, text boxes, list entries (the selected one marked), list view and tree rows and check boxes.</summary>
         private static IEnumerable<string> Describe(Form form)
         {
             foreach (Control control in Controls(form).Where(c => c.Visible))
@@ -131,6 +131,12 @@ namespace Host
                     case ComboBox combo:
                         yield return string.Join(", ", combo.Items.Cast<object>().Select((x, i) => (combo.SelectedIndex == i ? "*" : string.Empty) + x));
                         break;
+                    case DevExpress.XtraTreeList.TreeList tree:
+                        yield return string.Join(", ", Rows(tree.Nodes).Select(x => string.Join(" / ", tree.Columns.Select(c => x.GetValue(c.FieldName)))));
+                        break;
+                    case ListView view:
+                        yield return string.Join(", ", view.Items.Cast<ListViewItem>().Select(x => string.Join(" / ", x.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(y => y.Text))));
+                        break;
                     case CheckBox check:
                         yield return (check.Checked ? "[x] " : "[ ] ") + check.Text;
                         break;
@@ -142,6 +148,11 @@ namespace Host
                         break;
                 }
             }
+        }
+
+        private static IEnumerable<DevExpress.XtraTreeList.Nodes.TreeListNode> Rows(IEnumerable<DevExpress.XtraTreeList.Nodes.TreeListNode> nodes)
+        {
+            return nodes.SelectMany(x => new[] { x }.Concat(Rows(x.Nodes)));
         }
 
         private static IEnumerable<Control> Controls(Control parent)

@@ -83,7 +83,7 @@ namespace Host
                     output.WriteLine(args[0] + "." + args[1] + ": " + Show(Call(FeatureManager.GetFeature(args[0]) ?? throw new ArgumentException("No feature " + args[0]), args[1], args.Skip(2).ToArray())));
                     return true;
             }
-            return false;
+            return ExecuteOnline(command, args);
         }
 
         /// <summary>Opens a new experiment or closes the active one through the host's sequences.</summary>
@@ -176,7 +176,7 @@ namespace Host
                 ?? throw new ArgumentException("No navigator item " + name);
         }
 
-        /// <summary>Calls a public member of the object (or of an interface it implements) as an automation client does.</summary>
+        /// <summary>Calls a public member of the object (or of an interface it implements) as an automation client does; with out or ref parameters the result is followed by their values.</summary>
         private object Call(object target, string member, string[] args)
         {
             var type = target.GetType();
@@ -190,7 +190,8 @@ namespace Host
             object[] values = parameters.Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
             try
             {
-                return method.Invoke(target, values);
+                object result = method.Invoke(target, values);
+                return parameters.Any(p => p.ParameterType.IsByRef) ? new[] { result }.Concat(values.Where((v, i) => parameters[i].ParameterType.IsByRef)).ToArray() : result;
             }
             catch (TargetInvocationException ex)
             {
@@ -198,12 +199,35 @@ namespace Host
             }
         }
 
-        /// <summary>Converts a typed argument to the parameter type: text, number, bool, enum name, platform name, comma list.</summary>
+        /// <summary>
+        /// Converts a typed argument to the parameter type: text, number, bool, enum name, platform name (also for an
+        /// object parameter), comma list; "strings:a,b" and "longs:1,2" give the host's string and number collections; a
+        /// dictionary parameter gets the host's verification information (context and message wrapper).
+        /// </summary>
         private object Convert(string text, Type type)
         {
             if (text == "null")
             {
                 return null;
+            }
+            if (text.StartsWith("strings:", StringComparison.OrdinalIgnoreCase))
+            {
+                var strings = new torneTec.Common.DataTypes.StringsClass();
+                text.Substring(8).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList().ForEach(strings.Add);
+                return strings;
+            }
+            if (text.StartsWith("longs:", StringComparison.OrdinalIgnoreCase))
+            {
+                return new torneTec.Common.DataTypes.LongsClass(text.Substring(6).Split(',').Select(int.Parse));
+            }
+            if (type == typeof(IDictionary<string, object>))
+            {
+                // The verification information the host hands over: its context, headed by the text, and its message wrapper.
+                return new Dictionary<string, object>
+                {
+                    ["ContextMessage"] = new torneTec.PlatformManagement.Foundation.Utils.TLSExtendedContext(new BaseMessage(0, Severity.Info, text)),
+                    ["TLSMessageWrapper"] = new torneTec.Common.MessageHandler.MessageWrapper.TLSMessageWrapper("Host", 0, text),
+                };
             }
             if (type.IsArray)
             {
@@ -224,7 +248,8 @@ namespace Host
                 return ((IExperimentPlatformAccess)FeatureManager.GetFeature("AddPlatform")).GetPlatform(text)
                     ?? ((IPlatformObjectAccess)FeatureManager.PlatformObjectAccess).GetPlatformObject(text);
             }
-            return type == typeof(object) ? text : System.Convert.ChangeType(text, type.IsByRef ? type.GetElementType() : type);
+            return type == typeof(object) ? ((IExperimentPlatformAccess)FeatureManager.GetFeature("AddPlatform")).GetPlatform(text) ?? (object)text
+                : System.Convert.ChangeType(text, type.IsByRef ? type.GetElementType() : type);
         }
 
         /// <summary>Prints a returned value: a platform by its names, a list or dictionary by its entries.</summary>

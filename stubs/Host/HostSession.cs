@@ -59,7 +59,10 @@ namespace Host
             MessageLog.Submitted += OnMessage;
             MessageLog.Answered += OnAnswered;
             MessageLog.Answers.Clear();
+            torneTec.Common.Automation.AutomationFlag.IsAutomated = false;
             answerer = new DialogAnswerer(output);
+            SequenceController.Log = output.WriteLine;
+            torneTec.PlatformObjects.Devices.HostDevices.Log = output.WriteLine;
             FeatureManager = new HostFeatureManager(output.WriteLine);
             torneTec.PlatformObjects.Devices.HostDevices.Install(FeatureManager);
             DSFeatureManager.SetFeatureValue("PlatformManagement.ConfigurePlatforms", true);
@@ -75,7 +78,7 @@ namespace Host
             Register(new HostComponentServices(), typeof(IComponentServices));
             Register(new SettingsStore(), typeof(IReadSettings));
             Register(new HostPlatformSystemProvider(), typeof(IPlatformSystemProvider));
-            Register(new HostBookmarkManager(), typeof(IDSMeasurementBookmarkManager));
+            Register(new HostBookmarkManager { Log = output.WriteLine }, typeof(IDSMeasurementBookmarkManager));
             Register(FeatureManager.PlatformObjectAccess, typeof(IPlatformObjectAccess));
             FeatureManager.AddFeature("PlatformIcons", new HostPlatformIcons());
             FeatureManager.AddFeature("ProgressbarProvider", new HostProgressProvider());
@@ -148,7 +151,7 @@ namespace Host
                     output.WriteLine("online on|off | measuring on|off | parse <container file> | filedialog <Application,Variables,Data> <directory> [pattern] [multi]");
                     output.WriteLine("experiment new <name> | experiment close | tree | command <id> | ui <id> | menu <item> [id] | remove <item> | select <item> | check <item> on|off");
                     output.WriteLine("detect <PfmPlatformType> <name> [members] | devicemenu <name> [id] | answer ok|cancel|yes|no [text] | automation on|off | feature <flag> on|off | call <feature> <member> [args]");
-                    output.WriteLine("sequences | valueaccess | messages | quit");
+                    output.WriteLine("sequences | valueaccess | messages | watch <feature> | quit");
                     break;
                 case "features":
                     foreach (var feature in FeatureManager.Providers)
