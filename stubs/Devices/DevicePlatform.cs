@@ -1,7 +1,8 @@
 // Stand-in for the host's devices: one plain platform object that keeps its state in memory (names,
 // connection, plug state, enable state, properties, assignment, calibration memory, measurement,
-// variable description, menu entries) and raises its events when that state changes. The classes
-// named in the platform-types configuration derive from it.
+// variable description, menu entries) and raises its events when that state changes; it reports a
+// licence refusal and tells the host (HostDevices.Log) the global states, notifications, delayed
+// adjustment steps and memory commands it gets. The classes named in the platform-types configuration derive from it.
 using System;
 using System.Collections.Generic;
 using System.IO;
