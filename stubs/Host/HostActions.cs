@@ -87,7 +87,7 @@ namespace Host
                     output.WriteLine(args[0] + "." + args[1] + ": " + Show(Call(CallTarget(args[0]), args[1], args.Skip(2).ToArray())));
                     return true;
             }
-            return ExecutePlatform(command, args);
+            return ExecutePlatform(command, args) || ExecuteOnline(command, args);
         }
 
         /// <summary>Opens a new experiment or closes the active one through the host's sequences.</summary>
@@ -180,7 +180,7 @@ namespace Host
                 ?? throw new ArgumentException("No navigator item " + name);
         }
 
-        /// <summary>Calls a member of an interface the object implements (or else a public member) as an automation client does.</summary>
+        /// <summary>Calls a public member of the object (or of an interface it implements) as an automation client does; with out or ref parameters the result is followed by their values.</summary>
         private object Call(object target, string member, string[] args)
         {
             var type = target.GetType();
@@ -195,9 +195,12 @@ namespace Host
             try
             {
                 object result = method.Invoke(target, values);
-                // A method that answers through one out parameter gives that value.
-                ParameterInfo[] outs = method.GetParameters().Where(p => p.IsOut).ToArray();
-                return method.ReturnType == typeof(void) && outs.Length == 1 ? values[outs[0].Position] : result;
+                // A method that answers through one out parameter gives that value; with more out or ref
+                // parameters the result is followed by their values.
+                ParameterInfo[] parameters = method.GetParameters();
+                ParameterInfo[] outs = parameters.Where(p => p.IsOut).ToArray();
+                return method.ReturnType == typeof(void) && outs.Length == 1 ? values[outs[0].Position]
+                    : parameters.Any(p => p.ParameterType.IsByRef) ? new[] { result }.Concat(values.Where((v, i) => parameters[i].ParameterType.IsByRef)).ToArray() : result;
             }
             catch (TargetInvocationException ex)
             {
@@ -218,12 +221,35 @@ namespace Host
             }
         }
 
-        /// <summary>Converts a typed argument to the parameter type: text, number, bool, enum name, platform name, comma list.</summary>
+        /// <summary>
+        /// Converts a typed argument to the parameter type: text, number, bool, enum name, platform name (also for an
+        /// object parameter), comma list; "strings:a,b" and "longs:1,2" give the host's string and number collections; a
+        /// dictionary parameter gets the host's verification information (context and message wrapper).
+        /// </summary>
         private object Convert(string text, Type type)
         {
             if (text == "null")
             {
                 return null;
+            }
+            if (text.StartsWith("strings:", StringComparison.OrdinalIgnoreCase))
+            {
+                var strings = new torneTec.Common.DataTypes.StringsClass();
+                text.Substring(8).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList().ForEach(strings.Add);
+                return strings;
+            }
+            if (text.StartsWith("longs:", StringComparison.OrdinalIgnoreCase))
+            {
+                return new torneTec.Common.DataTypes.LongsClass(text.Substring(6).Split(',').Select(int.Parse));
+            }
+            if (type == typeof(IDictionary<string, object>))
+            {
+                // The verification information the host hands over: its context, headed by the text, and its message wrapper.
+                return new Dictionary<string, object>
+                {
+                    ["ContextMessage"] = new torneTec.PlatformManagement.Foundation.Utils.TLSExtendedContext(new BaseMessage(0, Severity.Info, text)),
+                    ["TLSMessageWrapper"] = new torneTec.Common.MessageHandler.MessageWrapper.TLSMessageWrapper("Host", 0, text),
+                };
             }
             if (type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(IEnumerable<>)))
             {
@@ -247,7 +273,7 @@ namespace Host
             }
             if (type == typeof(object))
             {
-                return int.TryParse(text, out int number) ? number : (object)text;
+                return ((IExperimentPlatformAccess)FeatureManager.GetFeature("AddPlatform")).GetPlatform(text) ?? (int.TryParse(text, out int number) ? number : (object)text);
             }
             return System.Convert.ChangeType(text, type.IsByRef ? type.GetElementType() : type);
         }

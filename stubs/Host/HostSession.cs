@@ -60,7 +60,10 @@ namespace Host
             MessageLog.Submitted += OnMessage;
             MessageLog.Answered += OnAnswered;
             MessageLog.Answers.Clear();
+            torneTec.Common.Automation.AutomationFlag.IsAutomated = false;
             answerer = new DialogAnswerer(output);
+            SequenceController.Log = output.WriteLine;
+            torneTec.PlatformObjects.Devices.HostDevices.Log = output.WriteLine;
             FeatureManager = new HostFeatureManager(output.WriteLine);
             torneTec.PlatformObjects.Devices.HostDevices.Install(FeatureManager);
             DSFeatureManager.SetFeatureValue("PlatformManagement.ConfigurePlatforms", true);
@@ -76,7 +79,7 @@ namespace Host
             Register(new HostComponentServices(), typeof(IComponentServices));
             Register(new SettingsStore(), typeof(IReadSettings));
             Register(new HostPlatformSystemProvider(), typeof(IPlatformSystemProvider));
-            Register(new HostBookmarkManager(), typeof(IDSMeasurementBookmarkManager));
+            Register(new HostBookmarkManager { Log = output.WriteLine }, typeof(IDSMeasurementBookmarkManager));
             Register(FeatureManager.PlatformObjectAccess, typeof(IPlatformObjectAccess));
             FeatureManager.AddFeature("PlatformIcons", new HostPlatformIcons());
             FeatureManager.AddFeature("ProgressbarProvider", new HostProgressProvider());
@@ -152,7 +155,7 @@ namespace Host
                     output.WriteLine("detect <PfmPlatformType> <name> [members] | devicemenu <name> [id] | answer ok|cancel|yes|no [text] | automation on|off | feature <flag> on|off | call <feature> <member> [args] | device <name> <property> <value>");
                     output.WriteLine("experiment save|load|legacy <file> | project add <platform> | project save|load <file> | sequence <SequenceType> [platform] [Property=value...]");
                     output.WriteLine("call <feature|PlatformObjectManager|SequenceController>[.member[:arg...]...] <member> [args]   (\"quoted words\" may hold blanks)");
-                    output.WriteLine("sequences | valueaccess | messages | quit");
+                    output.WriteLine("sequences | valueaccess | messages | watch <feature> | quit");
                     break;
                 case "features":
                     foreach (var feature in FeatureManager.Providers)
