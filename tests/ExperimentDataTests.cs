@@ -125,7 +125,7 @@ namespace Tests
                 Assert.DoesNotContain("failed", output);
                 string offline = run.Run("sequence ReloadVariableDescription XilApi", "sequence DeleteVariableDescription Sim1");
                 Assert.DoesNotContain("Coordinator", offline);
-                Assert.Contains("Sequence DeleteVariableDescription: failed InvalidOperationException", offline);
+                Assert.Contains("Sequence DeleteVariableDescription: failed (DeleteVariableDescription): InvalidOperationException", offline);
             }
         }
 

@@ -30,7 +30,7 @@ namespace Tests
                 Assert.Contains("Error 7: Starting the global online calibration failed.", output);
                 Assert.DoesNotContain("Command 41102: enabled True", output);
                 Assert.Contains("Sequence StopLocalOnlineCalibration: done", output);
-                Assert.Contains("Sequence GlobalOnlineCalibrationStop: done (StopOnlineCalibrationOnPlatforms, FinalizeGlobalOnlineCalibrationStop)", output);
+                Assert.Contains("Sequence StopGlobalOnlineCalibration: done (StopOnlineCalibrationOnPlatforms, FinalizeGlobalOnlineCalibrationStop)", output);
                 Assert.Contains("OnlineCalibrationProvider.State: Stopped", output);
                 Assert.Contains("Error: Starting the calibration failed.", output);
             }
@@ -68,10 +68,10 @@ namespace Tests
                 Assert.Contains(" 41108: not handled", output);
                 Assert.Contains("Warning 39: Measurement is not started on the platform Sim1 because no license is available.", output);
                 Assert.Contains("Sequence StartLocalMeasurement: failed (CheckLicensesForLocalMeasurement)", output);
-                Assert.Contains("Sequence LocalMeasurementStop: done (PrepareLocalMeasurementStop, StopMeasurement, CleanupMeasurement)", output);
+                Assert.Contains("Sequence StopLocalMeasurement: done (PrepareLocalMeasurementStop, StopMeasurement, CleanupMeasurement)", output);
                 Assert.Contains(" 41107 done", output);
                 run.Session.SequenceController.Run(SequenceTypes.StartGlobalMeasurement, null);
-                Assert.Contains("Error 18: No platform is online.\nSequence GlobalMeasurementStart: failed (AnnounceGlobalMeasurementStarting, PrepareGlobalMeasurementStart)", run.Output.Replace("\r", string.Empty));
+                Assert.Contains("Error 18: No platform is online.\nSequence StartGlobalMeasurement: failed (AnnounceGlobalMeasurementStarting, PrepareGlobalMeasurementStart)", run.Output.Replace("\r", string.Empty));
             }
         }
 

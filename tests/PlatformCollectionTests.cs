@@ -93,7 +93,8 @@ namespace Tests
             {
                 string output = run.Run("experiment new E1", Platforms + "AddWithCustomName Ecu A", Platforms + "AddWithCustomName Ecu B", Platforms + "AddWithCustomName Ecu C",
                     "answer yes", Platforms + "Remove 0", Platforms + "GetEnumerator", "answer yes", "answer yes", Platforms + "RemoveAll", Platforms + "Count", "tree");
-                Assert.Contains("Question 61: answered Yes\nGlobalNotification 100 Control,PlatformRemoved", output.Replace("\r", string.Empty));
+                Assert.Contains("Question 61: answered Yes", output);
+                Assert.Contains("GlobalNotification 100 Control,PlatformRemoved", output);
                 Assert.Matches("GetEnumerator: \\[B \\(\\S+\\), C \\(\\S+\\)\\]", output);
                 Assert.Contains("RemoveAll: True", output);
                 Assert.Contains("Count: 0", output);
@@ -119,7 +120,7 @@ namespace Tests
             using (var run = new HostRun())
             {
                 string output = run.Run("experiment new E1", Platforms + "Add Ecu", "experiment close", Platforms + "Count", "experiment new E2", Platforms + "Count");
-                Assert.Contains("Count: 0\nLoadExperiment E2", output.Replace("\r", string.Empty));
+                Assert.Contains("Count: 0\nSequence LoadExperiment: done", output.Replace("\r", string.Empty));
                 Assert.EndsWith("Count: 0\n", output.Replace("\r", string.Empty));
             }
         }

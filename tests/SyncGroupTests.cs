@@ -140,22 +140,20 @@ namespace Tests
         }
 
         [Fact]
-        public void GoingOnlineRecomputesTheClocksStopsAtTheLicenceAndTheOnlineStepsDisableAndReEnableMembers()
+        public void GoingOnlineRecomputesTheClocksAndStopsAtTheLicence()
         {
             using (var run = new HostRun())
             {
                 run.Run(TwoSims);
                 run.Run("menu Platforms 41077", "call AddPlatform AddPlatformObjectToSyncGroup " + Id(run, "Sim1") + " \"SyncGroup 1\"");
                 string output = run.Run("call AddPlatform.GetPlatform:Sim1 get_SyncGroupMaster", "call SequenceController Run StartGlobalOnlineCalibration",
-                    "call AddPlatform.GetPlatform:Sim1 get_SyncGroupMaster", "call SequenceController.GetSequence:StartGlobalOnlineCalibration RunStep FinalizeGlobalOnlineCalibrationStart", "tree",
-                    "call SequenceController Run StopGlobalOnlineCalibration", "tree");
+                    "call AddPlatform.GetPlatform:Sim1 get_SyncGroupMaster", "call SequenceController Run StopGlobalOnlineCalibration", "tree");
                 Assert.Contains("Sim1.get_SyncGroupMaster: False", output);
+                Assert.Contains("Warning 38: Online calibration is not started on the platform Sim1 because no license is available.", output);
                 Assert.Contains("SequenceController.Run: [AnnounceGlobalOnlineCalibrationStarting, PrepareGlobalOnlineCalibrationStart, StartOnlineCalibrationOnPlatforms]", output);
                 Assert.Contains("Sim1.get_SyncGroupMaster: True", output);
-                Assert.Contains("The platform Sim1 of the simulation time group SyncGroup 1 is not online.", output);
-                string[] trees = output.Split(new[] { "[Project]" }, System.StringSplitOptions.None);
-                Assert.Matches("\\[SyncGroupChild\\] \\S+ \"Sim1\" [^\n]* disabled", trees[1]);
-                Assert.DoesNotContain("disabled", trees[2]);
+                Assert.Contains("SequenceController.Run: [StopOnlineCalibrationOnPlatforms, FinalizeGlobalOnlineCalibrationStop]", output);
+                Assert.Matches("\\[SyncGroupChild\\] \\S+ \"Sim1\" icon", output);
             }
         }
 

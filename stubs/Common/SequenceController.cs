@@ -307,14 +307,6 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
             return Run(CreateInitialContext()).Steps;
         }
 
-        /// <summary>Raises one step alone with a new context; returns whether the sequence would go on after it.</summary>
-        public bool RunStep(string step)
-        {
-            ICSCContext context = CreateInitialContext();
-            Raise(step, context, new CSCSequenceResult());
-            return context.ContinueSequence;
-        }
-
         /// <summary>
         /// Runs the steps in order. A step fails when a handler throws or sets ContinueSequence to
         /// false; then the rollbacks of the steps done before it run in reverse order (and the
@@ -369,7 +361,7 @@ namespace torneTec.ControlDeskSequenceController.Interfaces
             finally
             {
                 Controller?.Leave(context, result.Success);
-                Controller?.Log?.Invoke("Sequence " + SequenceType + ": " + (result.Success ? "done" : "failed") + " (" + string.Join(", ", result.Steps) + ")" + (result.Error == null ? string.Empty : ": " + result.Error.GetType().Name + " " + result.Error.Message));
+                Controller?.Log?.Invoke("Sequence " + typeof(SequenceTypes).GetFields().First(f => f.IsStatic && f.GetValue(null).Equals(SequenceType)).Name + ": " + (result.Success ? "done" : "failed") + " (" + string.Join(", ", result.Steps) + ")" + (result.Error == null ? string.Empty : ": " + result.Error.GetType().Name + " " + result.Error.Message));
             }
             return result;
         }

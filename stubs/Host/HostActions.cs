@@ -115,12 +115,10 @@ namespace Host
             {
                 experimentContext.Experiment = experiment;
             }
-            CSCSequenceResult result = ((Sequence)sequence).Run(context);
-            if (action == "close" && result.Success)
+            if (((Sequence)sequence).Run(context).Success && action == "close")
             {
                 project.ActiveExperiment = null;
             }
-            output.WriteLine((action == "new" ? "LoadExperiment " : "CloseExperiment ") + experiment.Name + ": " + (result.Success ? "done" : "failed " + result.Error?.Message) + " (" + string.Join(", ", result.Steps) + ")");
         }
 
         /// <summary>Prints the context menu of the item, or runs one of its entries.</summary>
@@ -208,12 +206,14 @@ namespace Host
             }
         }
 
-        /// <summary>Converts the typed arguments to the method's parameters (defaults for the rest); null when one does not convert.</summary>
+        /// <summary>Converts the typed arguments to the method's parameters (an object parameter named for a platform takes the platform of the name; defaults for the rest); null when one does not convert.</summary>
         private object[] Arguments(MethodInfo method, string[] args)
         {
             try
             {
-                return method.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.IsOut ? null : p.DefaultValue).ToArray();
+                return method.GetParameters().Select((p, i) => i >= args.Length ? (p.IsOut ? null : p.DefaultValue)
+                    : p.ParameterType == typeof(object) && p.Name.IndexOf("platform", StringComparison.OrdinalIgnoreCase) >= 0 ? Convert(args[i], typeof(IPlatformObject)) ?? args[i]
+                    : Convert(args[i], p.ParameterType)).ToArray();
             }
             catch (Exception ex) when (ex is ArgumentException || ex is FormatException || ex is InvalidCastException)
             {
@@ -273,7 +273,7 @@ namespace Host
             }
             if (type == typeof(object))
             {
-                return ((IExperimentPlatformAccess)FeatureManager.GetFeature("AddPlatform")).GetPlatform(text) ?? (int.TryParse(text, out int number) ? number : (object)text);
+                return int.TryParse(text, out int number) ? number : (object)text;
             }
             return System.Convert.ChangeType(text, type.IsByRef ? type.GetElementType() : type);
         }

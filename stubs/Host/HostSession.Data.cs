@@ -240,8 +240,7 @@ namespace Host
                 }
                 property.SetValue(context, value);
             }
-            CSCSequenceResult result = sequence.Run(context);
-            output.WriteLine("Sequence " + type + ": " + (result.Success ? "done" : "failed " + result.Error?.GetType().Name + " " + result.Error?.Message) + " (" + string.Join(", ", result.Steps) + ")");
+            sequence.Run(context);
         }
     }
 }
