@@ -90,6 +90,21 @@ namespace Tests
         }
 
         [Fact]
+        public void RemovingASyncGroupChildOnlyDropsTheChildNode()
+        {
+            using (var run = new HostRun())
+            {
+                run.Run("experiment new E1", "answer ok VEOS", "command 41015");
+                string output = run.Run("remove \"SimulationTimeGroup 1/VEOSUserInterface\"", "tree");
+
+                Assert.Contains("Removed SimulationTimeGroup 1/VEOSUserInterface", output);
+                Assert.DoesNotContain("[SyncGroupChild]", output);
+                Assert.Contains("\"VEOSUserInterface\" icon", output);
+                Assert.DoesNotContain("Question 61", output);
+            }
+        }
+
+        [Fact]
         public void PlatformsAreFoundByIdAndDisplayName()
         {
             using (var run = new HostRun())

@@ -167,14 +167,16 @@ namespace Host
             }
         }
 
-        /// <summary>Finds a navigator item by name or display name, in the active experiment first.</summary>
+        /// <summary>Finds a navigator item by name or display name, in the active experiment first; "parent/child" finds a child of an item.</summary>
         private HostNavigatorItem Item(string name)
         {
             HostProject project = ProjectExperimentSupport.Project;
             var items = (project.ActiveExperiment?.Items ?? Enumerable.Empty<HostNavigatorItem>())
                 .Concat(project.RootItem.Descendants()).Concat(project.Experiments.SelectMany(x => x.Items)).ToList();
+            int slash = name.LastIndexOf('/');
             return items.FirstOrDefault(x => x.Name == name) ?? items.FirstOrDefault(x => x.DisplayName == name)
                 ?? items.FirstOrDefault(x => string.Equals(x.DisplayName, name, StringComparison.OrdinalIgnoreCase))
+                ?? (slash > 0 ? Item(name.Substring(0, slash)).Children.FirstOrDefault(x => x.Name == name.Substring(slash + 1) || x.DisplayName == name.Substring(slash + 1)) : null)
                 ?? throw new ArgumentException("No navigator item " + name);
         }
 
