@@ -8,4 +8,8 @@ if ! dotnet build "$dir/stubs/Host/Host.csproj" -nologo </dev/null >"$log" 2>&1;
   cat "$log" >&2; rm -f "$log"; exit 1
 fi
 rm -f "$log"
+# The plug-in opens real forms: without a display they open on a virtual one.
+if [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null; then
+  exec xvfb-run -a mono "$dir/stubs/Host/bin/Debug/net48/Host.exe" "$@"
+fi
 exec mono "$dir/stubs/Host/bin/Debug/net48/Host.exe" "$@"

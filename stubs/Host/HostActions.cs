@@ -158,6 +158,10 @@ namespace Host
                     {
                         output.WriteLine("  " + command + " " + invoke.GetMenuItemText(nodeType, name, command, 0) + (invoke.GetMenuItemEnabled(this, nodeType, name, command, 0) ? string.Empty : " (disabled)"));
                     }
+                    else if (command == int.Parse(id) && !invoke.GetMenuItemEnabled(this, nodeType, name, command, 0))
+                    {
+                        output.WriteLine("Device menu " + name + " " + id + ": disabled");
+                    }
                     else if (command == int.Parse(id))
                     {
                         invoke.InvokeMenuCommand(nodeType, name, command, 0);
