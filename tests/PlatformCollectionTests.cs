@@ -119,9 +119,12 @@ namespace Tests
         {
             using (var run = new HostRun())
             {
-                string output = run.Run("experiment new E1", Platforms + "Add Ecu", "experiment close", Platforms + "Count", "experiment new E2", Platforms + "Count");
-                Assert.Contains("Count: 0\nSequence LoadExperiment: done", output.Replace("\r", string.Empty));
-                Assert.EndsWith("Count: 0\n", output.Replace("\r", string.Empty));
+                string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "Collection" + System.Guid.NewGuid().ToString("N"), "E1");
+                System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
+                string output = run.Run("experiment new E1", Platforms + "Add Ecu", "experiment save " + file, "experiment close", Platforms + "Count",
+                    "experiment load " + file, Platforms + "GetEnumerator");
+                Assert.Contains("Count: 0\n", output.Replace("\r", string.Empty));
+                Assert.Matches("GetEnumerator: \\[Ecu \\(\\S+\\)\\]", output);
             }
         }
 
