@@ -12,12 +12,14 @@ runner="${cache%/}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 [ -f "$runner" ] || { echo "xunit.console.exe not found (restore of tests/Tests.csproj failed?)"; exit 1; }
 
 log=$(mktemp)
-timeout "${TEST_TIMEOUT:-1800}" xvfb-run -a mono --debug "$runner" tests/bin/Debug/net48/Tests.dll -noshadow "$@" 2>&1 | tee "$log"
+# A home of its own, so that no dialog state saved by earlier runs (~/.mono) changes the forms the tests answer.
+home=$(mktemp -d)
+timeout "${TEST_TIMEOUT:-1800}" env HOME="$home" xvfb-run -a mono --debug "$runner" tests/bin/Debug/net48/Tests.dll -noshadow "$@" 2>&1 | tee "$log"
 rc=${PIPESTATUS[0]}
 
 # xunit's closing line: "Tests  Total: X, Errors: Y, Failed: Z, Skipped: W, Time: ..." (just "Total: 0" when no tests)
 summary=$(grep -E 'Total: [0-9]+' "$log" | tail -n 1)
-rm -f "$log"
+rm -rf "$log" "$home"
 if [ -z "$summary" ]; then
   echo "no xunit summary found (runner exit code $rc)"
   exit 1
