@@ -99,7 +99,7 @@ namespace Tests
             {
                 string output = run.Run("project load " + Path.Combine(folder, "P.prj"), "experiment load " + Path.Combine(folder, "E1"), "tree");
 
-                Assert.Contains("LoadProject Project: done", output);
+                Assert.Contains("Sequence LoadProject: done", output);
                 Assert.Equal(2, Count(output, "Inserted [Platform] Rig: bound"));
                 Assert.Contains("Project Platforms\" icon=0 state=0\n    [Platform]", output.Replace("\r", string.Empty));
             }

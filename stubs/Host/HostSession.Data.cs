@@ -126,15 +126,14 @@ namespace Host
             {
                 Experiment("close", null);
             }
-            output.WriteLine("CloseProject " + HostProject.Current.Name + ": " + (SequenceController.Run(SequenceTypes.CloseProject, null).Success ? "done" : "failed"));
+            SequenceController.Run(SequenceTypes.CloseProject, null);
             HostProject.Current = new HostProject(Read(stream, "Name") ?? Path.GetFileNameWithoutExtension(file));
             CSCSequenceStepHandler read = context => ReadFile(stream, false, HostProject.Current.PlatformRoot);
             var steps = (ICSCSequenceEventsLoadProject)SequenceController.GetSequence(SequenceTypes.LoadProject);
             steps.LoadProject += read;
             try
             {
-                CSCSequenceResult result = SequenceController.Run(SequenceTypes.LoadProject, null);
-                output.WriteLine("LoadProject " + HostProject.Current.Name + ": " + (result.Success ? "done" : "failed " + result.Error?.Message) + " (" + string.Join(", ", result.Steps) + ")");
+                SequenceController.Run(SequenceTypes.LoadProject, null);
             }
             finally
             {
@@ -207,9 +206,7 @@ namespace Host
         /// <summary>Finds a platform of the plug-in by display name or id, else a detected device by name.</summary>
         private IPlatformObject Platform(string name)
         {
-            return ((IExperimentPlatformAccess)FeatureManager.GetFeature("AddPlatform")).GetPlatform(name)
-                ?? ((IPlatformObjectAccess)FeatureManager.PlatformObjectAccess).GetPlatformObject(name)
-                ?? throw new ArgumentException("No platform " + name);
+            return (IPlatformObject)Convert(name, typeof(IPlatformObject)) ?? throw new ArgumentException("No platform " + name);
         }
 
         /// <summary>
