@@ -165,6 +165,10 @@ namespace torneTec.PlatformManagement.FeatureProvider
         /// <param name="itemId">The ID of the pressed menu item</param>
         public void OnCommand(int itemId)
         {
+            if (41017 == itemId)
+            {
+                CheckExperimentPlatforms();
+            }
         }
 
         /// <summary>

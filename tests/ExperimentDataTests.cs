@@ -170,11 +170,25 @@ namespace Tests
                 string oneType = run.Run("answer ok SimGeneric", "command 41015", "detect SimGeneric Sim2", "call CheckExperimentPlatformsProvider CheckExperimentPlatforms SimGeneric");
 
                 Assert.Contains("Command 41017: enabled True", output);
-                Assert.Contains("Dialog \"Platform States\": SimGeneric / Connected / The platform SimGeneric is connected., XilApi / Not connected / The platform XilApi is not connected.", output);
+                Assert.Contains("Dialog \"Platform States\": SimGeneric / Succeeded / The platform SimGeneric is connected., XilApi / Failed / The platform XilApi is not connected.", output);
                 var progress = ((HostProgressProvider)run.Session.FeatureManager.GetFeature("ProgressbarProvider")).Activities.Values.Single();
                 Assert.Equal(Tuple.Create("Checking platform XilApi", 100, 100), progress);
                 Assert.Contains("Coordinator PlatformConnected SimGeneric_2", oneType);
                 Assert.DoesNotContain("Platform States", oneType);
+            }
+        }
+
+        [Fact]
+        public void CheckCommandConnectsTheUnconnectedPlatformsAndShowsTheirStates()
+        {
+            using (var run = new HostRun())
+            {
+                string output = run.Run("experiment new E1", "answer ok SimGeneric", "command 41015", "detect SimGeneric Sim1", "answer ok Rig7", "devicemenu Sim1 336",
+                    "menu Rig7 41050", "detect SimGeneric Sim2", "answer ok", "command 41017");
+
+                Assert.Contains("Coordinator PlatformConnected SimGeneric", output);
+                Assert.Contains("Dialog \"Platform States\": SimGeneric / Succeeded / The platform SimGeneric is connected.\n", output.Replace("\r", string.Empty));
+                Assert.Contains("Command 41017 done", output);
             }
         }
     }

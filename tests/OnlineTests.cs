@@ -25,7 +25,7 @@ namespace Tests
                 string output = run.Run("ui 41101", "ui 41102", "command 41101", "ui 41102", "command 41102", "call OnlineCalibrationProvider State", "call OnlineCalibrationProvider StartOnlineCalibration");
                 Assert.Contains("Command 41101: enabled True", output);
                 Assert.Contains("Warning 38: Online calibration is not started on the platform Sim1 because no license is available.", output);
-                Assert.Contains("Dialog \"Platform States\": Sim1 / Not connected / Online calibration could not be started on platform Sim1.", output);
+                Assert.Contains("Dialog \"Platform States\": Sim1 / Failed / Online calibration could not be started on platform Sim1., Online calibration is not started on the platform Sim1 because no license is available.\n", output.Replace("\r", string.Empty));
                 Assert.Contains("Sequence StartGlobalOnlineCalibration: failed (AnnounceGlobalOnlineCalibrationStarting, PrepareGlobalOnlineCalibrationStart, StartOnlineCalibrationOnPlatforms)", output);
                 Assert.Contains("Error 7: Starting the global online calibration failed.", output);
                 Assert.DoesNotContain("Command 41102: enabled True", output);
@@ -42,7 +42,7 @@ namespace Tests
             using (var run = new HostRun())
             {
                 run.Run(Sim1InExperiment);
-                string output = run.Run("answer ok", "menu Sim1 41110", "tree", "menu Sim1 41111");
+                string output = run.Run("answer ok", "menu Sim1 41032", "tree", "menu Sim1 41035");
                 Assert.Contains("Coordinator PlatformConnected Sim1", output);
                 Assert.Contains("Warning 9135: Sim1: the licence refuses the online calibration.", output);
                 Assert.Contains("Dialog \"Choose what to load\": Sim1 /  / Upload the memory", output);
@@ -61,15 +61,15 @@ namespace Tests
             using (var run = new HostRun())
             {
                 run.Run(Sim1InExperiment);
-                string output = run.Run("automation on", "menu Sim1 41108", "call OnlineCalibrationProvider StartMeasurement Sim1", "call OnlineCalibrationProvider StopMeasurement Sim1", "menu Sim1 41107");
+                string output = run.Run("automation on", "menu Sim1 41033", "call OnlineCalibrationProvider StartMeasurement Sim1", "call OnlineCalibrationProvider StopMeasurement Sim1", "menu Sim1 41036");
                 Assert.Contains("Warning 9135: Sim1: the licence refuses the online calibration.", output);
                 Assert.Contains("Device Sim1: Upload WorkingPage", output);
                 Assert.DoesNotContain("Dialog", output);
-                Assert.Contains(" 41108: not handled", output);
+                Assert.Contains(" 41033: not handled", output);
                 Assert.Contains("Warning 39: Measurement is not started on the platform Sim1 because no license is available.", output);
                 Assert.Contains("Sequence StartLocalMeasurement: failed (CheckLicensesForLocalMeasurement)", output);
                 Assert.Contains("Sequence StopLocalMeasurement: done (PrepareLocalMeasurementStop, StopMeasurement, CleanupMeasurement)", output);
-                Assert.Contains(" 41107 done", output);
+                Assert.Contains(" 41036 done", output);
                 run.Session.SequenceController.Run(SequenceTypes.StartGlobalMeasurement, null);
                 Assert.Contains("Error 18: No platform is online.\nSequence StartGlobalMeasurement: failed (AnnounceGlobalMeasurementStarting, PrepareGlobalMeasurementStart)", run.Output.Replace("\r", string.Empty));
             }
@@ -183,7 +183,7 @@ namespace Tests
                     "call OnlineCalibrationProvider RefreshConnectedParameters",
                     "call OnlineCalibrationProvider ProposedCalibration",
                     "call OnlineCalibrationProvider ActiveExperimentPlatforms",
-                    "menu Sim1 41110", "command 41102");
+                    "menu Sim1 41032", "command 41102");
                 Assert.Contains("Device Sim1: Activate ReferencePage\nOnlineCalibrationProvider.ActivateReferencePageForSupportingPlatforms: null", output.Replace("\r", string.Empty));
                 Assert.Contains("Device Sim1: Activate WorkingPage\nOnlineCalibrationProvider.RefreshConnectedParameters: null", output.Replace("\r", string.Empty));
                 Assert.Contains("ProposedCalibration: torneTec.Common.FeatureManager.HostProposedCalibration", output);
@@ -201,10 +201,10 @@ namespace Tests
             using (var run = new HostRun())
             {
                 run.Run(Sim1InExperiment);
-                run.Run("automation on", "menu Sim1 41110");
+                run.Run("automation on", "menu Sim1 41032");
                 run.Session.FeatureManager.RequestTransaction(TransactionType.Configuration, new[] { Platform(run, "Sim1").PoName }, out Guid id);
                 run.Session.FeatureManager.SetTransactionState(id, TransactionState.Requested, null, "Other client");
-                string output = run.Run("menu Sim1 41110");
+                string output = run.Run("menu Sim1 41032");
                 Assert.Contains("Error 64: The action is not possible while the following activities are pending: Platform configuration (Other client)", output);
                 Assert.Contains("Sequence StartLocalOnlineCalibration: failed (EnsurePlatformConnection, ActivateCalibration, PrepareLocalOnlineCalibrationStart_rollback)", output);
                 Assert.DoesNotContain("Warning 9135", output);

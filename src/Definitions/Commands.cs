@@ -26,18 +26,18 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         BTN_ONLINE_WORKING_PAGE = 41104,
         /// <summary>Switches to the reserved working page (button).</summary>
         BTN_ONLINE_WORKING_PAGE_RESERVED = 41105,
-        /// <summary>Starts the measurement (button).</summary>
-        BTN_START_MEASUREMENT = 41106,
-        /// <summary>Stops the measurement (button).</summary>
-        BTN_STOP_MEASUREMENT = 41107,
-        /// <summary>Starts the measurement (menu).</summary>
-        MNU_START_MEASUREMENT = 41108,
-        /// <summary>Stops the measurement (menu).</summary>
-        MNU_STOP_MEASUREMENT = 41109,
-        /// <summary>Starts the online calibration (menu).</summary>
-        MNU_START_ONLINECALIBRATION = 41110,
-        /// <summary>Stops the online calibration (menu).</summary>
-        MNU_STOP_ONLINECALIBRATION = 41111,
+        /// <summary>Starts the measurement (platform menu: start measuring).</summary>
+        BTN_START_MEASUREMENT = 41034,
+        /// <summary>Stops the measurement, then the calibration (platform menu: stop measuring).</summary>
+        BTN_STOP_MEASUREMENT = 41036,
+        /// <summary>Starts the calibration where disabled, then the measurement (platform menu).</summary>
+        MNU_START_MEASUREMENT = 41033,
+        /// <summary>Stops the measurement, then the calibration (platform menu).</summary>
+        MNU_STOP_MEASUREMENT = 41037,
+        /// <summary>Starts the online calibration (platform menu).</summary>
+        MNU_START_ONLINECALIBRATION = 41032,
+        /// <summary>Stops the online calibration (platform menu).</summary>
+        MNU_STOP_ONLINECALIBRATION = 41035,
     }
 
     /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using torneTec.Common.MessageHandler;
@@ -10,7 +11,7 @@ using torneTec.InterfaceDefinitions.PlatformManagement;
 namespace torneTec.PlatformManagement.Dialogs
 {
     /// <summary>
-    /// Shows the platforms that were checked (connected or not) with their state text and, on
+    /// Shows the platforms that were checked (reached what the action asked for or not) with their state text and, on
     /// request, the messages that explain the states. OK goes on; Cancel tells the caller to stop.
     /// </summary>
     public class PlatformStatesDlg : Form
@@ -49,7 +50,7 @@ namespace torneTec.PlatformManagement.Dialogs
         public IFeatureManager FeatureManager { get; set; }
 
         /// <summary>
-        /// Adds one row per entry; an entry is { state text, platform object, connected flag }.
+        /// Adds one row per entry; an entry is { state text, platform object, succeeded flag }.
         /// </summary>
         public void CheckedPlatforms(List<object[]> platforms)
         {
@@ -68,12 +69,12 @@ namespace torneTec.PlatformManagement.Dialogs
                     }
                     string text = entry[0] as string ?? string.Empty;
                     IPlatformObject platform = entry[1] as IPlatformObject;
-                    bool connected = entry[2] is bool flag && flag;
+                    bool succeeded = entry[2] is bool flag && flag;
                     string name = platform != null ? platform.PoDisplayName : string.Empty;
-                    var item = new ListViewItem(new[] { name, connected ? "Connected" : "Not connected", text })
+                    var item = new ListViewItem(new[] { name, succeeded ? "Succeeded" : "Failed", text })
                     {
                         Tag = platform,
-                        ForeColor = connected ? SystemColors.WindowText : Color.DarkRed,
+                        ForeColor = succeeded ? SystemColors.WindowText : Color.DarkRed,
                     };
                     listPlatforms.Items.Add(item);
                 }
@@ -84,7 +85,7 @@ namespace torneTec.PlatformManagement.Dialogs
             }
         }
 
-        /// <summary>Adds the messages (with their child messages) that the details show; the child messages are listed as rows too.</summary>
+        /// <summary>Adds the messages (with their child messages) that the details show; the child messages not yet listed are listed as rows too.</summary>
         public void AddDetails(List<IMessage> messages)
         {
             if (messages != null)
@@ -96,6 +97,10 @@ namespace torneTec.PlatformManagement.Dialogs
                         details.Add(message);
                         foreach (IMessage child in message.Children ?? new IMessage[0])
                         {
+                            if (listPlatforms.Items.Cast<ListViewItem>().Any(row => row.SubItems[2].Text == child.GetMessageText()))
+                            {
+                                continue;
+                            }
                             listPlatforms.Items.Add(new ListViewItem(new[] { string.Empty, string.Empty, child.GetMessageText() }));
                         }
                     }
