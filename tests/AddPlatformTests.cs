@@ -15,13 +15,14 @@ namespace Tests
             using (var run = new HostRun())
             {
                 string output = run.Run("experiment new E1", "answer ok GenericModulePlatform", "command 41015", "answer ok", "menu E1 41020",
-                    "detect GenericModulePlatform MP1", "answer ok Detected MP1", "command 41015", "tree");
+                    "detect GenericModulePlatform MP1 P1", "answer ok Detected MP1", "command 41015", "tree");
 
                 Assert.Contains("Coordinator PlatformAdded GenericModulePlatform\n", output.Replace("\r", string.Empty));
                 Assert.Contains("*GenericModulePlatform:", output);
                 Assert.Contains("Coordinator PlatformAdded GenericModulePlatform_2", output);
                 Assert.Contains("Detected MP1 (GenericModulePlatform)", output);
                 Assert.Contains("[Platform] MP1 icon=1", output);
+                Assert.Contains("[MpMember] eRapidProtoPlatformRTI1006 \"P1\"", output);
                 Assert.DoesNotContain("Logged:", output);
             }
         }
@@ -31,7 +32,7 @@ namespace Tests
         {
             using (var run = new HostRun())
             {
-                Assert.Contains("Command 41015: enabled False", run.Run("ui 41015"));
+                Assert.Contains("Command 41015: enabled False\nCommand 41015: disabled", run.Run("ui 41015", "command 41015").Replace("\r", string.Empty));
                 string output = run.Run("experiment new E1", "ui 41015", "feature PlatformManagement.AddPlatforms off", "command 41015");
 
                 Assert.Contains("Command 41015: enabled True", output);

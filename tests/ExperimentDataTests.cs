@@ -34,7 +34,7 @@ namespace Tests
             {
                 string before = run.Run("detect SimGeneric Sim1", "detect VEOSUserInterface V1", "experiment new E1", "answer ok Rig", "devicemenu Sim1 336",
                     "answer ok VEOS", "devicemenu V1 336", "menu Rig 41076", "tree");
-                string after = run.Run("experiment save " + file, "experiment close", "experiment load " + file, "tree");
+                string after = run.Run("experiment save " + file, "experiment close", "experiment load " + file, "tree", "command 41101");
 
                 Assert.Equal(4, Items(before).Length);
                 Assert.Equal(Items(before), Items(after));
@@ -42,6 +42,7 @@ namespace Tests
                 Assert.Contains("\"Rig\" icon=87", after);
                 Assert.Contains("Coordinator PlatformConnected VEOS", after);
                 Assert.DoesNotContain("Coordinator PlatformConnected Rig", after);
+                Assert.Contains("Dialog \"Platform States\": VEOS / Failed", after);
                 var platforms = ((HostExperiment)run.Session.ProjectExperimentSupport.GetActiveExperiment()).PlatformRoot.Children.Where(i => i.Kind == HostNavigatorItemKind.Platform);
                 Assert.All(platforms, i => Assert.True(i.CustomRemove && i.UserDataUnknown != null));
             }
@@ -147,7 +148,7 @@ namespace Tests
                     "detect SimGeneric Sim1", "answer ok SimGeneric", "command 41015", "answer ok " + file, "command 41013");
 
                 Assert.Contains("Command 41014: enabled False", none);
-                Assert.Contains("Warning 36: No platforms are selected.", none);
+                Assert.Contains("Command 41013: disabled", none);
                 Assert.Equal(new[] { "Command 41013: enabled True", "Command 41013: enabled False" }, states.Split('\n').Where(l => l.StartsWith("Command 41013")).Select(l => l.Trim()));
                 Assert.Contains("Info 1020", export);
                 Assert.Contains("<DisplayName>XilApi</DisplayName>", File.ReadAllText(file));

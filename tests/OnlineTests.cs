@@ -22,13 +22,14 @@ namespace Tests
             using (var run = new HostRun())
             {
                 run.Run(Sim1InExperiment);
-                string output = run.Run("ui 41101", "ui 41102", "command 41101", "ui 41102", "command 41102", "call OnlineCalibrationProvider State", "call OnlineCalibrationProvider StartOnlineCalibration");
+                string output = run.Run("ui 41101", "ui 41102", "command 41101", "ui 41102", "command 41102", "online on", "command 41102", "call OnlineCalibrationProvider State", "call OnlineCalibrationProvider StartOnlineCalibration");
                 Assert.Contains("Command 41101: enabled True", output);
                 Assert.Contains("Warning 38: Online calibration is not started on the platform Sim1 because no license is available.", output);
-                Assert.Contains("Dialog \"Platform States\": Sim1 / Failed / Online calibration could not be started on platform Sim1., Online calibration is not started on the platform Sim1 because no license is available.\n", output.Replace("\r", string.Empty));
+                Assert.Contains("Dialog \"Platform States\": Sim1 / Failed / Online calibration could not be started on platform Sim1.\n", output.Replace("\r", string.Empty));
                 Assert.Contains("Sequence StartGlobalOnlineCalibration: failed (AnnounceGlobalOnlineCalibrationStarting, PrepareGlobalOnlineCalibrationStart, StartOnlineCalibrationOnPlatforms)", output);
                 Assert.Contains("Error 7: Starting the global online calibration failed.", output);
                 Assert.DoesNotContain("Command 41102: enabled True", output);
+                Assert.Contains("Command 41102: disabled", output);
                 Assert.Contains("Sequence StopLocalOnlineCalibration: done", output);
                 Assert.Contains("Sequence StopGlobalOnlineCalibration: done (StopOnlineCalibrationOnPlatforms, FinalizeGlobalOnlineCalibrationStop)", output);
                 Assert.Contains("OnlineCalibrationProvider.State: Stopped", output);
@@ -183,7 +184,7 @@ namespace Tests
                     "call OnlineCalibrationProvider RefreshConnectedParameters",
                     "call OnlineCalibrationProvider ProposedCalibration",
                     "call OnlineCalibrationProvider ActiveExperimentPlatforms",
-                    "menu Sim1 41032", "command 41102");
+                    "menu Sim1 41032", "online on", "command 41102");
                 Assert.Contains("Device Sim1: Activate ReferencePage\nOnlineCalibrationProvider.ActivateReferencePageForSupportingPlatforms: null", output.Replace("\r", string.Empty));
                 Assert.Contains("Device Sim1: Activate WorkingPage\nOnlineCalibrationProvider.RefreshConnectedParameters: null", output.Replace("\r", string.Empty));
                 Assert.Contains("ProposedCalibration: torneTec.Common.FeatureManager.HostProposedCalibration", output);

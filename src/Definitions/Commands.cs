@@ -30,7 +30,7 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
         BTN_START_MEASUREMENT = 41034,
         /// <summary>Stops the measurement, then the calibration (platform menu: stop measuring).</summary>
         BTN_STOP_MEASUREMENT = 41036,
-        /// <summary>Starts the calibration where disabled, then the measurement (platform menu).</summary>
+        /// <summary>Starts the online calibration first where it is not running, then the measurement (platform menu).</summary>
         MNU_START_MEASUREMENT = 41033,
         /// <summary>Stops the measurement, then the calibration (platform menu).</summary>
         MNU_STOP_MEASUREMENT = 41037,

@@ -861,8 +861,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                             case 12: //online and enabled
                                 deviceState.GetState((int)DeviceStateNameIndices.DeviceStateNameActivity, out curState);
                                 if ((null != curState)
-                                    &&(curState is int || curState is uint)
-                                    && ((int)DeviceStateActivityIndexNames.DeviceStateActivityEnabled == Convert.ToInt32(curState)))
+                                    &&(typeof(int) == curState.GetType())
+                                    && ((int)DeviceStateActivityIndexNames.DeviceStateActivityEnabled == (int)curState))
                                 {
                                     matchingPlatforms.Add(platformExperimentName);
                                 }

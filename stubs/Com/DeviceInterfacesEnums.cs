@@ -55,7 +55,7 @@ namespace torneTec.Common.InterfaceDefinitions.DeviceInterfacesEnums
         /// <summary>The communication state.</summary>
         DeviceStateNameComm = 0,
         /// <summary>The activity state.</summary>
-        DeviceStateNameActivity = 3,
+        DeviceStateNameActivity = 4,
     }
 
     /// <summary>The values of the communication state.</summary>

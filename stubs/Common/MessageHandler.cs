@@ -235,9 +235,6 @@ namespace torneTec.Common.MessageHandler
     /// <summary>The host's message log.</summary>
     public static class MessageLog
     {
-        [ThreadStatic]
-        private static List<IMessage> openContexts;
-
         /// <summary>Gets the submitted messages in order.</summary>
         public static List<BaseMessage> Messages { get; } = new List<BaseMessage>();
 
@@ -262,11 +259,6 @@ namespace torneTec.Common.MessageHandler
         /// <summary>Logs the message.</summary>
         public static DialogResultCode Submit(BaseMessage message)
         {
-            IMessage context = CurrentContext;
-            if (context != null && context != message && message.Parent == null)
-            {
-                message.Parent = context;
-            }
             Messages.Add(message);
             Submitted?.Invoke(message);
             return DialogResultCode.OK;
@@ -277,21 +269,6 @@ namespace torneTec.Common.MessageHandler
         {
             Submit(message);
             return message.Severity == Severity.Question ? Answer(message) : DialogResultCode.OK;
-        }
-
-        /// <summary>Gets the message of the innermost open context of this thread, or null.</summary>
-        public static IMessage CurrentContext => openContexts != null && openContexts.Count > 0 ? openContexts[openContexts.Count - 1] : null;
-
-        /// <summary>Opens a context headed by the message on this thread.</summary>
-        public static void OpenContext(IMessage message)
-        {
-            (openContexts ?? (openContexts = new List<IMessage>())).Add(message);
-        }
-
-        /// <summary>Closes the context headed by the message on this thread.</summary>
-        public static void CloseContext(IMessage message)
-        {
-            openContexts?.Remove(message);
         }
     }
 }
@@ -347,7 +324,6 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
             public Context(BaseMessage head, bool lazy)
             {
                 this.head = head;
-                MessageLog.OpenContext(head);
                 MessageLog.Submitted += OnSubmitted;
                 if (!lazy)
                 {
@@ -360,7 +336,6 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
             public void Dispose()
             {
                 MessageLog.Submitted -= OnSubmitted;
-                MessageLog.CloseContext(head);
             }
 
             private void OnSubmitted(BaseMessage message)
@@ -374,9 +349,7 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
             private void Log()
             {
                 logged = true;
-                MessageLog.CloseContext(head);
                 MessageLog.Submit(head);
-                MessageLog.OpenContext(head);
             }
         }
 

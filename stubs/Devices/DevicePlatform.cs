@@ -564,7 +564,7 @@ namespace torneTec.PlatformObjects.Devices
         void _Device.ExecuteCommand(int command, ref object instance, ref object result, ref object param1, ref object param2) =>
             result = command == 135 ? (object)IsLicenseValidForOnlineTransition : null;
 
-        // States: 0 communication, 1 hex file, 8 features, 16 monitoring, 17 recorder (int); 2 simulation sub-state, 3 simulation state (uint).
+        // States: 0 communication, 1 hex file, 4 activity, 8 features, 16 monitoring, 17 recorder (int); 2 simulation sub-state, 3 simulation state (uint).
         void IDeviceState.GetState(int stateIndex, out object state)
         {
             bool measuring = measurement == MeasurementState.Running;
@@ -572,6 +572,7 @@ namespace torneTec.PlatformObjects.Devices
                 : stateIndex == 1 ? (memoryImages.Count > 0 ? 4 : 0)
                 : stateIndex == 2 ? (uint)(SimulationRunning ? DEVICESTATE_SIMSUBSTATE.SS_SIMULATION : DEVICESTATE_SIMSUBSTATE.SS_NO_SIMULATION)
                 : stateIndex == 3 ? (uint)(measuring ? DEVICESTATE_SIMSTATE.SS_SIMULATION : DEVICESTATE_SIMSTATE.SS_INIT_SIMULATION)
+                : stateIndex == (int)DeviceStateNameIndices.DeviceStateNameActivity ? (int)(enabled ? DeviceStateActivityIndexNames.DeviceStateActivityEnabled : DeviceStateActivityIndexNames.DeviceStateActivityDisabled)
                 : stateIndex == (int)PfmAreaMonitoring.Monitoring ? (!connected ? 0 : calibration == PlatformCalibrationState.Calibrated ? 256 : 1280)
                 : stateIndex == (int)PfmAreaRecorder.Recording ? (int)(measuring ? PfmRecorderState.PfmRecRecording : connected ? PfmRecorderState.PfmRecReady : PfmRecorderState.PfmRecIdle)
                 : (object)0;
@@ -666,14 +667,15 @@ namespace torneTec.PlatformObjects.Devices
             return written;
         }
 
-        // Description, enable state, hardware, real-time mode and number of time traces are read from the Device section the stream stands in.
+        // Description, enable state, hardware, real-time mode and number of time traces are read from the device's own Device section:
+        // the one the stream stands in or one beside it, that its Serialize wrote (by its device name); nothing when there is none.
         bool IPlatformSerialization.Deserialize(IDSSerialize stream)
         {
-            if (stream?.SectionName != "Device")
+            string Read(string key) => stream.ReadData(ref key, out object value) == 0 ? value as string : null;
+            if (stream?.SectionName != "Device" || (Read("DeviceName") != PoExperimentName && !OpenOwnDeviceSection(stream)))
             {
                 return false;
             }
-            string Read(string key) => stream.ReadData(ref key, out object value) == 0 ? value as string : null;
             properties[PlatformProperty.PoDescription] = Read("Description") ?? properties[PlatformProperty.PoDescription];
             EnablePlatform = !bool.TryParse(Read("Enabled"), out bool on) || on;
             if (Read("TimeTraceCount") is string traceCount)
@@ -691,6 +693,26 @@ namespace torneTec.PlatformObjects.Devices
                     ?? new DeviceAssignment { Mode = PfmAssignmentMode.PfmAssignmentModeSerialNumber, SerialNumber = serialNumber, BoardName = Read("BoardName"), ProcessorName = Read("ProcessorName") };
             }
             return true;
+        }
+
+        // Opens the Device section beside the current one whose device name is the device's; else stands in the first one and gives false.
+        private bool OpenOwnDeviceSection(IDSSerialize stream)
+        {
+            string section = stream.CloseSection() == 0 ? stream.SectionName : null;
+            stream.CloseSection();
+            stream.OpenSection(ref section); // opened again, so that its sections are gone through from the first
+            for (section = null; stream.OpenSection(ref section) == 0; section = null)
+            {
+                string key = "DeviceName";
+                if (section == "Device" && stream.ReadData(ref key, out object name) == 0 && Equals(name, PoExperimentName))
+                {
+                    return true;
+                }
+                stream.CloseSection();
+            }
+            section = "Device";
+            stream.OpenSection(ref section);
+            return false;
         }
 
         /// <inheritdoc/>

@@ -41,14 +41,14 @@ namespace torneTec.Common.FeatureManager
         /// <inheritdoc/>
         public void Unregister(Commands id, IXDeskCommand handler) => Unregister((int)id, handler);
 
-        /// <summary>Passes the command to its handler; false when none is registered.</summary>
+        /// <summary>Passes the command to its handler when the handler enables it; false when none is registered or it is disabled.</summary>
         public bool Execute(int id)
         {
-            if (!handlers.TryGetValue(id, out IXDeskCommand handler))
+            if (!UpdateUi(id, out bool enabled, out _) || !enabled)
             {
                 return false;
             }
-            handler.OnCommand(id);
+            handlers[id].OnCommand(id);
             return true;
         }
 

@@ -67,10 +67,11 @@ namespace torneTec.Common.FeatureManager
             return new Dictionary<string, IPlatformObject>(platforms);
         }
 
-        /// <inheritdoc/>
+        /// <summary>Gets the seekers (the objects of the seeker and the access point type: the host's access points to its hardware) or else the platforms, of the platform type (-1: any), by name.</summary>
         public IDictionary<string, IPlatformObject> GetPlatformObjectsByType(long objectType, long platformType)
         {
-            return (objectType == SeekerObjectType ? seekers : platforms).Where(p => (long)p.Value.ProvidedPlatformType == platformType).ToDictionary(p => p.Key, p => p.Value);
+            bool seeker = objectType == SeekerObjectType || objectType == (long)PfmPlatformType.pfmPlatformTypeAccessPoint;
+            return (seeker ? seekers : platforms).Where(p => platformType == -1 || (long)p.Value.ProvidedPlatformType == platformType).ToDictionary(p => p.Key, p => p.Value);
         }
 
         /// <inheritdoc/>
@@ -100,9 +101,10 @@ namespace torneTec.Common.FeatureManager
             return seekers.Values.FirstOrDefault(s => s.ProvidedPlatformType == platform?.ProvidedPlatformType) as IPlatformSeeker;
         }
 
-        /// <summary>Gives the automation collection of the platforms of the filter, made on the first request and kept.</summary>
+        /// <summary>Gives the automation collection of the platforms of the filter (the active ones: those of the active experiment), made on the first request and kept.</summary>
         public object GetPlatformObjects(PlatformFilter filter)
         {
+            filter = filter == PlatformFilter.Active ? PlatformFilter.Experiment : filter;
             if (!collections.TryGetValue(filter, out object collection))
             {
                 collections[filter] = collection = new torneTec.PlatformManagement.PlatformCollection(filter, featureManager);

@@ -102,16 +102,19 @@ namespace Host
             }
         }
 
-        /// <summary>Selects the list entry that contains the text, or else puts the text into the first text box.</summary>
+        /// <summary>Selects the list entry that contains the text (list=text: in the list of that name), or else puts the text into the first text box.</summary>
         private static void FillPart(Form form, string text)
         {
-            foreach (Control control in Controls(form).Where(c => c.Visible))
+            int equals = text.IndexOf('=');
+            string listName = equals > 0 && Controls(form).Any(c => c.Name == text.Substring(0, equals)) ? text.Substring(0, equals) : null;
+            string entry = listName == null ? text : text.Substring(equals + 1);
+            foreach (Control control in Controls(form).Where(c => c.Visible && (listName == null || c.Name == listName)))
             {
-                if (control is ListBox list && Select(list.Items, text, i => list.SelectedIndex = i))
+                if (control is ListBox list && Select(list.Items, entry, i => list.SelectedIndex = i))
                 {
                     return;
                 }
-                if (control is ComboBox combo && Select(combo.Items, text, i => combo.SelectedIndex = i))
+                if (control is ComboBox combo && Select(combo.Items, entry, i => combo.SelectedIndex = i))
                 {
                     return;
                 }

@@ -42,7 +42,7 @@ namespace Host
                     output.Write(ProjectExperimentSupport.Dump());
                     return true;
                 case "command":
-                    output.WriteLine("Command " + args[0] + (Commands.Execute(int.Parse(args[0])) ? " done" : ": no handler"));
+                    output.WriteLine("Command " + args[0] + (Commands.Execute(int.Parse(args[0])) ? " done" : Commands.Ids.Contains(int.Parse(args[0])) ? ": disabled" : ": no handler"));
                     return true;
                 case "ui":
                     output.WriteLine(Commands.UpdateUi(int.Parse(args[0]), out bool enabled, out string text)

@@ -564,6 +564,10 @@ namespace torneTec
             (parent ?? Active?.PlatformRoot)?.AddChild(item);
             int result = 0;
             OnInsertItems?.Invoke(new InsertItemsEventArgs(item, item.ParentItem, 0), out result);
+            if (result == 1)
+            {
+                item.Platform = GetCorrespondingPlatformObject(item);
+            }
             return result;
         }
 
@@ -1151,6 +1155,10 @@ namespace torneTec
             if (item == null)
             {
                 item = NewPlatformItem(platform, 0, 0);
+                foreach (var member in (platform as IPlatformGroup)?.GetChildren() ?? Enumerable.Empty<IPlatformObject>())
+                {
+                    item.AddChild((HostNavigatorItem)CreateNavigatorItemForPlatformGroupMember(member, 0, 0));
+                }
                 Project.PlatformRoot.AddChild(item);
             }
             return item;
@@ -1341,16 +1349,6 @@ namespace torneTec
             }
             item.Platform = platform;
             item.UserDataUnknown = platform.PoInternalInterfaces;
-            if (platform is IPlatformGroup group)
-            {
-                foreach (var member in group.GetChildren() ?? Enumerable.Empty<IPlatformObject>())
-                {
-                    if (FindItem(item.Descendants(), HostNavigatorItemKind.MpMember, member) == null)
-                    {
-                        item.AddChild((HostNavigatorItem)CreateNavigatorItemForPlatformGroupMember(member, iconOffset, stateIconOffset));
-                    }
-                }
-            }
             return item;
         }
 
