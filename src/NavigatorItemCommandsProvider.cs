@@ -749,7 +749,8 @@ namespace torneTec.PlatformManagement.FeatureProvider
 
         /// <summary>
         /// Hands a device-defined entry (its menu index in the upper 16 bits, see
-        /// InsertDeviceSpecificCommands) to the platform dialogs. Other commands are handled elsewhere.
+        /// InsertDeviceSpecificCommands) to the platform dialogs, and an experiment node entry (see
+        /// InsertExperimentNodeContextMenuItems) to the node whose menu offered it. Other commands are handled elsewhere.
         /// </summary>
         private void peEventsProvider_OnCommand(ref CommandEventArgs e)
         {
@@ -759,6 +760,37 @@ namespace torneTec.PlatformManagement.FeatureProvider
                 dialogs.HandleDeviceContextMenuEntry(e.PlatformObject, "Device", e.CommandID >> 16);
                 e.CommandHandled = true;
             }
+            else if (e.NavigatorItem != null && e.CommandID > 0)
+            {
+                // The node is found as the menu found it: the application node itself, or the node
+                // of an experiment tree platform named like the platform item.
+                string itemName = e.NavigatorItem.Name;
+                IExperimentNode experimentNode = ProjectExperimentHelper.IsApplicationNode(e.NavigatorItem)
+                    ? ProjectExperimentHelper.GetExperimentNodeFromNavigatorItem(e.NavigatorItem)
+                    : (e.PlatformObject as IExperimentTree)?.FindNodes(node => node.Name == itemName).FirstOrDefault();
+                IExperimentNodeContextMenuItem menuItem = experimentNode == null ? null : FindExperimentNodeMenuItem(experimentNode.ContextMenu.MenuItems, e.CommandID);
+                if (menuItem != null)
+                {
+                    menuItem.Execute();
+                    e.CommandHandled = true;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Finds the leaf entry of the command id among the items and their sub items, or null.
+        /// </summary>
+        private static IExperimentNodeContextMenuItem FindExperimentNodeMenuItem(System.Collections.Generic.IEnumerable<IExperimentNodeContextMenuItem> items, int commandId)
+        {
+            foreach (var item in items)
+            {
+                var found = item.SubItems.Any() ? FindExperimentNodeMenuItem(item.SubItems, commandId) : (item.CommandID == commandId ? item : null);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
         }
 
         #endregion

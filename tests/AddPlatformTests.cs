@@ -86,6 +86,8 @@ namespace Tests
                 Assert.Contains("Removed Rig", output);
                 Assert.Contains("AddPlatform.PlatformDisplayNames: []", output);
                 Assert.Contains("Coordinator PlatformAdded Rig", run.Run("answer ok Rig", "devicemenu Sim1 336"));
+                Assert.Contains("AddPlatform.GetPlatformID: eRapidProtoPlatformRTI1006_2", run.Run("detect GenericModulePlatform Rack P1 P2", "answer ok Rack", "devicemenu Rack 336",
+                    "answer yes", "remove Rack", "answer ok Rack", "devicemenu Rack 336", "call AddPlatform GetPlatformID P2"));
             }
         }
 
@@ -95,9 +97,11 @@ namespace Tests
             using (var run = new HostRun())
             {
                 run.Run("experiment new E1", "answer ok VEOS", "command 41015");
-                string output = run.Run("remove \"SimulationTimeGroup 1/VEOSUserInterface\"", "tree");
+                string id = ((HostExperiment)run.Session.ProjectExperimentSupport.GetActiveExperiment()).PlatformRoot.Children.First().Name;
+                string output = run.Run("remove \"SimulationTimeGroup 1/VEOSUserInterface\"", "tree", "call AddPlatform GetSyncGroupByContainingPlatform " + id);
 
                 Assert.Contains("Removed SimulationTimeGroup 1/VEOSUserInterface", output);
+                Assert.Contains("GetSyncGroupByContainingPlatform: null", output);
                 Assert.DoesNotContain("[SyncGroupChild]", output);
                 Assert.Contains("\"VEOSUserInterface\" icon", output);
                 Assert.DoesNotContain("Question 61", output);

@@ -53,12 +53,13 @@ namespace Tests
             using (var run = new HostRun())
             {
                 string output = run.Run("detect SimGeneric Sim1", "experiment new E1", Platforms + "Add Ecu", Platforms + "AddExistingWithCustomName Sim1 Ecu",
-                    Platforms + "AddExistingWithCustomName Sim1 MySim", Platforms + "AddExistingWithCustomName Sim1 Other", Platforms + "Item MySim", "tree");
+                    Platforms + "AddExistingWithCustomName Sim1 MySim", Platforms + "AddExistingWithCustomName Sim1 Other", Platforms + "Item MySim", Platforms + "Rename Ecu MySim", "tree");
                 Assert.Contains("Error: Value does not fall within the expected range.", output);
                 Assert.Contains("AddExistingWithCustomName: True", output);
                 Assert.Contains("Error: Platform is already in use", output);
-                Assert.Contains("Item: Sim1 (MySim)", output);
-                Assert.Contains("[Platform] MySim \"Sim1\"", output);
+                Assert.Matches("Item: MySim \\([0-9a-f-]{36}\\)", output);
+                Assert.Contains("Error: Renaming the device failed.", output);
+                Assert.Matches("\\[Platform\\] [0-9a-f-]{36} \"MySim\"", output);
             }
         }
 
@@ -78,10 +79,12 @@ namespace Tests
             using (var run = new HostRun())
             {
                 string output = run.Run("experiment new E1", Platforms + "AddWithCustomName Ecu A", Platforms + "AddWithCustomName Ecu B", Platforms + "Count",
-                    Platforms + "Item 1", Platforms + "Contains 5", Platforms + "GetEnumerator");
+                    Platforms + "Item 1", Platforms + "Contains 5", Platforms + "Contains A", Platforms + "Item A", Platforms + "GetEnumerator");
                 Assert.Contains("Count: 2", output);
                 Assert.Matches("Item: B \\(\\S+\\)", output);
                 Assert.Contains("Contains: False", output);
+                Assert.Contains("Contains: True", output);
+                Assert.Matches("Item: A \\(\\S+\\)", output);
                 Assert.Matches("GetEnumerator: \\[A \\(\\S+\\), B \\(\\S+\\)\\]", output);
             }
         }

@@ -113,12 +113,15 @@ namespace Tests
             using (var run = new HostRun())
             {
                 run.Run("detect SimGeneric Sim1", "detect SimGeneric Sim2", "experiment new E1", "answer ok Sim1", "command 41015", "answer ok Sim2", "command 41015");
-                string output = run.Run("select Sim2", "call SelectedPlatformProvider SetSelectedPlatform Sim1 Device Other", "tree", "answer yes", "remove Sim1", "call SelectedPlatformProvider GetSelectedPlatform");
+                string output = run.Run("select Sim2", "call SelectedPlatformProvider SetSelectedPlatform Sim1 Device Other", "tree", "answer yes", "remove Sim1", "call SelectedPlatformProvider GetSelectedPlatform",
+                    "answer yes", "remove Sim2", "call SelectedPlatformProvider GetSelectedPlatform");
                 Assert.Contains("Property grid: Device Sim2\nHost SelectedPlatformChanged  -> Sim2 (ProjectExperimentSupport)", output);
                 Assert.Contains("Host SelectedPlatformChanged Sim2 -> Sim1 (Other)", output);
                 Assert.Contains("[Platform] Sim1 icon=1 state=5 [x] selected", output);
                 Assert.Contains("Host SelectedPlatformChanged Sim1 -> Sim2 (Other)", output);
                 Assert.Contains("SelectedPlatformProvider.GetSelectedPlatform: Sim2", output);
+                Assert.Contains("Host SelectedPlatformChanged Sim2 ->  (Other)", output);
+                Assert.Contains("SelectedPlatformProvider.GetSelectedPlatform: \n", output.Replace("\r", string.Empty));
             }
         }
 
@@ -128,12 +131,15 @@ namespace Tests
             using (var run = new HostRun())
             {
                 run.Run(AddSim1.Concat(new[] { "detect ExperimentTreeApplication App1", "answer ok App1", "devicemenu App1 336", "menu Platforms 41077" }).ToArray());
-                string output = run.Run("menu E1", "menu Platforms", "menu " + SyncGroup(run), "menu Application", "menu Platforms 41092", "menu Sim1 41090", "online on", "menu Sim1");
+                string output = run.Run("menu E1", "menu Platforms", "menu " + SyncGroup(run), "menu Application", "answer ok Hello", "menu Application 2", "answer cancel", "menu Application 2",
+                    "menu Application 1", "answer cancel", "menu Application 2", "menu Platforms 41092", "menu Sim1 41090", "online on", "menu Sim1");
                 Assert.Contains("Menu E1:\n  41020 Add Platform/Device...\n  41092 Add Platforms/Devices from File...\n", output);
                 Assert.Contains("  41077 Add Simulation Time Group", output);
                 Assert.Contains("  41078 Configure Simulation Time Group...\n  41080 Rename Simulation Time Group...", output);
                 Assert.Contains("Menu Application:\n  1 Clear Description\n  2 Edit Description...", output);
-                Assert.Contains("Host OpenAddMultiplePlatformsDialog", output);
+                Assert.Contains("Dialog \"Edit Description\": [Hello] | Description of App1:", output);
+                Assert.Contains("Menu Application 1 done\nAnswer queued: cancel\nDialog \"Edit Description\": [] | Description of App1:", output);
+                Assert.Contains("Host OpenAddMultiplePlatformsDialog\nMenu Platforms 41092 done", output);
                 Assert.Contains("Host RefreshInterfaceConnections", output);
                 Assert.Contains("  -41032 Start Online Calibration", output);
             }

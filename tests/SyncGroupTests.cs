@@ -167,10 +167,12 @@ namespace Tests
                 string group = GroupOf(run, "Sim1");
                 run.Run("call AddPlatform AddPlatformObjectToSyncGroup " + Id(run, "Sim1") + " \"SyncGroup 1\"");
                 string guid = GroupOf(run, "Sim1").Trim().Split(' ')[1];
-                string output = run.Run("call AddPlatform AddPlatformObjectToSyncGroup " + Id(run, "Sim2") + " " + guid, "tree",
+                string output = run.Run("call AddPlatform AddPlatformObjectToSyncGroup " + Id(run, "Sim2") + " " + guid, "menu Platforms 41077", "automation on",
+                    "call AddPlatform AddPlatformObjectToSyncGroup " + Id(run, "Sim1") + " \"SyncGroup 2\"", "automation off", "tree",
                     "call AddPlatform RemovePlatformObjectFromSyncGroup " + Id(run, "Sim1") + " " + guid, "tree");
                 Assert.Contains(": null", group);
                 Assert.Matches("\\[SyncGroup\\] " + guid + " \"SyncGroup 1\"", output);
+                Assert.Contains("Error: The platform is already in another simulation time group.", output);
                 Assert.Contains(guid, GroupOf(run, "Sim2"));
                 Assert.Contains(": null", GroupOf(run, "Sim1"));
                 string[] trees = output.Split(new[] { "[Project]" }, System.StringSplitOptions.None);

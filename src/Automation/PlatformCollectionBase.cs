@@ -220,7 +220,7 @@ namespace torneTec.PlatformManagement.Automation
             {
                 if (index is string name)
                 {
-                    return PlatformList.FirstOrDefault(p => string.Equals(p.PoExperimentName, name, StringComparison.OrdinalIgnoreCase));
+                    return PlatformList.FirstOrDefault(p => string.Equals(p.PoExperimentName, name, StringComparison.OrdinalIgnoreCase) || string.Equals(p.PoDisplayName, name, StringComparison.OrdinalIgnoreCase));
                 }
                 if (index is IPlatformObject platform)
                 {

@@ -119,6 +119,9 @@ namespace torneTec.InterfaceDefinitions.PlatformManagement
 
         /// <summary>Gets whether the entry is shown.</summary>
         bool Visible { get; }
+
+        /// <summary>Carries out the entry chosen in the menu.</summary>
+        void Execute();
     }
 
     /// <summary>

@@ -364,6 +364,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 
         public void AddPlatformObjectToSyncGroup(string platformName, string syncGroupName)
         {
+            SyncGroupManager.CanAddPlatformToSyncGroup(GetPlatformDisplayName(platformName), SyncGroupManager.GetSyncGroupByGuid(syncGroupName)?.DisplayName ?? syncGroupName);
             SyncGroupManager.AddPlatformObjectToSyncGroup(platformName, syncGroupName);
         }
 

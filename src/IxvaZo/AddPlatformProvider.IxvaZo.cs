@@ -195,8 +195,11 @@ public partial class AddPlatformProvider : FeatureProviderBase,
         // Check, whether the sync group child node item (representing an assigned platform) has been selected.
         else if (projectExperimentHelper.IsSyncGroupChildItem(e.NavigatorItem))
         {
-            // A result of 1 with no removal makes the navigator drop only the sync group child
+            // The platform leaves its group and the navigator drops only the sync group child
             // node; the platform it points to is left in the experiment.
+            string platformName = projectExperimentHelper.GetNavigatorItemName(e.NavigatorItem);
+            SyncGroupManager.GetSyncGroupByContainingPlatform(platformName, out string syncGroupName);
+            SyncGroupManager.RemovePlatformObjectFromSyncGroup(platformName, syncGroupName);
             e.Result = 1; // We don't want to have platforms removed instead of sync group child nodes.
             isSyncGroupAction = true;
         }
@@ -270,11 +273,13 @@ public partial class AddPlatformProvider : FeatureProviderBase,
                                     if (isMPItem)
                                     {
                                         // For an MP platform the member names are released with
-                                        // the parent, so they become free for reuse together.
+                                        // the parent, so they become free for reuse together; a
+                                        // member's experiment name was reserved as a name too.
                                         foreach (IPlatformObject platform in 
                                                  ((IPlatformGroup)platformObject).GetChildren())
                                         {
                                             displayNames.Add(platform.PoDisplayName);
+                                            displayNames.Add(platform.PoExperimentName);
                                             experimentNames.Add(platform.PoExperimentName);
                                         }
                                     }

@@ -542,6 +542,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
               if (platformSystemProv != null)
               {
                 platformSystemProv.OpenAddMultiplePlatformsDialog();
+                commandEventArgs.CommandHandled = true;
               }
             }
             break;

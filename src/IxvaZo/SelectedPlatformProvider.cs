@@ -937,11 +937,11 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// </remarks>
         public void SetSelectedPlatform(string platformName, string platformType, SelectionChangedOriginator originator)
         {
-            // A name that does not resolve to a platform object in the experiment does nothing at
-            // all. The stored selection stays, and neither SelectedPlatformChanged nor
-            // PlatformSelected is raised.
+            // An empty name clears the selection. Any other name that does not resolve to a platform
+            // object in the experiment does nothing at all. The stored selection stays, and neither
+            // SelectedPlatformChanged nor PlatformSelected is raised.
             IPlatformObject platformObject = PlatformHelper.GetPlatformObjectFromExperiment(platformName);
-            if (platformObject != null)
+            if (platformObject != null || platformName == string.Empty)
             {
                 IPlatformNodes platformNode = platformObject as IPlatformNodes;
                 IPlatformNode node = null;

@@ -80,7 +80,7 @@ namespace torneTec.PlatformObjects.Devices
             properties[PlatformProperty.IsDefaultBoard] = false;
             properties[PlatformProperty.PPJLog2GlobalStateEntered] = PlatformStateFlags.PSFNone;
             menu.Add(new MenuEntry(1, "Clear Description", () => SetProperty(PlatformProperty.PoDescription, string.Empty)));
-            menu.Add(new MenuEntry(2, "Edit Description...", () => { }) { ShowsWizard = true });
+            menu.Add(new MenuEntry(2, "Edit Description...", () => { }) { ShowsWizard = true, Wizard = () => DevicePage.Edit(this) });
         }
 
         /// <summary>Gets or sets whether the device's hardware is plugged; a device that is not plugged cannot connect.</summary>

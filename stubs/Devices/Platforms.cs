@@ -266,11 +266,20 @@ namespace torneTec.PlatformObjects.Devices
 
         public Action Handler { get; }
         public bool ShowsWizard { get; set; }
+        /// <summary>Gets or sets what an experiment node shows after the handler of an entry that shows a wizard.</summary>
+        public Action Wizard { get; set; }
         public IEnumerable<IExperimentNodeContextMenuItem> SubItems => new IExperimentNodeContextMenuItem[0];
         public int CommandID { get; }
         public string DisplayText { get; }
         public bool Enabled => true;
         public bool Visible => true;
+
+        /// <summary>Chosen on an experiment node: the handler runs, then the entry's wizard.</summary>
+        public void Execute()
+        {
+            Handler();
+            Wizard?.Invoke();
+        }
     }
 
     /// <summary>The configuration page of a device: its description in a text box.</summary>
@@ -284,6 +293,22 @@ namespace torneTec.PlatformObjects.Devices
             box.TextChanged += (s, e) => device.SetProperty(PlatformProperty.PoDescription, box.Text);
             Controls.Add(box);
             Controls.Add(new Label { Text = "Description of " + device.PoDisplayName + ":", Dock = DockStyle.Top });
+        }
+
+        /// <summary>Shows the page of the device in a dialog: OK keeps the edited description, Cancel restores it.</summary>
+        public static void Edit(DevicePlatform device)
+        {
+            device.GetProperty(PlatformProperty.PoDescription, out object description);
+            using (var form = new Form { Text = "Edit Description" })
+            {
+                form.Controls.Add(new DevicePage(device) { Dock = DockStyle.Fill });
+                form.Controls.Add(new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Dock = DockStyle.Bottom });
+                form.Controls.Add(new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom });
+                if (form.ShowDialog() != DialogResult.OK)
+                {
+                    device.SetProperty(PlatformProperty.PoDescription, description);
+                }
+            }
         }
     }
 }

@@ -853,9 +853,7 @@ namespace torneTec.PlatformManagement
                     return retVal;
                   }
 
-                  // The experiment name is set on the platform before it is added, and the same
-                  // name is passed to the add.
-                  platform.PoExperimentName = platformName;
+                  // The name is passed to the add, which makes it the display name; the id is the provider's.
                   if (this.PlatformFilter == PlatformFilter.Experiment)
                   {
                     ((IAddPlatformProvider)experimentPlatformAccess).AddPlatformToExperiment(platform, platformName);
