@@ -25,7 +25,7 @@ namespace Tests
                 string output = run.Run("ui 41101", "ui 41102", "command 41101", "ui 41102", "command 41102", "online on", "command 41102", "call OnlineCalibrationProvider State", "call OnlineCalibrationProvider StartOnlineCalibration");
                 Assert.Contains("Command 41101: enabled True", output);
                 Assert.Contains("Warning 38: Online calibration is not started on the platform Sim1 because no license is available.", output);
-                Assert.Contains("Dialog \"Platform States\": Sim1 / Failed / Online calibration could not be started on platform Sim1.\n", output.Replace("\r", string.Empty));
+                Assert.Contains("Dialog \"Platform States\": Sim1 / Failed / Online calibration could not be started on platform Sim1., Online calibration is not started on the platform Sim1 because no license is available.\n", output.Replace("\r", string.Empty));
                 Assert.Contains("Sequence StartGlobalOnlineCalibration: failed (AnnounceGlobalOnlineCalibrationStarting, PrepareGlobalOnlineCalibrationStart, StartOnlineCalibrationOnPlatforms)", output);
                 Assert.Contains("Error 7: Starting the global online calibration failed.", output);
                 Assert.DoesNotContain("Command 41102: enabled True", output);
@@ -113,6 +113,7 @@ namespace Tests
                 Assert.Contains("Error 23: ExecuteCommands: the argument punkDeviceNames is invalid.", output);
                 Assert.Contains("Coordinator PlatformDisconnected Sim1", output);
                 Assert.Contains("Info 48: No errors were found.", output);
+                Assert.DoesNotContain("Error 13", output);
                 Assert.Contains("IsDeviceNameInUse: [1, Sim2]\nDeviceCoordinatorProvider.DestroyDevice: null\nDeviceCoordinatorProvider.IsDeviceNameInUse: [0, Sim2]", output.Replace("\r", string.Empty));
                 Assert.Null(Platform(run, id));
                 Assert.Contains("CreateDevice: SimGeneric (", output);

@@ -88,7 +88,7 @@ namespace Tests
                 Assert.Contains("  41025 Disconnect", output);
                 Assert.Contains("  41050 Connect", output);
                 Assert.Contains("[Platform] Sim1 icon=0 state=4 [x]", output);
-                Assert.Contains("Dialog \"Platform States\": Sim1 / Failed / The platform Sim1 is not connected.\n", output.Replace("\r", string.Empty));
+                Assert.Contains("Dialog \"Platform States\": Sim1 / Failed / The platform Sim1 is not connected., No plugged hardware is found for Sim1.", output);
                 Assert.Contains("[Platform] Sim1 icon=1 state=5 [x]", output);
                 Assert.Contains("Message: Error 28: The platform cannot be disconnected in its current state.", output);
                 Assert.Contains("Message: Error 26: The platform cannot be connected in its current state.", output);

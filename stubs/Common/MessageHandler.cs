@@ -1,5 +1,7 @@
 // Stand-in for the host's message handler: messages are kept in an in-memory log that the host
 // stand-in prints; questions take the next answer of the host stand-in's answer queue.
+// A message submitted with no parent while a context is open goes under the innermost one, except
+// those of a component's message handler, which name their parent themselves.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -235,6 +237,9 @@ namespace torneTec.Common.MessageHandler
     /// <summary>The host's message log.</summary>
     public static class MessageLog
     {
+        [ThreadStatic]
+        private static List<IMessage> openContexts;
+
         /// <summary>Gets the submitted messages in order.</summary>
         public static List<BaseMessage> Messages { get; } = new List<BaseMessage>();
 
@@ -256,9 +261,14 @@ namespace torneTec.Common.MessageHandler
         /// <summary>Raised for each submitted message.</summary>
         public static event Action<BaseMessage> Submitted;
 
-        /// <summary>Logs the message.</summary>
-        public static DialogResultCode Submit(BaseMessage message)
+        /// <summary>Logs the message; with no parent it goes under the innermost open context unless it is not to be collected.</summary>
+        public static DialogResultCode Submit(BaseMessage message, bool collect = true)
         {
+            IMessage context = CurrentContext;
+            if (collect && context != null && context != message && message.Parent == null)
+            {
+                message.Parent = context;
+            }
             Messages.Add(message);
             Submitted?.Invoke(message);
             return DialogResultCode.OK;
@@ -269,6 +279,21 @@ namespace torneTec.Common.MessageHandler
         {
             Submit(message);
             return message.Severity == Severity.Question ? Answer(message) : DialogResultCode.OK;
+        }
+
+        /// <summary>Gets the message of the innermost open context of this thread, or null.</summary>
+        public static IMessage CurrentContext => openContexts != null && openContexts.Count > 0 ? openContexts[openContexts.Count - 1] : null;
+
+        /// <summary>Opens a context headed by the message on this thread.</summary>
+        public static void OpenContext(IMessage message)
+        {
+            (openContexts ?? (openContexts = new List<IMessage>())).Add(message);
+        }
+
+        /// <summary>Closes the context headed by the message on this thread.</summary>
+        public static void CloseContext(IMessage message)
+        {
+            openContexts?.Remove(message);
         }
     }
 }
@@ -324,6 +349,7 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
             public Context(BaseMessage head, bool lazy)
             {
                 this.head = head;
+                MessageLog.OpenContext(head);
                 MessageLog.Submitted += OnSubmitted;
                 if (!lazy)
                 {
@@ -336,6 +362,7 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
             public void Dispose()
             {
                 MessageLog.Submitted -= OnSubmitted;
+                MessageLog.CloseContext(head);
             }
 
             private void OnSubmitted(BaseMessage message)
@@ -349,7 +376,9 @@ namespace torneTec.Common.MessageHandler.MessageWrapper
             private void Log()
             {
                 logged = true;
+                MessageLog.CloseContext(head);
                 MessageLog.Submit(head);
+                MessageLog.OpenContext(head);
             }
         }
 
@@ -443,7 +472,8 @@ namespace torneTec.Common.MessageHandler
                 }
                 if (message is BaseMessage baseMessage)
                 {
-                    MessageLog.Submit(baseMessage);
+                    // The call names its parent (or none): the message is not collected by the thread's open context.
+                    MessageLog.Submit(baseMessage, false);
                 }
                 return message;
             }
