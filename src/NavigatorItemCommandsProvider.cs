@@ -628,9 +628,9 @@ namespace torneTec.PlatformManagement.FeatureProvider
                 int bIsMeasure = 2;
 
                 bIsOnline = cscStates.IsOnline ? 1 : 0;
-                // This is 2 when the controller is measuring and 0 otherwise. Start and stop
-                // measurement are only offered when it is 2.
-                bIsMeasure = cscStates.IsMeasuring ? 2 : 0;
+                // This is 2 when the controller is not measuring (so measuring is possible) and 0
+                // otherwise. Start and stop measurement are only offered when it is 2.
+                bIsMeasure = cscStates.IsMeasuring ? 0 : 2;
 
                 if (bIsEnabled
                     && 1 == bIsOnline)

@@ -61,6 +61,7 @@ namespace Tests
         {
             using (var run = new HostRun())
             {
+                Assert.Contains("DMContextMenuProvider.GetMenuItemVisible: True", run.Run("call DMContextMenuProvider GetMenuItemVisible x 336"));
                 string output = run.Run("detect SimGeneric Sim1", "detect SimGeneric Sim2", "experiment new E1", "devicemenu Sim1",
                     "answer ok Rig", "devicemenu Sim1 336", "answer ok Rig", "answer ok Rig 2", "answer ok Rig2", "devicemenu Sim2 336", "devicemenu Sim2", "tree");
 

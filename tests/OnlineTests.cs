@@ -73,6 +73,8 @@ namespace Tests
                 Assert.Contains(" 41036 done", output);
                 run.Session.SequenceController.Run(SequenceTypes.StartGlobalMeasurement, null);
                 Assert.Contains("Error 18: No platform is online.\nSequence StartGlobalMeasurement: failed (AnnounceGlobalMeasurementStarting, PrepareGlobalMeasurementStart)", run.Output.Replace("\r", string.Empty));
+                string menu = run.Run("sequence PublishVariableDescription Sim1 NewVariableDescription=VD1", "online on", "menu Sim1");
+                Assert.Contains("  41033 Start Online Calibration and Measuring", menu);
             }
         }
 

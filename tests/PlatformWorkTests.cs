@@ -122,6 +122,8 @@ namespace Tests
                 Assert.Contains("SelectedPlatformProvider.GetSelectedPlatform: Sim2", output);
                 Assert.Contains("Host SelectedPlatformChanged Sim2 ->  (Other)", output);
                 Assert.Contains("SelectedPlatformProvider.GetSelectedPlatform: \n", output.Replace("\r", string.Empty));
+                Assert.Contains("Host SelectedPlatformChanged Sim2 -> Sim1 (Other)", run.Run("answer ok Sim1", "command 41015", "answer ok Sim2", "command 41015",
+                    "project add Sim1", "select Sim2", "experiment close"));
             }
         }
 

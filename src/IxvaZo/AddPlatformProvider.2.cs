@@ -264,9 +264,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     }
                 }
 
-                // A member that had an experiment item is passed false here, so it is marked
-                // NotMember after that item is removed.
-                UpdatePlatformProjectExperimentMembershipProperty(mpMember, !isInExperiment);
+                // The member's items are removed above, so it is marked NotMember.
+                UpdatePlatformProjectExperimentMembershipProperty(mpMember, false);
             }
 
         }
@@ -291,10 +290,9 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 }
             }
 
-            // The experiment item is removed only when not removing from the project and the name
-            // is still a key in ExperimentPlatforms. The remarks state that the alias is still
-            // registered on entry.
-            if (ExperimentPlatforms.Keys.Contains(name) && !fromProject)
+            // The experiment item is removed only when the name is still a key in
+            // ExperimentPlatforms. The remarks state that the alias is still registered on entry.
+            if (ExperimentPlatforms.Keys.Contains(name))
             {
                 var item = projectExperimentHelper.GetCorrespondingPlatformItem(platform, false);
                 if (item != null && projectExperimentHelper.GetActiveExperiment() != null)
@@ -390,7 +388,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 
                     // Loadable application children are removed through the project item helper.
                     // Every other removed child goes through the member removal path, using the
-                    // modified node's owner extension and source.
+                    // removed child's owner extension and source.
                     if (subNode.NodeType.Equals("LoadableApplication"))
                     {
                         var projectItemHelper = projectExperimentHelper as IProjectNavigatorItemHelper;
@@ -398,7 +396,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     }
                     else
                     {
-                        RemoveProjectExperimentNodeForMpMember(e.Node.OwnerExtension, e.Node.Source as IPlatformObject);
+                        RemoveProjectExperimentNodeForMpMember(subNode.OwnerExtension, subNode.Source as IPlatformObject);
                     }
                 }
             }

@@ -236,25 +236,31 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 IPlatformNameDlgController dlgCtrl = torneTec.Common.Foundation.BasicDataStructureInterfaces.TypeFactories.Factory.CreateObjectQualified<IPlatformNameDlgController>(torneTec.InterfaceDefinitions.PlatformManagement.ObjectFactoryTypeNames.DefinePlatformNameController, false, this.FeatureManager);
                 if (dlgCtrl != null)
                 {
-                    var compSrv = TypeFactoryHelper.ServiceProvider.GetService(typeof(IComponentServices).GUID) as IComponentServices;
-                    // Without component services there is no owner window, so the dialog is not
-                    // shown. The controller is still disposed below.
-                    if (compSrv != null)
+                    try
                     {
-                        PlatformNameValidator validator = new PlatformNameValidator(this, MessageWrapper);
-                        var newDisplayName = dlgCtrl.ShowPlatformNameDlg(oldDisplayName, ((torneTec.InterfaceDefinitions.PlatformManagement.Internal.IPlatformNameServer)nameServer).UsedPlatformNames, compSrv.ApplicationWindow,
-                            "Rename Platform/Device", validator.IsValidPlatformName, () =>
-                            {
-                                FeatureManager.DisplayHelpMessage(null, 0x00002BC0, IntPtr.Zero);
-                            });
-                        // A null result means the dialog was cancelled, and the platform stays
-                        // untouched.
-                        if (newDisplayName != null)
+                        var compSrv = TypeFactoryHelper.ServiceProvider.GetService(typeof(IComponentServices).GUID) as IComponentServices;
+                        // Without component services there is no owner window, so the dialog is not
+                        // shown. The controller is still disposed below.
+                        if (compSrv != null)
                         {
-                            RenamePlatform(po, newDisplayName);
+                            PlatformNameValidator validator = new PlatformNameValidator(this, MessageWrapper);
+                            var newDisplayName = dlgCtrl.ShowPlatformNameDlg(oldDisplayName, ((torneTec.InterfaceDefinitions.PlatformManagement.Internal.IPlatformNameServer)nameServer).UsedPlatformNames, compSrv.ApplicationWindow,
+                                "Rename Platform/Device", validator.IsValidPlatformName, () =>
+                                {
+                                    FeatureManager.DisplayHelpMessage(null, 0x00002BC0, IntPtr.Zero);
+                                });
+                            // A null result means the dialog was cancelled, and the platform stays
+                            // untouched.
+                            if (newDisplayName != null)
+                            {
+                                RenamePlatform(po, newDisplayName);
+                            }
                         }
                     }
-                    ((IDisposable)dlgCtrl).Dispose();
+                    finally
+                    {
+                        ((IDisposable)dlgCtrl).Dispose();
+                    }
                 }
             }
         }

@@ -99,7 +99,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                         // The configuration is serialized before the wizard opens. A cancel
                         // restores from this snapshot, and on OK its device section is what the
                         // seeker applies.
-                        var serializer = new SimplePlatformConfigurationSerializer();
+                        using var serializer = new SimplePlatformConfigurationSerializer();
                         serializer.Serialize(platform);
                         var wizardPages = platform.ProvideWizardPages(WizardPurpose.Execute, MenuCmdConfigure);
                         if (wizardPages != null)
@@ -359,6 +359,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     }
 
                     DSPerformanceTimer.ResumeAllTimers();
+                    detail.Dispose();
                 }
             }
         }
@@ -397,8 +398,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 			}
 
 			var dialogs = FeatureManager.GetFeature(PlatformManagementConstants.s_FeatureProviderPlatformDialogs) as IPlatformDialogs;
-			// LockPlatformDirty is kept true only while the wizard is open. It is not reset if
-			// ShowWizard throws.
+			// LockPlatformDirty is kept true only while the wizard is open, also if ShowWizard
+			// throws.
 			if (dialogs != null)
 				dialogs.LockPlatformDirty = true;
 
@@ -407,19 +408,26 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 			var serviceProvider = TypeFactoryHelper.ServiceProvider;
 			var serv = serviceProvider.GetService(serviceGuid) as IComponentServices;
 			DialogResult result;
-			if (serv != null)
+			try
 			{
-				var owner = new NativeWindowWrapper(serv.ApplicationWindow);
-				result = wizard.ShowWizard(owner);
+				if (serv != null)
+				{
+					var owner = new NativeWindowWrapper(serv.ApplicationWindow);
+					result = wizard.ShowWizard(owner);
+				}
+				else
+				{
+					result = wizard.ShowWizard();
+				}
 			}
-			else
+			finally
 			{
-				result = wizard.ShowWizard();
-			}
-			DSPerformanceTimer.ResumeAllTimers();
+				DSPerformanceTimer.ResumeAllTimers();
 
-			if (dialogs != null)
-				dialogs.LockPlatformDirty = false;
+				if (dialogs != null)
+					dialogs.LockPlatformDirty = false;
+				wizard.Dispose();
+			}
 
 			return result;
 		}

@@ -437,13 +437,13 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             using (MessageWrapper.CreateLazyContext(new IDS_INFO_CONFIGURE()))
             {
                 PlatformHelper.DisconnectPlatform(platform, null);
-                SimplePlatformConfigurationSerializer spcs = new SimplePlatformConfigurationSerializer();
+                using SimplePlatformConfigurationSerializer spcs = new SimplePlatformConfigurationSerializer();
                 spcs.Serialize(platform);
 
                 object[] wizardPages = platform.ProvideWizardPages(WizardPurpose.Configure, MenuCmdConfigure);
                 if (wizardPages != null)
                 {
-                    // On OK the method returns straight away, and the serializer is not disposed.
+                    // On OK the method returns straight away; the serializer is disposed on every path.
                     if (this.ShowConfigureWizard(wizardPages).Equals(DialogResult.OK))
                     {
                         return;

@@ -101,10 +101,9 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// <param name="context">The sequence context.</param>
         private void RemovePlatforms(ICSCContext context)
         {
-            // RemovePlatforms clears suppressDialogs, the reverse of CloseExperimentPreperation,
-            // which sets it.
+            // RemovePlatforms clears suppressDialogs once the platforms are removed, the reverse
+            // of CloseExperimentPreperation, which sets it.
             Log.Info(System.Reflection.MethodBase.GetCurrentMethod());
-            this.suppressDialogs = false;
             // Emptied before obsolete platforms are removed so that no names from the previous
             // experiment carry over.
             discontinuedPlatforms.Clear();
@@ -122,6 +121,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 // final state.
                 torneTec.Common.Foundation.Misc.DynamicDelegateInvoker.InvokeEvent(PlatformsDestroyed, this, EventArgs);
             }
+            this.suppressDialogs = false;
         }
 
         private void CloseExperimentPreperation(ICSCContext context)

@@ -131,8 +131,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
       base.Dispose(disposing);
     }
     /// <summary>
-    /// When component connections are removed, both state handlers are detached so later state
-    /// changes are ignored.
+    /// When component connections are removed, both state handlers and the menu and command
+    /// handlers are detached so later state changes, menus and commands are ignored.
     /// </summary>
     private void poStates_OnRemoveComponentConnections(object sender, ComponentStateEventArgs e)
     {
@@ -143,6 +143,11 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         cse.OnConnectToOtherComponents -= new EventHandler<ComponentStateEventArgs>(poStates_OnConnectToOtherComponents);
         cse.OnRemoveComponentConnections -= new EventHandler<ComponentStateEventArgs>(poStates_OnRemoveComponentConnections);
       }
+
+      if (FeatureManager.GetFeature(PlatformManagementConstants.s_FeatureProviderContextmenuProvider) is IProvideMenu imenuProv)
+        imenuProv.MenuItemsRequired -= new EventHandler<MenuRequiredEventArgs>(contextMenuProvider_MenuItemsRequired);
+      if (FeatureManager.GetFeature(PlatformManagementConstants.s_FeatureProviderProjectExperimentSupport) is IProjectExperimentSupportEvents pesEvent)
+        pesEvent.OnCommand -= new OnCommandEventHandler(proExp_OnCommand);
     }
 
     /// <summary>
@@ -204,7 +209,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
       if (platform != null)
       {
         // A Medini platform is not used as passed in. It is replaced by the platform currently
-        // selected in the tree.
+        // selected in the tree; with none selected there is nothing to connect.
         if (platform is IPlatformInformation && ((IPlatformInformation)platform).HasPlatformInformation(PlatformInformation.IsMedini))
         {
           Object o = new Object();
@@ -212,6 +217,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
           if (o != null && ((bool)o) == true)
           {
             platform = PlatformHelper.GetSelectedPlatform();
+            if (platform == null)
+              return;
           }
         }
         // Everything below runs inside this message context, so messages raised while connecting
@@ -329,6 +336,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                   dlg.ShowDialog();
                 }
                 torneTec.Common.Foundation.GUIDataStructures.Misc.DSPerformanceTimer.ResumeAllTimers();
+                dlg.Dispose();
               }
             }
             else if (!connectedBeforeAssignment && seeker == null && PlatformHelper.IsForgottenPlatform(platform))
@@ -569,7 +577,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
           // for the 'connect' command we must ensure platforms should only added if there is an open experiment
           bool isExperimentOpen = (projectExperimentHelper.GetActiveExperiment() != null) ? true : false;
 
-          bool isPlatformAssignable = ((platformAccess as IAddPlatformProviderInternal).IsAssignablePlatform(platform));
+          bool isPlatformAssignable = ((platformAccess as IAddPlatformProviderInternal)?.IsAssignablePlatform(platform) == true);
 
           bool isPlatformMPMemberRegistered = PlatformHelper.IsRegisteredPlatformMpMember(strPlatformName);
 
@@ -677,14 +685,14 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         IPlatformObject platform = (FeatureManager.GetPlatformObjectAccess() as IPlatformObjectAccess).GetPlatformObject(platformName);
 
         // The entry is hidden for a platform already bound to an experiment or having a non-empty
-        // identity string.
-        if (!string.IsNullOrEmpty(platform.PoExperimentName))
+        // identity string. Without a selected platform it stays visible (and disabled).
+        if (!string.IsNullOrEmpty(platform?.PoExperimentName))
         {
           bMenuVisible = false;
         }
         else
         {
-          if (!string.IsNullOrEmpty(((IPlatformInformation)platform).GetPlatformInformation(PlatformInformation.IdentityString) as string))
+          if (!string.IsNullOrEmpty((platform as IPlatformInformation)?.GetPlatformInformation(PlatformInformation.IdentityString) as string))
           {
             bMenuVisible = false;
           }

@@ -154,12 +154,15 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         public bool AddPlatformName(string name, object info)
         {
             bool result = false;
-            // The check ignores case, although the dictionary itself compares keys with exact
-            // case. This keeps "Exp" from being added next to "exp".
-            if (!string.IsNullOrEmpty(name) && !this.ContainsKey(ref this.activePlatformDisplayNames, name))
+            lock (this.syncRoot)
             {
-                result = true;
-                this.activePlatformDisplayNames.Add(name, info);
+                // The check ignores case, although the dictionary itself compares keys with exact
+                // case. This keeps "Exp" from being added next to "exp".
+                if (!string.IsNullOrEmpty(name) && !this.ContainsKey(ref this.activePlatformDisplayNames, name))
+                {
+                    result = true;
+                    this.activePlatformDisplayNames.Add(name, info);
+                }
             }
 
             return result;
@@ -211,10 +214,11 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 }
 
                 // With store false, the name is only computed and not reserved, so a later call
-                // can hand out the same name again.
+                // can hand out the same name again. A name stored already (no check required)
+                // keeps its entry and gets the new info.
                 if (store)
                 {
-                    this.activePlatformDisplayNames.Add(result, info);
+                    this.activePlatformDisplayNames[result] = info;
                 }
             }
 

@@ -181,13 +181,14 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 bool isPlatformEnabledEditable = PlatformHelper.IsPlatformEnableStateEditable(platform);
 
                 SetCheckBoxCheckedState(ref navItem, isPlatformEnabled);
-                SetNavigatorItemEnableEditableState(isPlatformEnabledEditable, navItem);
 
                 // always show the check box (independent from value)
                 if ((CheckBoxFlag != (navItem.ExtendedFlags & CheckBoxFlag)))
                 {
                     navItem.ExtendedFlags |= CheckBoxFlag;
                 }
+                // The editable state is set once the item carries the check box flag.
+                SetNavigatorItemEnableEditableState(isPlatformEnabledEditable, navItem);
 
                 UpdateNavigatorItemState(navItem, isPlatformEnabled);
             }

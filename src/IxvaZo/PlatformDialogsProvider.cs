@@ -161,14 +161,18 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo {
                   IDeviceProperties2 devprp = platform.PoInternalInterfaces as IDeviceProperties2;
                   if (null != devprp) {
                     // Dirty notifications are locked and performance timers paused while the modal
-                    // wizard is open. The wizard is shown only when the platform exposes
-                    // IDeviceProperties2.
+                    // wizard is open, and restored even if it throws. The wizard is shown only
+                    // when the platform exposes IDeviceProperties2.
                     lockPlatformDirty = true;
                     DSPerformanceTimer.PauseAllTimers();
-                    wzdlg.ShowWizard();
-                    DSPerformanceTimer.ResumeAllTimers();
-                    lockPlatformDirty = false;
+                    try {
+                      wzdlg.ShowWizard();
+                    } finally {
+                      DSPerformanceTimer.ResumeAllTimers();
+                      lockPlatformDirty = false;
+                    }
                   }
+                  wzdlg.Dispose();
                 }
               } else {
                 object wzclasds;
@@ -189,9 +193,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo {
                       ISpServiceProvider serviceProv = ObjectFactory.CreateFromQualifiedName<ISpServiceProvider>(ObjectFactoryTypeNames.ServiceProvider, false, Array.Empty<object>());
                       System.Guid reqIid = typeof(IComponentServices).GUID;
                       if (System.Guid.Empty != reqIid) {
-                        // Fetches a separate services instance for the parent window. serviceProv
-                        // is not null-checked here.
-                        IComponentServices appServices = serviceProv.GetService(reqIid) as IComponentServices;
+                        // Fetches a separate services instance for the parent window.
+                        IComponentServices appServices = serviceProv?.GetService(reqIid) as IComponentServices;
                         if (null != appServices) {
                           try {
                             Trace.WriteLine("Before create wizard");
@@ -221,9 +224,11 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo {
                               }
                             } else {
                               Trace.WriteLine("Could not create DSCPropSheetWizard object");
+                              propWiz.Dispose();
                             }
                           } catch (AccessViolationException ex) {
                             UnexpectedExceptionLogFactory.CreateLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType?.Name).Error(ex);
+                            propWiz.Dispose();
                           }
                         }
                       }

@@ -839,7 +839,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         {
             // remove the navigatoritems from navigatorItemEventSinks
             // clear the comboboxItems
-            string platformRevision = string.Empty; // NXRDB00032076
+            string platformRevision = selectedPlatform; // NXRDB00032076
             bool revisionFound = false;             // NXRDB00032076
 
             if (ProjectExperimentHelper != null)
