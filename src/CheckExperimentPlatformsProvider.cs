@@ -534,6 +534,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
 
                                 // resume performance timers stuff
                                 DSPerformanceTimer.ResumeAllTimers();
+                                dlg.Dispose();
                             }
                             // Runs even in automated runs whenever rows exist, to refresh the GUI
                             // after the transaction's changes.

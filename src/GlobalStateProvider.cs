@@ -435,8 +435,8 @@ namespace torneTec.PlatformManagement.FeatureProvider
             }
             catch (COMException comException)
             {
-                // A COMException is logged as fatal but the result stays true; only other
-                // exceptions report false.
+                // A COMException is logged as fatal and, like other exceptions, reports false.
+                result = false;
                 LogManager.GetLogger("UnexpectedExceptions").Log(LogLevel.Fatal, comException);
             }
             catch (Exception ex)

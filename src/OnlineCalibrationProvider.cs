@@ -998,16 +998,6 @@ namespace torneTec.PlatformManagement.FeatureProvider
             foreach(torneTec.Common.MessageHandler.IMessage poMessage in context.ContextMessage.Children) {
                 appendChild = null;
 
-                // The first module name seen again stops the whole fill loop, so later child
-                // messages are never looked at. The check compares against display-name keys, so
-                // it only fires when module name and display name are the same.
-                if( platformMessageDict.ContainsKey(poMessage.ModuleName)) {
-                    // Display error occurred during Online calibration after cancel of Best Calibration dialog
-                    // need to remove remaining contexts
-                    appendChild = platformMessageDict[poMessage.ModuleName];
-                    break;
-                }
-
                 // get the reallife platform name
                 string sKeyPlatform = poMessage.ModuleName;
                 string sRealKeyPlatform = string.Empty;
@@ -1027,6 +1017,15 @@ namespace torneTec.PlatformManagement.FeatureProvider
                     // remove 'LD'
                     sRealKeyPlatform = sRealKeyPlatform.Remove(0, 2);
                     sRealKeyPlatform = "ds" + sRealKeyPlatform;
+                }
+
+                // The first platform seen again stops the whole fill loop, so later child
+                // messages are never looked at. The check uses the display-name keys of the lists.
+                if( platformMessageDict.ContainsKey(sRealKeyPlatform)) {
+                    // Display error occurred during Online calibration after cancel of Best Calibration dialog
+                    // need to remove remaining contexts
+                    appendChild = platformMessageDict[sRealKeyPlatform];
+                    break;
                 }
 
                 // get platform from access
@@ -1068,8 +1067,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
                     sText = appendChild.GetMessageText();
 
                     // Each entry is { message text, platform, calibrated flag }, and the dialog
-                    // reads them in that order. Add throws if two messages map to the same display
-                    // name.
+                    // reads them in that order.
                     platformList.Add(sRealKeyPlatform, new object[] { sText, (IPlatformObject)poCurrPlatform, bPlatformCalibrated });
                     platformMessageDict.Add(sRealKeyPlatform, appendChild);
                 }
@@ -1122,6 +1120,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
                                     if(null != pvValue && 0 == (int)pvValue) {
                                         Messages.ERROR_IDS_PROMPT_USER m_ERR_Prompt = new Messages.ERROR_IDS_PROMPT_USER(at);
                                         m_ERR_Prompt.DialogFormat = DialogFormat.USER_ACKNOWLEDGE;
+                                        poErrorContext?.Dispose();
                                         poErrorContext = MessageWrapper.CreateContext ( m_ERR_Prompt );
                                         appendChild = poErrorContext.ContextMessage;
                                     }
@@ -1130,8 +1129,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
 
                             // The context is only needed to produce the message text, so it is
                             // disposed right away. When PredefinedBehavior is 0, this disposes the
-                            // prompt context, and the failure context created just above is never
-                            // disposed.
+                            // prompt context; the failure context was disposed before it was made.
                             if(null != poErrorContext) {
                                 poErrorContext.Dispose();
                             }

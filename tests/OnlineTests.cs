@@ -1,5 +1,7 @@
 using System;
+using torneTec.ControlDesk.ProgressBar;
 using torneTec.ControlDeskSequenceController.Enums;
+using torneTec.ControlDeskSequenceController.Interfaces;
 using torneTec.InterfaceDefinitions.PlatformManagement;
 using torneTec.PlatformObjects.Devices;
 using Xunit;
@@ -43,7 +45,10 @@ namespace Tests
             using (var run = new HostRun())
             {
                 run.Run(Sim1InExperiment);
+                IProgressContext progress = null;
+                ((ICSCSequenceEventsStartLocalOnlineCalibration)run.Session.SequenceController.GetSequence(SequenceTypes.StartLocalOnlineCalibration)).CheckOnlineState += c => progress = c.ProgressBarContext;
                 string output = run.Run("answer ok", "menu Sim1 41032", "tree", "menu Sim1 41035");
+                Assert.Equal(100, progress.Value);
                 Assert.Contains("Coordinator PlatformConnected Sim1", output);
                 Assert.Contains("Warning 9135: Sim1: the licence refuses the online calibration.", output);
                 Assert.Contains("Dialog \"Choose what to load\": Sim1 /  / Upload the memory", output);
@@ -53,6 +58,11 @@ namespace Tests
                 Assert.Contains("\"Sim1\" icon=1 state=5", output);
                 Assert.Contains("Sequence StopLocalOnlineCalibration: done (PrepareLocalOnlineCalibrationStop, DeactivateCalibration, FinalizeLocalOnlineCalibrationStop)", output);
                 Assert.DoesNotContain("LocalMeasurementStop", output);
+                run.Run("detect SimGeneric Sim2", "answer ok Sim2", "devicemenu Sim2 336", "call AddPlatform.GetPlatform:Sim2 ExecuteCalibrationMemoryCmd 2 0");
+                output = run.Run("answer ok \"Measurement Only\"", "menu Sim2 41032");
+                Assert.Contains("WorkingPage / None /  / E / E, ReferencePage / Upload", output);
+                Assert.Contains("Device Sim2: Skip WorkingPage\nDevice Sim2: Skip ReferencePage", output.Replace("\r", string.Empty));
+                Assert.Equal(100, progress.Value);
             }
         }
 

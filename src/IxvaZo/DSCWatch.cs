@@ -58,10 +58,10 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         m_liPerformanceCount2 = Environment.TickCount;
 
         // Environment.TickCount can go negative after wraparound, so the start can exceed the
-        // current tick here.
+        // current tick here; the start is moved back by the wrap span of 2^32 ticks.
         if (m_liPerformanceCount1 > m_liPerformanceCount2)
         {
-          m_liPerformanceCount1++;
+          m_liPerformanceCount1 -= 0x100000000L;
         }
 
         lfResult = m_liPerformanceCount2 - m_liPerformanceCount1;
@@ -70,13 +70,20 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
     }
 
     /// <summary>
-    /// Reset takes its start from the performance counter even when the tick-count fallback is
-    /// active.
+    /// Reset takes its start from the performance counter, or from the tick count when the
+    /// tick-count fallback is active.
     /// </summary>
     public void Reset()
     {
       m_liPerformanceCount1 = 0;
-      NativeFunctionsImporter.QueryPerformanceCounter(out m_liPerformanceCount1);
+      if (m_bHighRes)
+      {
+        NativeFunctionsImporter.QueryPerformanceCounter(out m_liPerformanceCount1);
+      }
+      else
+      {
+        m_liPerformanceCount1 = Environment.TickCount;
+      }
       m_liPerformanceCount2 = 0;
       stamp();
     }

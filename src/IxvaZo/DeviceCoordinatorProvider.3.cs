@@ -782,7 +782,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         }
         /// <summary>
         /// A unit counts as online only when its communication state is a boxed int equal to
-        /// Online. If the state comes back null, GetType throws here.
+        /// Online; a null state counts as not online.
         /// </summary>
         private static bool PlatformIsOnline(IPlatformObject platform)
         {
@@ -794,7 +794,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 {
                     object curState;
                     deviceState.GetState((int)DeviceStateNameIndices.DeviceStateNameComm, out curState);
-                    online = (curState.GetType() == typeof(int))
+                    online = (null != curState) && (curState.GetType() == typeof(int))
                         && ((int)DeviceStateCommIndexNames.DeviceStateCommOnline == (int)curState);
                 }
             }

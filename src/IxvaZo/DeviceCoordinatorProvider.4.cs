@@ -471,6 +471,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             {
                 foreach (IPlatformObject platform in spstrsDeviceNamesIn)
                 {
+                    state = null;
+                    Jlog2GlobalState = null;
                     if (platform.PoInternalInterfaces is IDeviceState deviceState)
                     {
                         deviceState.GetState((int)DevicesState.E_STATE_TYPES_AND_PARAM_IN, out state);
@@ -480,18 +482,17 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     {
                         properties.GetProperty(PlatformProperty.PPJLog2GlobalStateEntered, out Jlog2GlobalState);
                     }
-                    // Both state and Jlog2GlobalState stay null when the platform lacks
-                    // IDeviceState or IPlatformProperties, and the int cast then throws; each one
-                    // also keeps the value read from the previous platform in the loop, because
-                    // they are declared outside it.
-                    if ((int)StateObject.E_NODAL_STATE_CONFIGURED == (int)state &&
-                        (int)PlatformStateFlags.PSFDisableGlobalStateCtrlLPP == (int)Jlog2GlobalState)
+                    // Both state and Jlog2GlobalState are cleared for each platform and stay null
+                    // when it lacks IDeviceState or IPlatformProperties; a null value matches no
+                    // state, so such a platform is not taken.
+                    if (state != null && (int)StateObject.E_NODAL_STATE_CONFIGURED == (int)state &&
+                        Jlog2GlobalState != null && (int)PlatformStateFlags.PSFDisableGlobalStateCtrlLPP == (int)Jlog2GlobalState)
                     {
                         // only if the Configured State is ready JLog2GlobalState was set,
                         // if it is only at initialized state the JLog2GlobalState should nt be considered
                         strsOut.Add(platform.PoName);
                     }
-                    else if ((int)StateObject.E_NODAL_STATE_INITIALIZED == (int)state)
+                    else if (state != null && (int)StateObject.E_NODAL_STATE_INITIALIZED == (int)state)
                     {
                         // we have to to add the initialized state too, since some devices (DAQ devices) changed
                         // directly from ready to initialized, see PAR_35589

@@ -454,6 +454,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             {
                 componentEvents.OnConnect -= new EventHandler<ComponentStateEventArgs>(poStates_OnConnect);
                 componentEvents.OnConnectToOtherComponents -= new EventHandler<ComponentStateEventArgs>(poStates_OnConnectToOtherComponents);
+                componentEvents.OnStartupCompleted -= new EventHandler<ComponentStateEventArgs>(poStates_OnStartupCompleted);
                 componentEvents.OnRemoveComponentConnections -= new EventHandler<ComponentStateEventArgs>(poStates_OnRemoveComponentConnections);
                 componentEvents.OnDisconnect -= new EventHandler<ComponentStateEventArgs>(poStates_OnDisconnect);
             }

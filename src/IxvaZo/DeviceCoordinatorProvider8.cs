@@ -35,11 +35,11 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         private List<List<string>> GetPlatformsSortedByDisplayName(IStrings spstrsDevices)
         {
             List<List<string>> platformNames = new List<List<string>>();
-            // Display names become dictionary keys, so two enabled platforms with the same display
-            // name make ToDictionary throw. Disabled platforms are dropped before that point.
+            // Display names become the sort keys; platforms sharing a display name keep their
+            // order. Disabled platforms are dropped before that point.
             var orderedDevices = spstrsDevices.ToArray().Where(id => this.platformAccess.GetPlatform(id).IsPlatformEnabled())
                 .Select((id, index) => new { PoDisplayName = this.platformAccess.GetPlatform(id).PoDisplayName, id })
-                .ToDictionary(x => x.PoDisplayName, x => x.id)
+                .Select(x => new KeyValuePair<string, string>(x.PoDisplayName, x.id))
                 .OrderBy(x => x.Key);
 
             // Everything goes into a single group, so the whole set is started by one sequence
@@ -415,10 +415,13 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 // references, so only that exact list counts as last.
                 bool suppressStateCheck = !platformNames.Last().Equals(platform);
                 var onlineCalStarted = this.startLocalOnlineCalibration(platform, suppressStateCheck);
-                // A single successful group is enough to report success.
+                // A single successful group is enough to report success. A group run without a
+                // context (no sequence controller, sequence or context) has no messages and is not
+                // cancelled.
                 atLeastOneSuccess |= onlineCalStarted.success;
-                liSeqMsgs.Add(onlineCalStarted.context.Messages);
-                calibrationCanceled = onlineCalStarted.context.OnlineCalibrationCanceled;
+                if (onlineCalStarted.context != null)
+                    liSeqMsgs.Add(onlineCalStarted.context.Messages);
+                calibrationCanceled = onlineCalStarted.context?.OnlineCalibrationCanceled == true;
 
                     // A cancel stops the remaining groups and forces a rollback, whatever
                     // succeeded before.

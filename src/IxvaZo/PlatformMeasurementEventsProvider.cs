@@ -92,6 +92,13 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 {
                     s.UnregisterService(typeof(IPlatformMeasurementEventsProvider).GUID);
                 }
+
+                // The component state handlers added in Create are removed with the registration.
+                if (base.FeatureManager is IComponentStateEvents componentStateEvents)
+                {
+                    componentStateEvents.OnConnectToOtherComponents -= poStates_OnConnectToOtherComponents;
+                    componentStateEvents.OnRemoveComponentConnections -= poStates_OnRemoveComponentConnections;
+                }
             }
             
             base.Dispose(disposing);
@@ -382,16 +389,17 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             if (evtHandler != null)
             {
                 // Each handler is called separately, so one throwing subscriber does not stop the
-                // others. Exceptions here are swallowed without logging, unlike in the
-                // MeasurementEventHandler overload.
+                // others. Exceptions here are logged, as in the MeasurementEventHandler overload.
                 foreach (EventHandler eh in evtHandler.GetInvocationList())
                 {
                     try
                     {
                         eh(sender, e);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        UnexpectedExceptionLogFactory.CreateLogger(MethodBase.GetCurrentMethod().DeclaringType?.Name)
+                                                     .Error(ex);
                     }
                 }
             }

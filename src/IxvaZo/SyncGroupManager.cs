@@ -602,6 +602,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     configSyncGroupDlg.MinimumSize = configSyncGroupDlg.Size;
 
                     System.Windows.Forms.DialogResult result = configSyncGroupDlg.ShowWizard();
+                    configSyncGroupDlg.Dispose();
 
                     // Take result.
                     if (System.Windows.Forms.DialogResult.OK == result)
@@ -1151,6 +1152,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                         DSPerformanceTimer.PauseAllTimers();
                         buttonResult = child.ShowDialog(new NativeWindowWrapper(componentServices.ApplicationWindow));
                     }
+                    child.Dispose();
                 }
 
                 // Only Cancel stops the measurement. Any other result disables the incompatible

@@ -24,7 +24,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Dialogs
 		private bool isEditingAllowed = false;
 		private IFeatureManager featureManager;
 		private int stepSize = 0;
-		private int currentProgress = 20;
+		private int currentProgress = 0;
 		private IExperimentPlatformAccess platformAccess;
 		private CalibrationMemoryTree rootItem;
 		private List<CalibrationMemoryTreeItem> treeItems = new List<CalibrationMemoryTreeItem>();
@@ -76,8 +76,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Dialogs
                 progressContext.Maximum = 100;
                 progressContext.IsIndeterminate = false;
 
-                // Starts from currentProgress (20) rather than 0, so the bar begins part way
-                // along.
+                // Starts from currentProgress (0); the steps add up to at most 100.
                 ExecuteCommands(this.currentProgress, stepSize, progressContext);
 
                 progressContext.IsIndeterminate = true;
@@ -148,9 +147,9 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Dialogs
 					{
 						CalibrationMemoryTreeItem page = treeItems.FirstOrDefault(x => x.ItemID == pageID);
 
-						// Only commands with an ID other than -1 count as steps; -1 is the "none"
-						// option.
-						if (page != null && page.CommandOptions.Any(x => x.ID != -1 && x.Equals(page.Command)))
+						// Measurement only sends Skip for every item, so each counts; otherwise only
+						// commands with an ID other than -1 count as steps; -1 is the "none" option.
+						if (page != null && (isMeasurementOnly || page.CommandOptions.Any(x => x.ID != -1 && x.Equals(page.Command))))
 						{
 							maxStepsCount++;
 						}
@@ -158,7 +157,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Dialogs
 				}
 				else
 				{
-					if (calPlatform.CommandOptions.Any(x => x.ID != -1 && x.Equals(calPlatform.Command)))
+					if (isMeasurementOnly || calPlatform.CommandOptions.Any(x => x.ID != -1 && x.Equals(calPlatform.Command)))
 					{
 						maxStepsCount++;
 					}
