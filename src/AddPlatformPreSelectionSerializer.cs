@@ -105,8 +105,8 @@ namespace torneTec.PlatformManagement.FeatureProvider
         /// <param name="stream">The data stream.</param>
         public void Deserialize(IDSSerialize stream)
         {
-            // If any step throws, including the cast below, the exception is logged and
-            // preSelectedPlatform keeps its previous value.
+            // If any step throws, the exception is logged and preSelectedPlatform keeps its
+            // previous value.
             try
             {
                 bool found = false;
@@ -144,9 +144,12 @@ namespace torneTec.PlatformManagement.FeatureProvider
                     stream.OpenSection(ref sectionName);
                     object tmpObj = null;
                     stream.ReadData(ref valueName, out tmpObj);
-                    // Unboxing only succeeds if the stored value is an int. A missing or
-                    // differently typed value throws and is logged below.
-                    this.preSelectedPlatform = (int)tmpObj;
+                    // Only a stored int is taken; a missing or differently typed value keeps the
+                    // previous value, and the section is closed either way.
+                    if (tmpObj is int)
+                    {
+                        this.preSelectedPlatform = (int)tmpObj;
+                    }
 
                     // close registry key
                     stream.CloseSection();

@@ -144,6 +144,10 @@ namespace Tests
                 string states = run.Run("answer ok XilApi", "command 41015", "ui 41013", "online on", "ui 41013", "online off");
                 string export = run.Run("answer ok " + file, "command 41014", "menu XilApi 41076");
                 string import = run.Run("answer ok " + file, "command 41013", "menu XilApi");
+                string flat = Path.Combine(folder, "flat.xml"), other = Path.Combine(folder, "other.xml");
+                File.WriteAllText(flat, File.ReadAllText(file).Replace("<DeviceFactory>", string.Empty).Replace("</DeviceFactory>", string.Empty));
+                File.WriteAllText(other, "<Stream><Other><Name>X</Name></Other></Stream>");
+                string oneLevel = run.Run("menu XilApi 41076", "answer ok " + flat, "command 41013", "menu XilApi", "answer ok " + other, "command 41013");
                 string refused = run.Run("answer ok " + Path.Combine(folder, "missing.xml"), "command 41013", "answer ok " + readOnly, "answer yes", "command 41014",
                     "detect SimGeneric Sim1", "answer ok SimGeneric", "command 41015", "answer ok " + file, "command 41013");
 
@@ -154,6 +158,8 @@ namespace Tests
                 Assert.Contains("<DisplayName>XilApi</DisplayName>", File.ReadAllText(file));
                 Assert.Contains("Info 1017", import);
                 Assert.Contains("41076 Disable", import);
+                Assert.Contains("41076 Disable", oneLevel);
+                Assert.Contains("Error 1021", oneLevel);
                 Assert.Contains("Error 2000", refused);
                 Assert.Equal(string.Empty, File.ReadAllText(readOnly));
                 Assert.DoesNotContain("Info 1018", refused);

@@ -598,9 +598,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                                 object objPlatformTypeValue = string.Empty;
                                 strKey = "DeviceType";
                                 serAccess.ReadData( ref strKey, out objPlatformTypeValue );
-                                // If either value is missing, the subsection is left without
-                                // CloseSection. This differs from the matched path below, which
-                                // closes the subsection.
+                                // The subsection is closed whether or not both values are
+                                // present.
                                 if( objValue != null && objPlatformTypeValue != null )
                                 {
                                     if( typeof( string ) == objValue.GetType() )
@@ -639,8 +638,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                                             platformObjectList.Add( platformObj );
                                         }
                                     }
-                                    serAccess.CloseSection();
                                 }
+                                serAccess.CloseSection();
                             }
                             else
                             {

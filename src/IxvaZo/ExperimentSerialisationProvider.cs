@@ -844,7 +844,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             }
             else
             {
-                if (null != projectExperimentHelper.GetNavigatorItemLinkedItem(e.NavigatorItem))
+                if (null == projectExperimentHelper.GetNavigatorItemLinkedItem(e.NavigatorItem))
                 {
                     string platformTargetConstName = projectExperimentHelper.GetPlatformTargetName(platformObject.PoExperimentName);
                     if (!projectExperimentHelper.NavigatorItemContainsTarget(e.NavigatorItem, platformTargetConstName))
@@ -1705,12 +1705,19 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 // swapped into tempStream; FinalizeDevices must run after this so the migrated
                 // platforms already exist when GetPlatform looks them up by name.
                 ReadProjectExperimentInformation(tempStream);
+                // The converted stream is the plug-in's own: it is closed once read and released
+                // below; the host's stream, kept when nothing was converted, is left to the host.
+                if (tempStream is DSSerializeLib3.MemSerializeClass)
+                {
+                    tempStream.CloseStream();
+                }
 
                 converter.FinalizeDevices();
 
                 // Clearing converter makes the migration run at most once per legacy load; a later
                 // PreLoadExperiment without a new legacy read skips this block.
                 converter = null;
+                tempStream = null;
             }
         }
 
@@ -1815,14 +1822,14 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                         {
                             value = 0;
                         }
-                        deviceProperties.AddProperty("AssignmentInterfaceConnection", value);
+                        deviceProperties.SetProperty("AssignmentInterfaceConnection", value);
 
                         // Only connection value 1 adds a network client; the client is read from
                         // LastClient.
                         if ((int)value == 1)
                         {
                             value = (String)key.GetValue("LastClient");
-                            deviceProperties.AddProperty("AssignmentNetClient", value);
+                            deviceProperties.SetProperty("AssignmentNetClient", value);
                         }
 
                         key.Close();
@@ -1850,8 +1857,6 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     // opened after the loop meet on the same, unshared storage.
                     string s = Guid.NewGuid().ToString();
 
-                    tempStream.OpenStream(StreamMode.WriteDynamic | StreamMode.WriteStaticOnClose, s);
-
                     string tempString;
                     bool hierachyIsOpen;
                     if (OpenSection("HierarchyBrowser", currentStream, out hierachyIsOpen))
@@ -1863,6 +1868,9 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                         // from 1, so a FileCount of 3 visits File1, File2 and File3.
                         int count = int.Parse((string)value);
 
+                        // Opened only once the files can be converted, so that no write stream
+                        // is left open when HierarchyBrowser or FileCount is missing.
+                        tempStream.OpenStream(StreamMode.WriteDynamic | StreamMode.WriteStaticOnClose, s);
                         for (int i = 1; i <= count; i++)
                         {
                             CreateDeviceProperties(i, tempStream, currentStream);
@@ -2199,13 +2207,9 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                             if (connValue != null)
                             {
                                 int conv = Convert.ToInt32(connValue);
-                                // -1 in the file keeps connectionType at its default of 0, so the
-                                // registry lookup guarded by connectionType == -1 below is never
-                                // reached with this assignment.
-                                if (conv != -1)
-                                {
-                                    connectionType = conv;
-                                }
+                                // -1 in the file stands for the current connection, which the
+                                // registry lookup guarded by connectionType == -1 below reads.
+                                connectionType = conv;
                             }
 
                             // A missing AutorunApplication value yields null, which differs from

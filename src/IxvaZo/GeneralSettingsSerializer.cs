@@ -126,11 +126,10 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             object objInitialSearch = objValue;
 
             Stream.ReadData(ref m_RegKeyNetworkSearch, out objValue);
-            // NetworkSearch becomes true only when both it and InitialSearch are stored nonzero;
-            // if InitialSearch was absent, the null unbox throws and this and later values stay
-            // unread.
+            // NetworkSearch becomes true only when it is stored nonzero and InitialSearch is on,
+            // as stored or, when absent, as currently set.
             if (objValue != null)
-            { m_GeneralSettingsProvider.NetworkSearch = (((int)objValue != 0) && ((int)objInitialSearch != 0)) ? true : false; }
+            { m_GeneralSettingsProvider.NetworkSearch = (((int)objValue != 0) && ((objInitialSearch != null) ? ((int)objInitialSearch != 0) : m_GeneralSettingsProvider.InitialSearch)) ? true : false; }
 
             Stream.ReadData(ref m_RegKeyDisplayPlatformStateOverview, out objValue);
             if (objValue != null)

@@ -358,8 +358,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         {
             bool result = true;
             bool streamOpened = false;
-            // result stays true unless a platform reports failure or an exception is thrown; an
-            // import file without a Device section ends with nothing done and still returns true.
+            // result stays true unless a platform reports failure, an import file has no Device
+            // section where one is looked for, or an exception is thrown.
             try
             {
                 // get serialization interface
@@ -377,15 +377,16 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     if (!object.Equals(secname, "Device"))
                     {
                         secname = null;
-                        // A return value of 0 means the first open succeeded, so one more level is
-                        // tried.
-                        if (Serializer.OpenSection(ref secname) == 0)
+                        // A return value of 0 means the first open succeeded; one more level is
+                        // tried only when that section is not the Device section.
+                        if (Serializer.OpenSection(ref secname) == 0 && !object.Equals(secname, "Device"))
                         {
                             secname = null;
                             Serializer.OpenSection(ref secname);
                         }
                     }
                     doExport = object.Equals(secname, "Device");
+                    result = doExport;
                 }
                 if (doExport)
                 {

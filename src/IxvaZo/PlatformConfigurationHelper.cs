@@ -50,9 +50,9 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo {
               if (null != serialize) {
                 serialize.Serialize(serializer);
               }
-              // Closed only when the section was opened; the finally block closes just the stream.
-              serializer.CloseSection();
             }
+            // Closed whenever the section was opened; the finally block closes just the stream.
+            serializer.CloseSection();
           }
         } finally {
           serializer.CloseStream();
@@ -73,6 +73,10 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo {
                 serialize.Deserialize(serializer);
               }
             }
+            // The three sections of the device path are closed before the stream.
+            serializer.CloseSection();
+            serializer.CloseSection();
+            serializer.CloseSection();
           }
         } finally {
           serializer.CloseStream();
