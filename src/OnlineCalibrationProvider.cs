@@ -617,18 +617,18 @@ namespace torneTec.PlatformManagement.FeatureProvider
               catch ( Exception ex ) {
                 UnexpectedExceptionLogFactory.CreateLogger ( MethodBase.GetCurrentMethod ( ).DeclaringType?.Name).Error ( ex );
               }
-
-              // This is not in a finally block, but the catch above already swallows exceptions,
-              // so this line is still reached.
-              DSPerformanceTimer.StopTimer ( "OnlineCalibration.Stop" );
-
-              // log the end of the 'Stop online calibration' command
-              // in the Performance.log
-              Performance.Logging.WriteMessage ( Properties.Resources.IDS_COMPONENT_NAME,
-                  Properties.Resources.IDS_STOP_ONLINE_CALIBRATION,
-                  Properties.Resources.IDS_END );
             }
           }
+
+          // This is not in a finally block, but the catch above already swallows exceptions,
+          // so this line is still reached, also without a sequence controller or sequence.
+          DSPerformanceTimer.StopTimer ( "OnlineCalibration.Stop" );
+
+          // log the end of the 'Stop online calibration' command
+          // in the Performance.log
+          Performance.Logging.WriteMessage ( Properties.Resources.IDS_COMPONENT_NAME,
+              Properties.Resources.IDS_STOP_ONLINE_CALIBRATION,
+              Properties.Resources.IDS_END );
           if ( !successfulRun ) {
             MessageWrapper.SubmitAndForget ( new Messages.IDS_RAISE_STOPGLOBALONLINECALIBRATION_FAILED ( ) );
           }
