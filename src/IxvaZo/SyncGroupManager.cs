@@ -1151,6 +1151,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                         // HUO102693: pause timer before calling ShowDialog
                         DSPerformanceTimer.PauseAllTimers();
                         buttonResult = child.ShowDialog(new NativeWindowWrapper(componentServices.ApplicationWindow));
+                        DSPerformanceTimer.ResumeAllTimers();
                     }
                     child.Dispose();
                 }
