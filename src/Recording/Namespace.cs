@@ -1,4 +1,4 @@
-// Namespace the files import (AddPlatformProvider.2.cs) that holds no type they need yet.
+// Namespace the files import (AddPlatformProvider.NavigatorNodes.cs) that holds no type they need.
 namespace torneTec.PlatformManagement.Recording
 {
 }

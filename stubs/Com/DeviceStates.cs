@@ -1,6 +1,6 @@
 // Stand-in for the host's device interop libraries: device states and attributes, navigator
 // notifications, the raster and variable description capabilities of platforms.
-// AddPlatformProvider.IxvaZo.cs names the enumeration library by its interop name
+// AddPlatformProvider.WizardAndRemoval.cs names the enumeration library by its interop name
 // (DeviceInterfacesEnums.DeviceMembershipValue); the alias lets that name reach the same types.
 global using DeviceInterfacesEnums = torneTec.Common.InterfaceDefinitions.DeviceInterfacesEnums;
 

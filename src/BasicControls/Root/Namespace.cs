@@ -1,4 +1,4 @@
-// Namespace the files import (AddPlatformProvider.5.cs) that holds no type they need yet.
+// Namespace the files import (AddPlatformProvider.ConfigureAndPlatformAccess.cs) that holds no type they need.
 namespace torneTec.PlatformManagement.BasicControls
 {
 }

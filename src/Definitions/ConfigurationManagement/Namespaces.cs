@@ -1,4 +1,4 @@
-// Configuration management namespaces imported by AddPlatformProvider.6.cs; no type of theirs is used yet.
+// Configuration management namespaces imported by AddPlatformProvider.PlatformEventsAndNames.cs; no type of theirs is used.
 namespace torneTec.InterfaceDefinitions.ConfigurationManagement.Interfaces
 {
 }

@@ -1,4 +1,4 @@
-// Imported by AddPlatformProvider.2.cs; no type of its own is used yet.
+// Imported by AddPlatformProvider.NavigatorNodes.cs; no type of its own is used.
 namespace torneTec.InterfaceDefinitions.Recording
 {
 }

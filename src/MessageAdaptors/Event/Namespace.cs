@@ -1,4 +1,4 @@
-// Namespace the files import (AddPlatformProvider.3.cs) that holds no type they need yet.
+// Namespace the files import (AddPlatformProvider.RenameAndComponentConnections.cs) that holds no type they need.
 namespace torneTec.PlatformManagement.MessageAdaptors.Event
 {
 }

@@ -1,4 +1,4 @@
-// Namespace the files import (alias IODMessageAdaptersEvent in AddPlatformProvider.3.cs) that holds no type they need yet.
+// Namespace the files import (alias IODMessageAdaptersEvent in AddPlatformProvider.RenameAndComponentConnections.cs) that holds no type they need.
 namespace EventMessagesPlatformManagement.Common.MessageAdapters.Event
 {
 }
