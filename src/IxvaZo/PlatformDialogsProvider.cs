@@ -87,7 +87,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo {
       // returns.
       const int adrType = 1;
       const int hdlrType = 3;
-      const int cmpnttpe = 4;
+      const int componentType = 4;
       const int wizpType = 5;
 
       const int accSimpleAutomation = 1;
@@ -136,14 +136,14 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo {
           // Handler type 0 runs the handler only and never opens a dialog.
           if (menuWiz == (int)specific || menuWzDll == (int)specific) {
             if (valueHasChanged) {
-              object wzpmpurps;
-              ppINodes.GetMenuItemAttribute(nodeType, iMenuItemId, wizpType, out wzpmpurps);
+              object wizardPurpose;
+              ppINodes.GetMenuItemAttribute(nodeType, iMenuItemId, wizpType, out wizardPurpose);
 
               object[] wzpgs = null;
-              if (typeof(Int32) == wzpmpurps.GetType()) {
+              if (typeof(Int32) == wizardPurpose.GetType()) {
                 // Wizard pages are requested only when the purpose attribute is an Int32;
                 // otherwise the property sheet path below is taken.
-                wzpgs = platform.ProvideWizardPages(WizardPurpose.WP_Add, (int)wzpmpurps);
+                wzpgs = platform.ProvideWizardPages(WizardPurpose.WP_Add, (int)wizardPurpose);
               }
               if (null != wzpgs) {
                 WizardDialog wzdlg = new WizardDialog();
@@ -175,17 +175,17 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo {
                   wzdlg.Dispose();
                 }
               } else {
-                object wzclasds;
-                ppINodes.GetMenuItemAttribute(nodeType, iMenuItemId, cmpnttpe, out wzclasds);
-                if (typeof(string) == wzclasds.GetType()) {
+                object componentClsid;
+                ppINodes.GetMenuItemAttribute(nodeType, iMenuItemId, componentType, out componentClsid);
+                if (typeof(string) == componentClsid.GetType()) {
                   // The component type attribute must be a CLSID string; a malformed string makes
                   // the Guid constructor throw.
-                  object allsdlg = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid((string)wzclasds)));
-                  if (null != allsdlg) {
+                  object propertyPage = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid((string)componentClsid)));
+                  if (null != propertyPage) {
                     // Key 0 holds the property page object and key 1 the platform interfaces
                     // handed to the sheet.
                     Dictionary<int, object> objects = new Dictionary<int, object>();
-                    objects.Add(0, allsdlg);
+                    objects.Add(0, propertyPage);
                     objects.Add(1, platform.PoInternalInterfaces);
 
                     DSCPropSheetWizardWrapper propWiz = ObjectFactory.CreateFromQualifiedName<DSCPropSheetWizardWrapper>(ObjectFactoryTypeNames.PropSheetWizardWrapper, false, null);
