@@ -121,17 +121,17 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             if (isSuccess)
             {
               // Help the generic type registration mechanism in finding the right type assigned to the DreamPlatform
-              if (newPlatformInstance is IPlatformAssignment2 tc) // Is this an assignable platform?
+              if (newPlatformInstance is IPlatformAssignment2 newPlatformAssignment) // Is this an assignable platform?
               {
                 // An instance is only assigned and given an explorer node when the new instance is
                 // IPlatformAssignment2 and the source is IPlatformRegister. In every other case
                 // the new instance stays out of the experiment, but true is still returned.
-                if (platform is IPlatformRegister tplAssignment) // Is this a RegisterPlatform type?
+                if (platform is IPlatformRegister platformRegister) // Is this a RegisterPlatform type?
                 {
                   // Register info is handed over before SetAssignedPlatform, so the assignment
                   // begins from the source's registration data.
-                  tc.AssignFromRegisterInfo(PfmAssignmentMode.AssignBegin, tplAssignment.RegisterInfo);
-                  tc.SetAssignedPlatform(platform); // Assign the DreamPlatform to the experiment platform. This establishes a container enlisting generic types                  
+                  newPlatformAssignment.AssignFromRegisterInfo(PfmAssignmentMode.AssignBegin, platformRegister.RegisterInfo);
+                  newPlatformAssignment.SetAssignedPlatform(platform); // Assign the DreamPlatform to the experiment platform. This establishes a container enlisting generic types                  
                   // The explorer node is created only after the assignment, so it never shows an
                   // instance that has no assigned platform.
                   CreateProjectExperimentNodeForPlatformObject(newPlatformInstance); // Finally, add platform instance to experiment

@@ -585,14 +585,14 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                                         {
                                             if (pfa.AssignedPlatform is torneTec.InterfaceDefinitions.PlatformManagement.PlatformInterfaces.IAssignedPlatform)
                                             {
-                                                var ass = pfa.AssignedPlatform as torneTec.InterfaceDefinitions.PlatformManagement.PlatformInterfaces.IAssignedPlatform;
-                                                if(ass != null)
+                                                var assignedPlatform = pfa.AssignedPlatform as torneTec.InterfaceDefinitions.PlatformManagement.PlatformInterfaces.IAssignedPlatform;
+                                                if(assignedPlatform != null)
                                                 {
                                                     // The back-reference from the assigned platform is
                                                     // cleared before the assignment itself is dropped,
                                                     // so no extension remains attached to an orphaned
                                                     // assigned platform.
-                                                    ass.AssociatedExtension = null;
+                                                    assignedPlatform.AssociatedExtension = null;
                                                 }
                                             }
                                             pfa.SetAssignedPlatform(null);

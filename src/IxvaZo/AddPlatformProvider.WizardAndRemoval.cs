@@ -584,10 +584,10 @@ public partial class AddPlatformProvider : FeatureProviderBase,
             }
 
             // Create experiment nodes for MP members as well.
-            IMPConfiguration mpministrator = platformObject as IMPConfiguration;
-            if (mpministrator != null)
+            IMPConfiguration mpConfiguration = platformObject as IMPConfiguration;
+            if (mpConfiguration != null)
             {
-                foreach (IPlatformObject platformMember in mpministrator.Platforms)
+                foreach (IPlatformObject platformMember in mpConfiguration.Platforms)
                 {
                     // An MP member that has no experiment name, or whose name is not hidden, gets
                     // a fresh hidden name made from its type's default. Members that already have

@@ -654,15 +654,15 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 
             if (raisePlatformAddedEvent)
             {
-                var pams = new ExperimentPlatformAccessEventArgs();
-                pams.PlatformName = platform.PoExperimentName;
+                var eventArgs = new ExperimentPlatformAccessEventArgs();
+                eventArgs.PlatformName = platform.PoExperimentName;
 
                 Trace.WriteLine("new platform added to experiment");
-                pams.Scope = ExperimentPlatformAccessScope.Experiment;
-                if (pams is not null && PlatformAdded is not null)
+                eventArgs.Scope = ExperimentPlatformAccessScope.Experiment;
+                if (eventArgs is not null && PlatformAdded is not null)
                 {
                     DynamicDelegateInvoker.InvokeEvent(PlatformAdded, this,
-                        pams);
+                        eventArgs);
                 }
 
                 OnExperimentPlatformEvent(ExperimentPlatformAdded, platform.PoExperimentName);
