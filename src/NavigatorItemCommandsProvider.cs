@@ -180,7 +180,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
             var navigatorItem = e.NavigatorItem as IDSNavigatorItem;
             // Device menu items can only be read when the item's user data is an INavigatorNodes2.
             // Without it, no device commands are added.
-            INavigatorNodes2 nodes2 = (navigatorItem as IDSNavigatorItem).UserDataUnknown as INavigatorNodes2;
+            INavigatorNodes2 nodes2 = navigatorItem.UserDataUnknown as INavigatorNodes2;
 
             if (nodes2 != null)
             {
@@ -194,7 +194,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
                     {
                         // By default the command id is the menu item index itself. It is changed
                         // below for popups, disabled items and device-specified ids.
-                        int nextId = (int)itemIndex;
+                        int nextId = itemIndex;
 
                         object itemTypeObj;
                         // Attribute 3 holds the item type.

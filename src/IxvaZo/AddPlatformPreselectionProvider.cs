@@ -96,7 +96,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                             // A saved type that is no longer supported is replaced by the first
                             // supported one rather than returned, so the caller is never offered a
                             // stale choice.
-                            if (PlatformHelper.IsPlatformSupported((int)iValue) == true)
+                            if (PlatformHelper.IsPlatformSupported(iValue) == true)
                             {
                                 return iValue;
                             }

@@ -47,14 +47,14 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             // The item is looked up twice, once with false and once with true. Both the clone
             // platform node and, when present, the MP member node must follow the visibility,
             // otherwise one of them stays enabled while the other is hidden.
-            if (navItem != null) ((IProjectExperimentHelper2)projectExperimentHelper).SetNavigatorItemEnabled(navItem, e.Visible);
+            if (navItem != null) projectExperimentHelper.SetNavigatorItemEnabled(navItem, e.Visible);
             // The member node only exists when the MP member is part of the project, so the second
             // update is limited to that case.
-            if (((IProjectExperimentHelper)projectExperimentHelper).IsMPMemberInProject(e.Platform))
+            if (projectExperimentHelper.IsMPMemberInProject(e.Platform))
             {
                 //The visibility of the platform member has been set
                 navItem = projectExperimentHelper.GetCorrespondingMpMemberItem(e.Platform, true);
-                if (navItem != null) ((IProjectExperimentHelper2)projectExperimentHelper).SetNavigatorItemEnabled(navItem, e.Visible);
+                if (navItem != null) projectExperimentHelper.SetNavigatorItemEnabled(navItem, e.Visible);
             }
 
         }
@@ -125,7 +125,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             IPlatformObject platformObject = sender as IPlatformObject;
             object navItem = projectExperimentHelper.GetCorrespondingPlatformItem(platformObject, false);
             if (navItem != null)
-                ((IProjectExperimentHelper2)projectExperimentHelper).SetNavigatorItemModified(navItem, true);
+                projectExperimentHelper.SetNavigatorItemModified(navItem, true);
         }
 
         void po_PlatformConnected(object sender, System.EventArgs e)
@@ -522,7 +522,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     if (pfo is IMultiprocessorPlatform)
                     {
                         (pfo as IMultiprocessorPlatform).Platforms.FindAll(child => true)
-                            .ToList().ForEach(child => list.Add(((IPlatformObject)child).PoExperimentName));
+                            .ToList().ForEach(child => list.Add(child.PoExperimentName));
                     }
                 });
                 return list;
@@ -570,7 +570,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     if (pfo is IMultiprocessorPlatform)
                     {
                         (pfo as IMultiprocessorPlatform).Platforms.FindAll(child => true)
-                            .ToList().ForEach(child => list.Add(((IPlatformObject)child).PoExperimentName));
+                            .ToList().ForEach(child => list.Add(child.PoExperimentName));
                     }
                 });
                 return list;

@@ -249,7 +249,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     var wrapper =
                         (STAInvoker.STACallWrapperVoid<IPlatformObject>)Delegate.CreateDelegate(
                             typeof(STAInvoker.STACallWrapperVoid<IPlatformObject>), this,
-                            nameof(SetNavigatorItemEnableEditableState)) as STAInvoker.STACallWrapperVoid<IPlatformObject>;
+                            nameof(SetNavigatorItemEnableEditableState));
                     this.invoker.Call(wrapper, e.PlatformObject);
                     return;
                 }
@@ -467,9 +467,9 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             {
                 foreach (var platform in om.GetPlatformObjects(PlatformObjectType.Platform, (e) => true))
                 {
-                    if (!platformTypes.Contains((PfmPlatformType)platform.ProvidedPlatformType))
+                    if (!platformTypes.Contains(platform.ProvidedPlatformType))
                     {
-                        platformTypes.Add((PfmPlatformType)platform.ProvidedPlatformType);
+                        platformTypes.Add(platform.ProvidedPlatformType);
                     }
                 }
             }
@@ -497,7 +497,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             if (om != null && PlatformHelper.GetSeeker((int)type) != null)
             {
                 var platforms = om.GetPlatformObjects(PlatformObjectType.Platform,
-                    (o) => (PfmPlatformType)o.ProvidedPlatformType == type);
+                    (o) => o.ProvidedPlatformType == type);
                 platforms = platforms.Where(x => IsAssignablePlatform(x));
                 pf.AddRange(platforms);
             }
