@@ -419,7 +419,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
                     e.Commands.Add(Properties.Resources.ID_CMD_ADDPLATFORM);
                     // The numeric ids are command ids handled elsewhere. The same value must be
                     // used wherever the same command is offered.
-                    e.Ids.Add(41020);
+                    e.Ids.Add((int)PlatformMenuCommands.IDT_PLATFORM_CONNECT_TO_EXPERIMENT);
                     e.Keys.Add(0);
 
                     // Discontinued platforms lose configure and rename, but "add" above is still
@@ -428,12 +428,12 @@ namespace torneTec.PlatformManagement.FeatureProvider
                     {
                         // configure (rename)
                         e.Commands.Add(Properties.Resources.ID_CMD_CONFIGUREPLATFORM);
-                        e.Ids.Add(41024);
+                        e.Ids.Add((int)PlatformMenuCommands.IDT_PLATFORM_CONFIGURE);
                         e.Keys.Add(0);
 
                         // configure (rename), provides use of the "rename" command
                         e.Commands.Add(Properties.Resources.ID_CMD_RENAMEDPLATFORM);
-                        e.Ids.Add(41081);
+                        e.Ids.Add((int)PlatformMenuCommands.IDT_PLATFORM_RENAME);
                         // Key 91 is the key value attached to the rename command. The sync group
                         // rename below uses the same key.
                         e.Keys.Add(91);
@@ -461,20 +461,20 @@ namespace torneTec.PlatformManagement.FeatureProvider
                             {
                                 // Ids and Commands are filled in different orders in this block.
                                 // Only the list lengths have to stay equal.
-                                e.Ids.Add(41025);
+                                e.Ids.Add((int)PlatformMenuCommands.IDT_PLATFORM_DISCONNECT);
                                 e.Commands.Add(Properties.Resources.ID_CMD_DISCONNECTPLATFORM);
                             }
                             else
                             {
                                 if (bIsEnabled)
                                 {
-                                    e.Ids.Add(41050);
+                                    e.Ids.Add((int)PlatformMenuCommands.IDT_PLATFORM_CONNECT);
                                 }
                                 else
                                 {
                                     // Connect is shown but disabled while the platform is
                                     // disabled.
-                                    e.Ids.Add(-41050);
+                                    e.Ids.Add(-(int)PlatformMenuCommands.IDT_PLATFORM_CONNECT);
                                 }
 
                                 e.Commands.Add(Properties.Resources.ID_CMD_CONNECTPLATFORM);
@@ -491,12 +491,12 @@ namespace torneTec.PlatformManagement.FeatureProvider
                         {
                             // The enable or disable entry is added even for discontinued
                             // platforms.
-                            e.Ids.Add(iEditable * 41076);
+                            e.Ids.Add(iEditable * (int)PlatformMenuCommands.IDT_PLATFORM_DISABLE);
                             e.Commands.Add(Properties.Resources.ID_CMD_DISABLEPLATFORM);
                         }
                         else
                         {
-                            e.Ids.Add(iEditable * 41075);
+                            e.Ids.Add(iEditable * (int)PlatformMenuCommands.IDT_PLATFORM_ENABLE);
                             e.Commands.Add(Properties.Resources.ID_CMD_ENABLEPLATFORM);
                         }
                         e.Keys.Add(0);
@@ -523,11 +523,11 @@ namespace torneTec.PlatformManagement.FeatureProvider
                 {
                     // commands on application item
                     e.Commands.Add(Properties.Resources.ID_CMD_ADDPLATFORM);
-                    e.Ids.Add(41020);
+                    e.Ids.Add((int)PlatformMenuCommands.IDT_PLATFORM_CONNECT_TO_EXPERIMENT);
                     e.Keys.Add(0);
 
                     e.Commands.Add(Properties.Resources.ID_CMD_ADD_PLATFORMS_FROM_FILE);
-                    e.Ids.Add(41092);
+                    e.Ids.Add((int)PlatformMenuCommands.IDT_PLATFORM_MULTIPLE_CONNECTION);
                     e.Keys.Add(0);
                 }
                 else if ((int)DSNAVIGATORITEMTYPE.dsNIT_FRAME == pItem.Type)
@@ -540,16 +540,16 @@ namespace torneTec.PlatformManagement.FeatureProvider
                     {
                         // Add Platform(s) to Experiment
                         e.Commands.Add(Properties.Resources.ID_CMD_ADDPLATFORM);
-                        e.Ids.Add(41020);
+                        e.Ids.Add((int)PlatformMenuCommands.IDT_PLATFORM_CONNECT_TO_EXPERIMENT);
                         e.Keys.Add(0);
 
                         // Add Sync Group
                         e.Commands.Add(Properties.Resources.ID_CMD_ADD_SYNC_GROUP);
-                        e.Ids.Add(41077);
+                        e.Ids.Add((int)PlatformMenuCommands.IDT_PLATFORM_ADD_SYNCGROUP);
                         e.Keys.Add(0);
 
                         e.Commands.Add(Properties.Resources.ID_CMD_ADD_PLATFORMS_FROM_FILE);
-                        e.Ids.Add(41092);
+                        e.Ids.Add((int)PlatformMenuCommands.IDT_PLATFORM_MULTIPLE_CONNECTION);
                         e.Keys.Add(0);
 
                         // This flag is never set in the code shown, so the generic item command
@@ -569,8 +569,8 @@ namespace torneTec.PlatformManagement.FeatureProvider
                     // Both texts are added before their ids and keys. The order within each list
                     // must stay the same so that position i still matches across all three lists.
                     e.Commands.Add(Properties.Resources.ID_CMD_RENAME_SYNC_GROUP);
-                    e.Ids.Add(41078);
-                    e.Ids.Add(41080);
+                    e.Ids.Add((int)PlatformMenuCommands.IDT_PLATFORM_CONFIGURE_SYNCGROUP);
+                    e.Ids.Add((int)PlatformMenuCommands.IDT_PLATFORM_RENAME_SYNCGROUP);
                     e.Keys.Add(0);
                     e.Keys.Add(91);
                 }
@@ -659,18 +659,18 @@ namespace torneTec.PlatformManagement.FeatureProvider
                     bool enableCalMeasure = allowOnlineCal && PlatformHelper.HasVariableDescription(platformObject);
 
                     // default is active
-                    int actionactiveCalibrationMeasurment = 41032;
-                    int actionactiveMeasurment = 41034;
+                    int actionactiveCalibrationMeasurment = (int)Commands.MNU_START_ONLINECALIBRATION;
+                    int actionactiveMeasurment = (int)Commands.BTN_START_MEASUREMENT;
 
                     // Port-based measurement or no online calibration shows start calibration as
                     // disabled (-41032).
                     if (enablePortBasedMeasurement || (!allowOnlineCal))
                     {
-                        actionactiveCalibrationMeasurment = -41032;
+                        actionactiveCalibrationMeasurment = -(int)Commands.MNU_START_ONLINECALIBRATION;
                     }
                     if (!enableCalMeasure)
                     {
-                        actionactiveMeasurment = -41034;
+                        actionactiveMeasurment = -(int)Commands.BTN_START_MEASUREMENT;
                     }
 
                     if (PlatformCalibrationState.BEFORE_CALIBRATION == calibrationState)
@@ -693,7 +693,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
                                     if (enableCalMeasure)
                                     {
                                         e.Commands.Add(Properties.Resources.ID_CMD_START_CAL_N_MEASUREMENT);
-                                        e.Ids.Add(41033);
+                                        e.Ids.Add((int)Commands.MNU_START_MEASUREMENT);
                                         e.Keys.Add(0);
                                     }
                                 }
@@ -707,7 +707,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
                             else // not (offline-) measuring
                             { // (offline-) measuring is available
                                 e.Commands.Add(Properties.Resources.ID_CMD_STOP_MEASUREMENT);
-                                e.Ids.Add(41036);
+                                e.Ids.Add((int)Commands.BTN_STOP_MEASUREMENT);
                                 e.Keys.Add(0);
                             }
                         }
@@ -719,18 +719,18 @@ namespace torneTec.PlatformManagement.FeatureProvider
                         if (MeasurementState.CONTINUOUS_MEASUREMENT == measurementState)
                         { // (offline-) calibrating and -measuring are available
                             e.Commands.Add(Properties.Resources.ID_CMD_STOP_MEASUREMENT);
-                            e.Ids.Add(41036);
+                            e.Ids.Add((int)Commands.BTN_STOP_MEASUREMENT);
                             e.Keys.Add(0);
 
                             e.Commands.Add(Properties.Resources.ID_CMD_STOP_CAL_N_MEASUREMENT);
-                            e.Ids.Add(41037);
+                            e.Ids.Add((int)Commands.MNU_STOP_MEASUREMENT);
                             e.Keys.Add(0);
                             return;
                         }
                         else
                         {
                             e.Commands.Add(Properties.Resources.ID_CMD_STOP_CALIBRATION);
-                            e.Ids.Add(41035);
+                            e.Ids.Add((int)Commands.MNU_STOP_ONLINECALIBRATION);
                             e.Keys.Add(0);
                         }
 

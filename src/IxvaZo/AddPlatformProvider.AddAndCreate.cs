@@ -317,7 +317,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
     public void OnCommand(int itemId)
     {
       // show the add platform wizard
-      if (itemId == 41015)
+      if (itemId == (int)CommandId.c_provideChangeEcuAssignedConfiguration)
         ShowAddPlatformWizard();
     }
 
@@ -333,7 +333,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
     public void OnUpdateCommandUi(int itemId, out bool itemEnable, out int itemCheck, out bool itemRadio, out string itemText)
     {
       // show the 'Add platform' button only when an experiment is opened
-      if (itemId == 41015)
+      if (itemId == (int)CommandId.c_provideChangeEcuAssignedConfiguration)
       {
         // The add command is enabled only while an experiment is open. Check, radio and text are
         // the same for every id.
