@@ -655,7 +655,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
     }
     #endregion
 
-    #region ADDITIONAL_TO_REVIEW
+    #region IContextMenuCallback Members
     /// <summary>
     /// These overloads forward with empty node and platform strings. The full overloads read the
     /// selected platform instead of those arguments.
