@@ -211,16 +211,16 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 
         private void SequenceWithdrawVariableDescription_RemoveRasterProvider(ICSCContext context)
         {
-            var publishContext = context as ICSCContextWithdrawVariableDescription;
-            if (publishContext != null && this.ExperimentPlatforms.ContainsKey(publishContext.PlatformId))
+            var withdrawContext = context as ICSCContextWithdrawVariableDescription;
+            if (withdrawContext != null && this.ExperimentPlatforms.ContainsKey(withdrawContext.PlatformId))
             {
-                var platformObject = ExperimentPlatforms[publishContext.PlatformId];
+                var platformObject = ExperimentPlatforms[withdrawContext.PlatformId];
                 if (platformObject != null)
                 {
-                    var variableDescription = publishContext.OldVariableDescription as IVDVariableDescription;
+                    var variableDescription = withdrawContext.OldVariableDescription as IVDVariableDescription;
                     // The wrapper replaces the cast result, because the map and the raster
                     // provider are keyed by the wrapper.
-                    variableDescription = publishContext.OldVariableDescription.VarDescWrapper;
+                    variableDescription = withdrawContext.OldVariableDescription.VarDescWrapper;
 
                     if (variableDescription == null)
                         throw new ArgumentException();
@@ -377,19 +377,19 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 
         private void SequenceActivateVariableDescription_PrepareActivateVariableDescription(ICSCContext context)
         {
-            var publishContext = context as ICSCContextActivateVariableDescription;
-            if (publishContext is not null)
+            var activateContext = context as ICSCContextActivateVariableDescription;
+            if (activateContext is not null)
             {
-                publishContext.ReconnectPlatform = disconnectIfNecessary(publishContext.PlatformId);
+                activateContext.ReconnectPlatform = disconnectIfNecessary(activateContext.PlatformId);
             }
         }
 
         private void SequenceActivateVariableDescription_VariableDescriptionActivateded(ICSCContext context)
         {
-            var publishContext = context as ICSCContextActivateVariableDescription;
-            if ((publishContext is not null) && (publishContext.ReconnectPlatform))
+            var activateContext = context as ICSCContextActivateVariableDescription;
+            if ((activateContext is not null) && (activateContext.ReconnectPlatform))
             {
-                tryToConnectPlatform(publishContext.PlatformId, context);
+                tryToConnectPlatform(activateContext.PlatformId, context);
             }
         }
 

@@ -119,18 +119,18 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo {
         if (typeof(Int32) == intfType.GetType() && accSimpleAutomation == (int)intfType && typeof(Int32) == specific.GetType()) {
           bool valueHasChanged = true;
           // For handler type 0 or the wizard-DLL type the menu handler runs first. If it hands
-          // back a bool in omptName, that bool decides whether a wizard is shown; any other result
+          // back a bool in promptName, that bool decides whether a wizard is shown; any other result
           // leaves the default of true.
           if (menuWzDll == (int)specific || 0 == (int)specific) {
-            object omptName = "Device";
+            object promptName = "Device";
             object hdlprogID = new object();
             object callressrc = new object();
             object callressrcid = new object();
 
-            ppINodes.CallMenuItemHandler("Device", iMenuItemId, ref omptName, ref hdlprogID, ref callressrc, ref callressrcid);
+            ppINodes.CallMenuItemHandler("Device", iMenuItemId, ref promptName, ref hdlprogID, ref callressrc, ref callressrcid);
 
-            if (typeof(System.Boolean) == omptName.GetType()) {
-              valueHasChanged = (bool)omptName;
+            if (typeof(System.Boolean) == promptName.GetType()) {
+              valueHasChanged = (bool)promptName;
             }
           }
           // Handler type 0 runs the handler only and never opens a dialog.
