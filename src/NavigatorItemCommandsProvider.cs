@@ -578,7 +578,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
                 {
                     // Application nodes only show their experiment node menu, with no platform
                     // commands.
-                    IExperimentNode experimentNode = ProjectExperimentHelper.GetExperimentNodeFromNavigatorItem(pItem as IDSNavigatorItem);;
+                    IExperimentNode experimentNode = ProjectExperimentHelper.GetExperimentNodeFromNavigatorItem(pItem as IDSNavigatorItem);
 
                     if (experimentNode != null)
                     {

@@ -350,14 +350,14 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             if (e.Node.NodeType.Equals("Extension")
             || e.Node.NodeType.Equals("Substitute"))
             {
-                var projectItem = projectExperimentHelper.IsPlatformInProject(e.Node.Source as IPlatformObject);
+                var isInProject = projectExperimentHelper.IsPlatformInProject(e.Node.Source as IPlatformObject);
                 // A substitute source must resolve to a platform item. If it does not, the source
                 // is looked up as a member item in the same tree.
-                var node = projectExperimentHelper.GetCorrespondingPlatformItem(e.Node.Source as IPlatformObject, projectItem); // SING2017-748: must return a substitute platform item
+                var node = projectExperimentHelper.GetCorrespondingPlatformItem(e.Node.Source as IPlatformObject, isInProject); // SING2017-748: must return a substitute platform item
                 if (node == null)
                 {
                     //child
-                    node = projectExperimentHelper.GetCorrespondingMpMemberItem(e.Node.Source as IPlatformObject, projectItem);
+                    node = projectExperimentHelper.GetCorrespondingMpMemberItem(e.Node.Source as IPlatformObject, isInProject);
                 }
 
                 if (node != null)
