@@ -121,17 +121,17 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             if (isSuccess)
             {
               // Help the generic type registration mechanism in finding the right type assigned to the DreamPlatform
-              if (newPlatformInstance is IPlatformAssignment2 tc) // Is this an assignable platform?
+              if (newPlatformInstance is IPlatformAssignment2 newPlatformAssignment) // Is this an assignable platform?
               {
                 // An instance is only assigned and given an explorer node when the new instance is
                 // IPlatformAssignment2 and the source is IPlatformRegister. In every other case
                 // the new instance stays out of the experiment, but true is still returned.
-                if (platform is IPlatformRegister tplAssignment) // Is this a RegisterPlatform type?
+                if (platform is IPlatformRegister platformRegister) // Is this a RegisterPlatform type?
                 {
                   // Register info is handed over before SetAssignedPlatform, so the assignment
                   // begins from the source's registration data.
-                  tc.AssignFromRegisterInfo(PfmAssignmentMode.AssignBegin, tplAssignment.RegisterInfo);
-                  tc.SetAssignedPlatform(platform); // Assign the DreamPlatform to the experiment platform. This establishes a container enlisting generic types                  
+                  newPlatformAssignment.AssignFromRegisterInfo(PfmAssignmentMode.AssignBegin, platformRegister.RegisterInfo);
+                  newPlatformAssignment.SetAssignedPlatform(platform); // Assign the DreamPlatform to the experiment platform. This establishes a container enlisting generic types                  
                   // The explorer node is created only after the assignment, so it never shows an
                   // instance that has no assigned platform.
                   CreateProjectExperimentNodeForPlatformObject(newPlatformInstance); // Finally, add platform instance to experiment
@@ -317,7 +317,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
     public void OnCommand(int itemId)
     {
       // show the add platform wizard
-      if (itemId == 41015)
+      if (itemId == (int)CommandId.c_provideChangeEcuAssignedConfiguration)
         ShowAddPlatformWizard();
     }
 
@@ -333,7 +333,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
     public void OnUpdateCommandUi(int itemId, out bool itemEnable, out int itemCheck, out bool itemRadio, out string itemText)
     {
       // show the 'Add platform' button only when an experiment is opened
-      if (itemId == 41015)
+      if (itemId == (int)CommandId.c_provideChangeEcuAssignedConfiguration)
       {
         // The add command is enabled only while an experiment is open. Check, radio and text are
         // the same for every id.
