@@ -99,7 +99,7 @@ namespace torneTec.ControlDeskSequenceController.Interfaces.Context
 
 namespace ControlDeskSequenceControllerInterfaces
 {
-    /// <summary>The client identity as DeviceCoordinatorProvider.6.cs names it (only this using is in scope there); the same identity as the torneTec one.</summary>
+    /// <summary>The client identity as DeviceCoordinatorProvider.SequenceUnregistrationAndCalibrationChecks.cs names it (only this using is in scope there); the same identity as the torneTec one.</summary>
     public interface ICSCClientIdentity : torneTec.ControlDeskSequenceController.Interfaces.ICSCClientIdentity
     {
     }

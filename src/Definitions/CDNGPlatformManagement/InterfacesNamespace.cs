@@ -1,4 +1,4 @@
-// Imported by DeviceCoordinatorProvider.3.cs; no type of its own is used yet.
+// Imported by DeviceCoordinatorProvider.DeviceControl.cs; no type of its own is used yet.
 namespace torneTec.InterfaceDefinitions.CDNGPlatformManagement.Interfaces
 {
 }
