@@ -515,9 +515,9 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             List<string> valueList = new List<string>();
             foreach (string item in names as IStrings)
             {
-                // The list keeps the platforms for which HasApplicationWithVariableDescription is
+                // The list keeps the platforms for which HasApplicationWithoutVariableDescription is
                 // false.
-                if (!SyncGroup.HasApplicationWithVariableDescription(platformAccess.GetPlatform(item)))
+                if (!SyncGroup.HasApplicationWithoutVariableDescription(platformAccess.GetPlatform(item)))
                     valueList.Add(item);
             }
 

@@ -1412,7 +1412,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// <returns>whether there is an application without variable description</returns>
         public static bool HasApplicationWithoutVariableDescription(IPlatformObject platformObject)
         {
-            return SyncGroup.HasApplicationWithVariableDescription(platformObject);
+            return SyncGroup.HasApplicationWithoutVariableDescription(platformObject);
         }
 
         /// <summary>
@@ -1423,7 +1423,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         public static bool StartMeasurementPossibleOnPlatform(IPlatformObject platformObject)
         {
             var startMeasurementEnabled = true;
-            // Delegates to SyncGroup.HasApplicationWithVariableDescription and returns its result
+            // Delegates to SyncGroup.HasApplicationWithoutVariableDescription and returns its result
             // unchanged.
             if (HasApplicationWithoutVariableDescription(platformObject))
             {

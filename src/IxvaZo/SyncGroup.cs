@@ -117,7 +117,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 
             // A device with a non-empty active application path makes the result false and clears
             // supportsGetSimTime, overriding whatever the DAQ feature check gave.
-            hasApplicationWithoutVariableDescription = HasApplicationWithVariableDescription(specificDevice);
+            hasApplicationWithoutVariableDescription = HasApplicationWithoutVariableDescription(specificDevice);
             if (hasApplicationWithoutVariableDescription)
             {
                 result = supportsGetSimTime = false;
@@ -126,9 +126,9 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         }
 
         /// <summary>
-        /// Query if the given device has an application file with an variable description
+        /// Query if the given device has an application file without a variable description
         /// </summary>
-        public static bool HasApplicationWithVariableDescription(IPlatformObject specificDevice)
+        public static bool HasApplicationWithoutVariableDescription(IPlatformObject specificDevice)
         {
             var appAccess = specificDevice as IPlatformApplicationImageAccess;
 
