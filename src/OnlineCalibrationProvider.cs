@@ -1084,7 +1084,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
                 foreach(IPlatformObject plfObject in enabledPlatforms) {
                     IBasePlatform poBasePlatform = plfObject as IBasePlatform;
                     if(null != poBasePlatform) {
-                        string at = plfObject.PoDisplayName;
+                        string displayName = plfObject.PoDisplayName;
                         PlatformCalibrationState currCalibState
                             = (PlatformCalibrationState)poBasePlatform.GetPlatformState(PlatformStates.Calibration);
                         if(currCalibState == PlatformCalibrationState.Disabled && ! PlatformHelper.CanStartMeasurementIfCalibrationDisabled(plfObject)) {
@@ -1093,13 +1093,13 @@ namespace torneTec.PlatformManagement.FeatureProvider
                             // A platform only gets a new failure text when it is not listed yet.
                             // Otherwise sText still holds text from an earlier platform or
                             // iteration.
-                            if(false == platformList.ContainsKey(at)) {
+                            if(false == platformList.ContainsKey(displayName)) {
                                 // The list could be modified by SHOW_OFFLINE_BEST_CHOICE CFG-modifications.
                                 appendChild = null;
                                 Messages.IDS_ONLINE_CAL_FAILED m_ERR_CAL_FAILED 
-                                                                    = new Messages.IDS_ONLINE_CAL_FAILED(at);
+                                                                    = new Messages.IDS_ONLINE_CAL_FAILED(displayName);
                                 m_ERR_CAL_FAILED.DialogFormat = DialogFormat.USER_ACKNOWLEDGE;
-                                m_ERR_CAL_FAILED.ModuleName = at;
+                                m_ERR_CAL_FAILED.ModuleName = displayName;
                         
                                 poErrorContext = MessageWrapper.CreateContext(m_ERR_CAL_FAILED);
                                 sText = poErrorContext.ContextMessage.GetMessageText();
@@ -1118,7 +1118,7 @@ namespace torneTec.PlatformManagement.FeatureProvider
                                     // for automation runs. If no prompt is set, appendChild stays
                                     // null for a newly added platform.
                                     if(null != pvValue && 0 == (int)pvValue) {
-                                        Messages.ERROR_IDS_PROMPT_USER m_ERR_Prompt = new Messages.ERROR_IDS_PROMPT_USER(at);
+                                        Messages.ERROR_IDS_PROMPT_USER m_ERR_Prompt = new Messages.ERROR_IDS_PROMPT_USER(displayName);
                                         m_ERR_Prompt.DialogFormat = DialogFormat.USER_ACKNOWLEDGE;
                                         poErrorContext?.Dispose();
                                         poErrorContext = MessageWrapper.CreateContext ( m_ERR_Prompt );
@@ -1135,21 +1135,21 @@ namespace torneTec.PlatformManagement.FeatureProvider
                             }
 
                             // List is modified. The message needs an update.
-                            if(platformList.ContainsKey(at)) {
+                            if(platformList.ContainsKey(displayName)) {
                                 // An existing entry is replaced only if it was recorded as
                                 // calibrated (flag at index 2). An entry already marked as failed
                                 // keeps its first message.
-                                replace = (bool)platformList[at][2];
+                                replace = (bool)platformList[displayName][2];
 
                                 if(replace) {
-                                    platformList.Remove(at);
-                                    platformMessageDict.Remove(at);
+                                    platformList.Remove(displayName);
+                                    platformMessageDict.Remove(displayName);
                                 }
                             }
 
                             if(replace) {
-                                platformList.Add(at, new object[] { sText, plfObject, false });
-                                platformMessageDict.Add(at, appendChild);
+                                platformList.Add(displayName, new object[] { sText, plfObject, false });
+                                platformMessageDict.Add(displayName, appendChild);
                             }
 
                             countUnsuccessfulPlatForms++;
@@ -1214,19 +1214,19 @@ namespace torneTec.PlatformManagement.FeatureProvider
                             // cleared first.
                             if(platformList.Count != enabledPlatforms.Count) {
                                 foreach(IPlatformObject poPlfObj in enabledPlatforms) {
-                                    string atch = poPlfObj.PoDisplayName;
+                                    string displayName = poPlfObj.PoDisplayName;
 
                                     if(false == platformMessageDict.ContainsKey(poPlfObj.PoDisplayName)) {
                                         appendChild = null;
                                         Messages.IDS_ONLINE_CAL_SUCCESS m_INFO_CAL_SUCCESS 
-                                                                        = new Messages.IDS_ONLINE_CAL_SUCCESS(atch);
+                                                                        = new Messages.IDS_ONLINE_CAL_SUCCESS(displayName);
                                         m_INFO_CAL_SUCCESS.DialogFormat = DialogFormat.USER_ACKNOWLEDGE;
-                                        m_INFO_CAL_SUCCESS.ModuleName = atch;
+                                        m_INFO_CAL_SUCCESS.ModuleName = displayName;
                                         using (IContext poSuccessContext=MessageWrapper.CreateContext(m_INFO_CAL_SUCCESS)) {
                                             sText = poSuccessContext.ContextMessage.GetMessageText();
                                         }
-                                        platformList.Add(atch, new object[] { sText, poPlfObj, true });
-                                        platformMessageDict.Add(atch, appendChild);
+                                        platformList.Add(displayName, new object[] { sText, poPlfObj, true });
+                                        platformMessageDict.Add(displayName, appendChild);
                                     }
                                 }
                             }

@@ -444,9 +444,9 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             if (runningDevices != null && runningDevices.Count == 0)
             {
                 localMeasurementStartContext.TransitionResult = MeasurementTransitionResults.Failed;
-                var noDevicesOnlineMsg = new IDS_NO_DEVICE_MEASUREING();
-                var msg = this.msgHandler.SubmitChildMessage(noDevicesOnlineMsg.MessageCode, noDevicesOnlineMsg.Severity,
-                    noDevicesOnlineMsg.DialogFormat, noDevicesOnlineMsg.Parameters);
+                var noDevicesMeasuringMsg = new IDS_NO_DEVICE_MEASUREING();
+                var msg = this.msgHandler.SubmitChildMessage(noDevicesMeasuringMsg.MessageCode, noDevicesMeasuringMsg.Severity,
+                    noDevicesMeasuringMsg.DialogFormat, noDevicesMeasuringMsg.Parameters);
                 context.Messages.AddMessage(msg);
                 context.ContinueSequence = false;
             }
@@ -478,11 +478,11 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 
         private void SequenceStartLocalMeasurement_PrepareLocalMeasurementStart_rollback(ICSCContext context)
         {
-            var localMeasurementStopContext = context as ICSCContextStartLocalMeasurement;
+            var localMeasurementStartContext = context as ICSCContextStartLocalMeasurement;
 
-            if (localMeasurementStopContext != null)
+            if (localMeasurementStartContext != null)
             {
-                fireMeasurementStateChangeEvent(context, localMeasurementStopContext.AffectedPlatforms,
+                fireMeasurementStateChangeEvent(context, localMeasurementStartContext.AffectedPlatforms,
                     ((x, y) => x?.MeasurementStartFailed(y)));
             }
         }

@@ -289,8 +289,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     // message identifies the device.
                     if (showMessageBoxes)
                     {
-                        string hexId = !string.IsNullOrEmpty(po.PoDisplayName) ? po.PoDisplayName : "Unknown";
-                        using var propCategory = MessageWrapper.CreateLazyContext(new IDS_SYNC_FAILED(hexId));
+                        string displayName = !string.IsNullOrEmpty(po.PoDisplayName) ? po.PoDisplayName : "Unknown";
+                        using var syncFailedContext = MessageWrapper.CreateLazyContext(new IDS_SYNC_FAILED(displayName));
                         synchronizable.Synchronize();
                     }
                     else
@@ -770,7 +770,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     {
                         // Each platform is verified inside its own context, named after the
                         // platform, so its messages are grouped under that name.
-                        using (var propCategory = tlsMessageWrapper.CreateContext(new InfoCheckErrorContextMessage(po.PoName), true, (shown, ctx) => false))
+                        using (var platformContext = tlsMessageWrapper.CreateContext(new InfoCheckErrorContextMessage(po.PoName), true, (shown, ctx) => false))
                         {
                             // Workaround: Keep the context alive
 							verification.Verify();

@@ -887,9 +887,9 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 {
                     assignable = true;
                     // Explicitly disabled implicit calibration makes the platform unassignable.
-                    if (platform is IPlatformInformation out3 &&
-                        out3.HasPlatformInformation(PlatformInformation.ImplicitCalibration) &&
-                        !(bool)out3.GetPlatformInformation(PlatformInformation.ImplicitCalibration))
+                    if (platform is IPlatformInformation implicitCalibrationInfo &&
+                        implicitCalibrationInfo.HasPlatformInformation(PlatformInformation.ImplicitCalibration) &&
+                        !(bool)implicitCalibrationInfo.GetPlatformInformation(PlatformInformation.ImplicitCalibration))
                     {
                         assignable = false;
                     }
@@ -914,10 +914,10 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 
             // A connection mode that reports false always blocks assignment, even when the
             // platform passed the checks above.
-            if (platform is IPlatformInformation out2 &&
-                out2.HasPlatformInformation(PlatformInformation.ConnectionMode))
+            if (platform is IPlatformInformation connectionModeInfo &&
+                connectionModeInfo.HasPlatformInformation(PlatformInformation.ConnectionMode))
             {
-                assignable &= (((bool)out2.GetPlatformInformation(PlatformInformation.ConnectionMode)));
+                assignable &= (((bool)connectionModeInfo.GetPlatformInformation(PlatformInformation.ConnectionMode)));
             }
 
             return assignable;
@@ -1703,14 +1703,14 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// <returns>true/false</returns>
         public static bool HasApplication(IPlatformObject platformObject)
         {
-            bool hasVD = false;
+            bool hasApplication = false;
             var helper = new ProjectExperimentSupportProvider();
             var appName = helper.GetActiveApplicationForPlatform(platformObject.PoExperimentName);
             if (appName != null)
             {
-                hasVD = true;
+                hasApplication = true;
             }
-            return hasVD;
+            return hasApplication;
         }
 
         #region Measurement only mode
