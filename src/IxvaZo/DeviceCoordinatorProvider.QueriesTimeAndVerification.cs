@@ -80,7 +80,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 IMultiprocessorPlatform? group = platform as IMultiprocessorPlatform;
                 if (group != null)
                 {
-                    IPlatformObject? platformInGroup = group.Platforms.FindAll(x => ((IPlatformObject)x).PoExperimentName == bstrDeviceName).FirstOrDefault() as IPlatformObject;
+                    IPlatformObject? platformInGroup = group.Platforms.FindAll(x => x.PoExperimentName == bstrDeviceName).FirstOrDefault();
                     if (platformInGroup != null)
                     {
                         deviceInterface = platformInGroup.PoInternalInterfaces;
@@ -342,7 +342,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                         if (po is IPlatformGroup group)
                         {
                             // add the group name too, if one group device is listed
-                            foreach (IPlatformObject po2 in new List<IPlatformObject>((IEnumerable<IPlatformObject>)group.GetChildren()))
+                            foreach (IPlatformObject po2 in new List<IPlatformObject>(group.GetChildren()))
                             {
                                 if (measuredDevices.Contains(po2.PoExperimentName))
                                 {
@@ -617,7 +617,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// <returns></returns>
         public object GetModifyHandler()
         {
-            return ((_CoordinatorIFClass)coordinatorSingleton).GetModifyHandlerInterface() as _ModifyHandler;
+            return coordinatorSingleton.GetModifyHandlerInterface() as _ModifyHandler;
         }
 
         /// <summary>
@@ -626,7 +626,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// <returns></returns>
         public object GetVoCoordinator()
         {
-            return ((_CoordinatorIFClass)coordinatorSingleton).GetVOCoordinator() as _VariableObjectCoordinator;
+            return coordinatorSingleton.GetVOCoordinator() as _VariableObjectCoordinator;
         }
 
         private void CheckContext(IContext context)

@@ -331,7 +331,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 BookmarkManager.SetBookmark(Properties.Resources.IDS_MEASUREMENT_DATA_LOSS_CAPTION,
                                             description,
                                             14,
-                                            ((IMeasurementEventArgs)e).Timestamp);
+                                            e.Timestamp);
             }
         }
 

@@ -240,7 +240,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Dialogs
                         progressContext.Value = currentProgress;
 
                         // Platforms without calibration support still advance the bar.
-                        if (selectedPlatform as IPlatformCalibration is IPlatformCalibration calibration)
+                        if (selectedPlatform is IPlatformCalibration calibration)
                         {
                             calibration.ExecuteCalibrationMemoryCmd(commandID, pageType);
                         }
@@ -286,7 +286,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Dialogs
             // Only connected platforms with inconsistent calibration data are listed.
             CalibrationMemoryHelper.GetInconsistentPlatforms(this.featureManager, this.affectedPlatforms).ToList().ForEach(platform =>
 			{
-                if (platform as torneTec.InterfaceDefinitions.PlatformManagement.Internal.IBasePlatform is torneTec.InterfaceDefinitions.PlatformManagement.Internal.IBasePlatform basePlatform && basePlatform.GetPlatformState(PlatformStates.PFM_STATE_CONNECTION) == Automation.ConnectionState.EN100CS_CONNECTION_STATE_CONNECTED)
+                if (platform is torneTec.InterfaceDefinitions.PlatformManagement.Internal.IBasePlatform basePlatform && basePlatform.GetPlatformState(PlatformStates.PFM_STATE_CONNECTION) == Automation.ConnectionState.EN100CS_CONNECTION_STATE_CONNECTED)
                 {
                     int pageindex = 0;
                     CalibrationMemoryOption command_platform;
