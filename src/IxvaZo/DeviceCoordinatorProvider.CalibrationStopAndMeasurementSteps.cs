@@ -363,7 +363,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 
             // The result of this call is not read; only the measurement attribute list below feeds
             // the intersection.
-            var deviceListByAttributeForMeasurement = this.GetDeviceListByAttribute(6);
+            var deviceListByAttributeForMeasurement = this.GetDeviceListByAttribute(Device.DevAttrib.DA_ONLINE_NOT_SUPERVISED);
             var deviceListByAttribute = this.GetDeviceListByAttribute((int)Attribute.ATTRIBUTE_DEVICE_FOR_MEASUREMENT);
 
             // Narrows the licensed platforms to those currently listed for measurement and then to

@@ -50,7 +50,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// </summary>
         public void ActivateCalibrationConceptExperiment()
         {
-            object deviceList = GetDeviceListByAttribute(12/*online and enabled*/);
+            object deviceList = GetDeviceListByAttribute(Device.DevAttrib.DA_ONLINE_ENABLED);
             ActivateCalibrationConcept(deviceList);
         }
 
@@ -117,7 +117,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// </summary>
         public void DeactivateCalibrationConceptExperiment()
         {
-            object deviceList = GetDeviceListByAttribute(11/*online and enabled and not supervised*/);
+            object deviceList = GetDeviceListByAttribute(Device.DevAttrib.DA_ONLINE_ENABLED_NOT_SUPERVISED);
 
             DeactivateCalibrationConcept(deviceList);
         }
@@ -149,7 +149,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// </summary>
         public void DetectAndConnectDevicesExperiment()
         {
-            object deviceList = GetDeviceListByAttribute(11/*online and enabled and not supervised*/);
+            object deviceList = GetDeviceListByAttribute(Device.DevAttrib.DA_ONLINE_ENABLED_NOT_SUPERVISED);
             IStrings nameList = deviceList as IStrings;
             if (nameList == null)
             {
@@ -329,7 +329,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// </summary>
         public void PostStartMeasurementExperiment(object svaStartTime, string sbstrRaster)
         {
-            object deviceList = GetDeviceListByAttribute(12/*online and enabled*/);
+            object deviceList = GetDeviceListByAttribute(Device.DevAttrib.DA_ONLINE_ENABLED);
             PostStartMeasurement(deviceList, svaStartTime, sbstrRaster);
         }
 
@@ -372,7 +372,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// </summary>
         public void PreStartMeasurementExperiment(string sbstrRaster)
         {
-            object deviceList = GetDeviceListByAttribute(12/*online and enabled*/);
+            object deviceList = GetDeviceListByAttribute(Device.DevAttrib.DA_ONLINE_ENABLED);
             PreStartMeasurement(deviceList, sbstrRaster);
         }
 
@@ -439,11 +439,11 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// </summary>
         public void StartMeasurementExperiment(string sbstrRasterName)
         {
-            object deviceList = GetDeviceListByAttribute(6/*online and not supervised*/);
+            object deviceList = GetDeviceListByAttribute(Device.DevAttrib.DA_ONLINE_NOT_SUPERVISED);
             //fill platform implicit sync group with platforms (if exist)
             getValidPlatformsForSyncgroup(deviceList);
 
-            deviceList = GetDeviceListByAttribute(12/*online and enabled*/);
+            deviceList = GetDeviceListByAttribute(Device.DevAttrib.DA_ONLINE_ENABLED);
             StartMeasurement(deviceList, sbstrRasterName);
         }
         public void StopMeasurement(object punkDeviceNames, string bstrRasterName)
@@ -481,7 +481,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// </summary>
         public void StopMeasurementExperiment(string sbstrRasterName)
         {
-            object deviceList = GetDeviceListByAttribute(11/*online and enabled and not supervised*/);
+            object deviceList = GetDeviceListByAttribute(Device.DevAttrib.DA_ONLINE_ENABLED_NOT_SUPERVISED);
             StopMeasurement(deviceList, sbstrRasterName);
         }
         /// <summary>

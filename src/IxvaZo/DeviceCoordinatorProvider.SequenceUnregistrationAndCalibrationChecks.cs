@@ -437,7 +437,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             torneTec.Common.DataTypes.IStrings pluggedDevices = new StringsClass();
 
             //get a list of all devices in coordinator
-            var fullList = GetDeviceListByAttribute(12) as torneTec.Common.DataTypes.IStrings;
+            var fullList = GetDeviceListByAttribute(Device.DevAttrib.DA_LOCAL_ONLINE_CALIBRATION) as torneTec.Common.DataTypes.IStrings;
             foreach (var affectedPlatform in ctx.AffectedPlatforms)
             {
                 // Find returns a negative index for a name that is missing, so the bounds test

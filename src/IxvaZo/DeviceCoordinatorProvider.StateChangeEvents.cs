@@ -35,7 +35,7 @@ public partial class DeviceCoordinatorProvider : FeatureProviderBase, _DeviceCoo
         // firstly collect platforms marked for explicit verification
         // This is necessary because the CSC calls PolicyCheck upfront and we have to ensure that all devices are available
         // before the policy check is executed (see OnPolicyRemoveAffectedSets for more information).
-        object deviceListElement = GetDeviceListByAttribute(0);
+        object deviceListElement = GetDeviceListByAttribute(Device.DevAttrib.DA_ALL);
         // If the lookup does not return an IStrings, only the experiment platforms below are
         // processed.
         if (deviceListElement is IStrings devices)
@@ -273,7 +273,7 @@ public partial class DeviceCoordinatorProvider : FeatureProviderBase, _DeviceCoo
         // The attribute-11 device list is cast with as and then dereferenced directly, so this
         // step relies on the lookup returning an IStrings. Zombified threads are finalized before
         // any platform gets OnPreCloseExperiment.
-        IStrings devices = GetDeviceListByAttribute(11) as IStrings;
+        IStrings devices = GetDeviceListByAttribute(Device.DevAttrib.DA_ONLINE_ENABLED_NOT_SUPERVISED) as IStrings;
         FinalizeZombifiedThreads(devices.ToArray());
 
         var platforms = new List<IPlatformObject>(platformAccess.GetPlatforms(ExperimentPlatformAccessScope.HardwareContainerItems));
