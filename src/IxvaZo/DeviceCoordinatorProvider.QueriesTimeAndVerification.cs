@@ -534,12 +534,12 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             NativeFunctionsImporter.SystemTimeToFileTime(ref sysTimeCurrentUTC, out System.Runtime.InteropServices.ComTypes.FILETIME ft);
 
             // Calculate number of Nanoseconds since the start of GMT
-            ULARGE_INTEGER value_current = new ULARGE_INTEGER((uint)startOfGMT_ft.dwLowDateTime, (uint)startOfGMT_ft.dwHighDateTime);
+            ULARGE_INTEGER value_startOfGMT = new ULARGE_INTEGER((uint)startOfGMT_ft.dwLowDateTime, (uint)startOfGMT_ft.dwHighDateTime);
             ULARGE_INTEGER value_ft = new ULARGE_INTEGER((uint)ft.dwLowDateTime, (uint)ft.dwHighDateTime);
             // FILETIME counts 100-nanosecond ticks, so the tick difference between now and the
             // 1970-01-01 epoch is multiplied by 100 to get nanoseconds; the subtraction is done on
             // unsigned values before the result is read back as a long.
-            long tDiff = new ULARGE_INTEGER(value_ft.QuadPart - value_current.QuadPart).QuadPart * 100; // *100 for nanosec
+            long tDiff = new ULARGE_INTEGER(value_ft.QuadPart - value_startOfGMT.QuadPart).QuadPart * 100; // *100 for nanosec
             // Whole seconds and the sub-second remainder are split before converting to double so
             // the integer part keeps full precision; for example tDiff = 1,500,000,000 ns gives 1
             // + 0.5 = 1.5 seconds.
