@@ -80,7 +80,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 IMultiprocessorPlatform? group = platform as IMultiprocessorPlatform;
                 if (group != null)
                 {
-                    IPlatformObject? platformInGroup = group.Platforms.FindAll(x => ((IPlatformObject)x).PoExperimentName == bstrDeviceName).FirstOrDefault() as IPlatformObject;
+                    IPlatformObject? platformInGroup = group.Platforms.FindAll(x => x.PoExperimentName == bstrDeviceName).FirstOrDefault();
                     if (platformInGroup != null)
                     {
                         deviceInterface = platformInGroup.PoInternalInterfaces;
@@ -289,8 +289,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     // message identifies the device.
                     if (showMessageBoxes)
                     {
-                        string hexId = !string.IsNullOrEmpty(po.PoDisplayName) ? po.PoDisplayName : "Unknown";
-                        using var propCategory = MessageWrapper.CreateLazyContext(new IDS_SYNC_FAILED(hexId));
+                        string displayName = !string.IsNullOrEmpty(po.PoDisplayName) ? po.PoDisplayName : "Unknown";
+                        using var syncFailedContext = MessageWrapper.CreateLazyContext(new IDS_SYNC_FAILED(displayName));
                         synchronizable.Synchronize();
                     }
                     else
@@ -342,7 +342,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                         if (po is IPlatformGroup group)
                         {
                             // add the group name too, if one group device is listed
-                            foreach (IPlatformObject po2 in new List<IPlatformObject>((IEnumerable<IPlatformObject>)group.GetChildren()))
+                            foreach (IPlatformObject po2 in new List<IPlatformObject>(group.GetChildren()))
                             {
                                 if (measuredDevices.Contains(po2.PoExperimentName))
                                 {
@@ -534,12 +534,12 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             NativeFunctionsImporter.SystemTimeToFileTime(ref sysTimeCurrentUTC, out System.Runtime.InteropServices.ComTypes.FILETIME ft);
 
             // Calculate number of Nanoseconds since the start of GMT
-            ULARGE_INTEGER value_current = new ULARGE_INTEGER((uint)startOfGMT_ft.dwLowDateTime, (uint)startOfGMT_ft.dwHighDateTime);
+            ULARGE_INTEGER value_startOfGMT = new ULARGE_INTEGER((uint)startOfGMT_ft.dwLowDateTime, (uint)startOfGMT_ft.dwHighDateTime);
             ULARGE_INTEGER value_ft = new ULARGE_INTEGER((uint)ft.dwLowDateTime, (uint)ft.dwHighDateTime);
             // FILETIME counts 100-nanosecond ticks, so the tick difference between now and the
             // 1970-01-01 epoch is multiplied by 100 to get nanoseconds; the subtraction is done on
             // unsigned values before the result is read back as a long.
-            long tDiff = new ULARGE_INTEGER(value_ft.QuadPart - value_current.QuadPart).QuadPart * 100; // *100 for nanosec
+            long tDiff = new ULARGE_INTEGER(value_ft.QuadPart - value_startOfGMT.QuadPart).QuadPart * 100; // *100 for nanosec
             // Whole seconds and the sub-second remainder are split before converting to double so
             // the integer part keeps full precision; for example tDiff = 1,500,000,000 ns gives 1
             // + 0.5 = 1.5 seconds.
@@ -617,7 +617,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// <returns></returns>
         public object GetModifyHandler()
         {
-            return ((_CoordinatorIFClass)coordinatorSingleton).GetModifyHandlerInterface() as _ModifyHandler;
+            return coordinatorSingleton.GetModifyHandlerInterface() as _ModifyHandler;
         }
 
         /// <summary>
@@ -626,7 +626,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
         /// <returns></returns>
         public object GetVoCoordinator()
         {
-            return ((_CoordinatorIFClass)coordinatorSingleton).GetVOCoordinator() as _VariableObjectCoordinator;
+            return coordinatorSingleton.GetVOCoordinator() as _VariableObjectCoordinator;
         }
 
         private void CheckContext(IContext context)
@@ -770,7 +770,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     {
                         // Each platform is verified inside its own context, named after the
                         // platform, so its messages are grouped under that name.
-                        using (var propCategory = tlsMessageWrapper.CreateContext(new InfoCheckErrorContextMessage(po.PoName), true, (shown, ctx) => false))
+                        using (var platformContext = tlsMessageWrapper.CreateContext(new InfoCheckErrorContextMessage(po.PoName), true, (shown, ctx) => false))
                         {
                             // Workaround: Keep the context alive
 							verification.Verify();
