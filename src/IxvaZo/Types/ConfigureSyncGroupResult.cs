@@ -1,4 +1,3 @@
-// Types of this namespace whose place was chosen among several visible namespaces; kept here for review.
 using System.Collections.Generic;
 
 namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Types

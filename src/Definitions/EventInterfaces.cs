@@ -1,7 +1,6 @@
 using System;
 using torneTec.ProjectExperimentInternalLib5;
 
-// Types whose candidate namespaces are only own namespaces; placed here for review.
 namespace torneTec.InterfaceDefinitions.PlatformManagement
 {
     /// <summary>Handles a chosen command.</summary>

@@ -1,5 +1,3 @@
-// Message classes used only unqualified where torneTec.Common.MessageHandler is visible as well;
-// placed here for review.
 using torneTec.Common.MessageHandler;
 
 namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Messages

@@ -1,4 +1,3 @@
-// Types used unqualified whose files also see other namespaces; placed here by name and use, for review.
 using System.Collections.Generic;
 
 namespace torneTec.InterfaceDefinitions.PlatformManagement.Assignment

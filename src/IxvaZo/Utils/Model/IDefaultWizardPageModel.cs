@@ -1,4 +1,3 @@
-// Types of this namespace whose place was chosen among several visible namespaces; kept here for review.
 namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Utils.Model
 {
     /// <summary>
