@@ -1,4 +1,4 @@
-// Namespaces the files import that hold no type of their own yet.
+// Namespaces the files import that hold no type of their own.
 namespace torneTec.InterfaceDefinitions.PlatformManagement.Devices
 {
 }

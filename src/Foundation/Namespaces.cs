@@ -1,4 +1,4 @@
-// Foundation namespaces the files import that hold no type they need yet.
+// Foundation namespaces the files import that hold no type they need.
 namespace torneTec.PlatformManagement.Foundation.Di.Helper
 {
 }

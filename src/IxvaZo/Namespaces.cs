@@ -1,4 +1,4 @@
-// Sub-namespaces of the feature provider that the files import but that hold no type of their own yet.
+// Sub-namespaces of the feature provider that the files import but that hold no type of their own.
 namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo.Commands
 {
 }

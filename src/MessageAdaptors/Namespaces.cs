@@ -1,9 +1,9 @@
-// Message adaptors: no type of this namespace is used yet; the namespace is named by a using.
+// Message adaptors: no type of this namespace is used; the namespace is named by a using.
 namespace torneTec.PlatformManagement.MessageAdaptors
 {
 }
 
-// Event message adaptors: no type of this namespace is used yet; the namespace is named by a using.
+// Event message adaptors: no type of this namespace is used; the namespace is named by a using.
 namespace torneTec.PlatformManagement.MessageAdaptors.Event
 {
 }

@@ -1,4 +1,4 @@
-// Namespace the files import (AddPlatformPreselectionProvider.cs) that holds no type they need yet.
+// Namespace the files import (AddPlatformPreselectionProvider.cs) that holds no type they need.
 namespace torneTec.PlatformManagement.Definitions
 {
 }

@@ -1,4 +1,4 @@
-// The wizard pages library namespace that ProgressBarHelper.cs imports; it holds no type of its own yet.
+// The wizard pages library namespace that ProgressBarHelper.cs imports; it holds no type of its own.
 namespace torneTec.PlatformManagement.WizardPagesLib
 {
 }

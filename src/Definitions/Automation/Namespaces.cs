@@ -1,4 +1,4 @@
-// Automation namespaces the files import; no type of theirs is used yet.
+// Automation namespaces the files import; no type of theirs is used.
 namespace torneTec.InterfaceDefinitions.PlatformManagement.Automation
 {
 }

@@ -1,4 +1,4 @@
-// Automation 2.7 namespaces the files import; no type of theirs is used yet.
+// Automation 2.7 namespaces the files import; no type of theirs is used.
 namespace torneTec.InterfaceDefinitions.PlatformManagement.Automation27
 {
 }

@@ -1,4 +1,4 @@
-// Imported by the platform management files; no type of its own is used yet.
+// Imported by the platform management files; no type of its own is used.
 namespace torneTec.InterfaceDefinitions.PlatformManagement.Property
 {
 }

@@ -1,4 +1,4 @@
-// Foundation messages: no message class of this namespace is used yet; the namespace is named by a using.
+// Foundation messages: no message class of this namespace is used; the namespace is named by a using.
 namespace torneTec.PlatformManagement.Foundation.Messages
 {
 }

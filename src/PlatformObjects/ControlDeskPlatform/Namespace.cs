@@ -1,4 +1,4 @@
-// Namespace the files import (PlatformHelper.cs) that holds no type they need yet.
+// Namespace the files import (PlatformHelper.cs) that holds no type they need.
 namespace torneTec.PlatformObjects.ControlDeskPlatform
 {
 }
