@@ -407,8 +407,8 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 {
                     projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, (object)platformObject.PoInternalInterfaces);
                 }
-                int isKeyValue_normal;
-                navigatorNodes.GetNodeTreeIcon("Device", out isKeyValue_normal);
+                int treeIcon;
+                navigatorNodes.GetNodeTreeIcon("Device", out treeIcon);
 
                 int result;
                 if (!PlatformHelper.IsPlatformEnabled(platformObject))
@@ -416,12 +416,12 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     // The disabled icon is written into the platform's own node data, so later
                     // calls to GetNodeTreeIcon also see it.
                     const int subNodeId = 2; //fixed value. see iNavigatorNodes description
-                    isKeyValue_normal = 87;
-                    navigatorNodes.SetNodeAttribute("Device", subNodeId, isKeyValue_normal);
+                    treeIcon = 87;
+                    navigatorNodes.SetNodeAttribute("Device", subNodeId, treeIcon);
                 }
 
-                isKeyValue_normal += experimentIconsProvider.IconOffset;
-                projectExperimentHelper.SetNavigatorItemIcon(e.NavigatorItem, isKeyValue_normal);
+                treeIcon += experimentIconsProvider.IconOffset;
+                projectExperimentHelper.SetNavigatorItemIcon(e.NavigatorItem, treeIcon);
 
                 // This reads the tree icon a second time, not the state overlay used by
                 // peEvents_OnReloadItemData, so the result only hits 5 or 6 when the tree icon
