@@ -405,7 +405,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 projectExperimentHelper.SetNavigatorItemDisplayName(e.NavigatorItem, platformObject.PoDisplayName);
                 if (null == projectExperimentHelper.GetNavigatorItemUserDataUnknown(e.NavigatorItem))
                 {
-                    projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, (object)platformObject.PoInternalInterfaces);
+                    projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, platformObject.PoInternalInterfaces);
                 }
                 int treeIcon;
                 navigatorNodes.GetNodeTreeIcon("Device", out treeIcon);
@@ -495,7 +495,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     projectExperimentHelper.SetNavigatorItemDisplayName(e.NavigatorItem, node.NodeDisplayText);
                     if (null == projectExperimentHelper.GetNavigatorItemUserDataUnknown(e.NavigatorItem))
                     {
-                        projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, (object)platformObject.PoInternalInterfaces);
+                        projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, platformObject.PoInternalInterfaces);
                     }
                     projectExperimentHelper.SetNavigatorItemIcon(e.NavigatorItem, (node.NodeIcon + experimentIconsProvider.IconOffset));
                     projectExperimentHelper.SetNavigatorItemStateIcon(e.NavigatorItem, (node.StateIcon + experimentIconsProvider.StateIconOffset));
@@ -663,7 +663,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             {
                 if (null == projectExperimentHelper.GetNavigatorItemUserDataUnknown(e.NavigatorItem))
                 {
-                    projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, (object)platformObject.PoInternalInterfaces);
+                    projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, platformObject.PoInternalInterfaces);
                 }
 
                 INavigatorNodes navigatorNodes = platformObject.PoInternalInterfaces as INavigatorNodes;
@@ -801,7 +801,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 
             if (null == projectExperimentHelper.GetNavigatorItemUserDataUnknown(e.NavigatorItem))
             {
-                projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, (object)platformObject.PoInternalInterfaces);
+                projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, platformObject.PoInternalInterfaces);
             }
 
             INavigatorNodes navigatorNodes = platformObject.PoInternalInterfaces as INavigatorNodes;
@@ -1769,7 +1769,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                         deviceProperties.SetProperty("AssignmentInterfaceConnection", (int)regInfo.ConnectionType);
                         if (regInfo.ConnectionType == PfmInterfaceConnectionType.Net)
                         {
-                            deviceProperties.SetProperty("AssignmentNetClient", (String)regInfo.IPAddress);
+                            deviceProperties.SetProperty("AssignmentNetClient", regInfo.IPAddress);
                         }
                         deviceProperties.SetProperty("AssignmentMode", (int)PfmAssignmentMode.PfmAssignmentModeBoard);
                         // Type 18 keeps only the connection and mode; types 0 and 16 take the
@@ -1787,7 +1787,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                                 }
                                 else
                                 {
-                                    deviceProperties.SetProperty("AssignmentBoardName", (String)regInfo.Name);
+                                    deviceProperties.SetProperty("AssignmentBoardName", regInfo.Name);
                                 }
                                 break;
                             default:
