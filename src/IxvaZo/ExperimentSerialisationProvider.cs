@@ -2206,10 +2206,9 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                             var connValue = ReadFromStream("ConnectionType", xmlStream);
                             if (connValue != null)
                             {
-                                int conv = Convert.ToInt32(connValue);
                                 // -1 in the file stands for the current connection, which the
                                 // registry lookup guarded by connectionType == -1 below reads.
-                                connectionType = conv;
+                                connectionType = Convert.ToInt32(connValue);
                             }
 
                             // A missing AutorunApplication value yields null, which differs from

@@ -121,8 +121,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             get
             {
                 // Throws if the resource string is not an integer.
-                int Result = int.Parse(Properties.Resources.IDS_SUBMODULENUMBER);
-                return Result;
+                return int.Parse(Properties.Resources.IDS_SUBMODULENUMBER);
             }
         }
 
