@@ -11,10 +11,6 @@ namespace torneTec.PlatformManagement.Foundation.FeatureProvider
 {
 }
 
-namespace torneTec.PlatformManagement.Foundation.Messages
-{
-}
-
 namespace torneTec.PlatformManagement.Foundation.Resources
 {
 }
