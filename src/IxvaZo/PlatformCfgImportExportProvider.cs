@@ -367,7 +367,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 // below and gives false.
                 Serializer.OpenStream(openMode, path);
                 streamOpened = true;
-                bool doExport = !import;
+                bool doImportExport = !import;
                 if (import)
                 {// detect true if we import selected platform settings
                     // The Device section may be the current section or sit one or two levels
@@ -384,10 +384,10 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                             Serializer.OpenSection(ref secname);
                         }
                     }
-                    doExport = object.Equals(secname, "Device");
-                    result = doExport;
+                    doImportExport = object.Equals(secname, "Device");
+                    result = doImportExport;
                 }
-                if (doExport)
+                if (doImportExport)
                 {
                     foreach (IPlatformObject currentPlatformObject in platforms)
                     {
