@@ -1,4 +1,4 @@
-// Foundation namespaces the files import that hold no type they need yet.
+// Foundation namespaces the files import that hold no type they need.
 namespace torneTec.PlatformManagement.Foundation.Di.Helper
 {
 }
@@ -8,10 +8,6 @@ namespace torneTec.PlatformManagement.Foundation.Di.Status
 }
 
 namespace torneTec.PlatformManagement.Foundation.FeatureProvider
-{
-}
-
-namespace torneTec.PlatformManagement.Foundation.Messages
 {
 }
 

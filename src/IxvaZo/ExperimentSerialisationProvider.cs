@@ -405,10 +405,10 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                 projectExperimentHelper.SetNavigatorItemDisplayName(e.NavigatorItem, platformObject.PoDisplayName);
                 if (null == projectExperimentHelper.GetNavigatorItemUserDataUnknown(e.NavigatorItem))
                 {
-                    projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, (object)platformObject.PoInternalInterfaces);
+                    projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, platformObject.PoInternalInterfaces);
                 }
-                int isKeyValue_normal;
-                navigatorNodes.GetNodeTreeIcon("Device", out isKeyValue_normal);
+                int treeIcon;
+                navigatorNodes.GetNodeTreeIcon("Device", out treeIcon);
 
                 int result;
                 if (!PlatformHelper.IsPlatformEnabled(platformObject))
@@ -416,12 +416,12 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     // The disabled icon is written into the platform's own node data, so later
                     // calls to GetNodeTreeIcon also see it.
                     const int subNodeId = 2; //fixed value. see iNavigatorNodes description
-                    isKeyValue_normal = 87;
-                    navigatorNodes.SetNodeAttribute("Device", subNodeId, isKeyValue_normal);
+                    treeIcon = 87;
+                    navigatorNodes.SetNodeAttribute("Device", subNodeId, treeIcon);
                 }
 
-                isKeyValue_normal += experimentIconsProvider.IconOffset;
-                projectExperimentHelper.SetNavigatorItemIcon(e.NavigatorItem, isKeyValue_normal);
+                treeIcon += experimentIconsProvider.IconOffset;
+                projectExperimentHelper.SetNavigatorItemIcon(e.NavigatorItem, treeIcon);
 
                 // This reads the tree icon a second time, not the state overlay used by
                 // peEvents_OnReloadItemData, so the result only hits 5 or 6 when the tree icon
@@ -495,7 +495,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                     projectExperimentHelper.SetNavigatorItemDisplayName(e.NavigatorItem, node.NodeDisplayText);
                     if (null == projectExperimentHelper.GetNavigatorItemUserDataUnknown(e.NavigatorItem))
                     {
-                        projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, (object)platformObject.PoInternalInterfaces);
+                        projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, platformObject.PoInternalInterfaces);
                     }
                     projectExperimentHelper.SetNavigatorItemIcon(e.NavigatorItem, (node.NodeIcon + experimentIconsProvider.IconOffset));
                     projectExperimentHelper.SetNavigatorItemStateIcon(e.NavigatorItem, (node.StateIcon + experimentIconsProvider.StateIconOffset));
@@ -663,7 +663,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
             {
                 if (null == projectExperimentHelper.GetNavigatorItemUserDataUnknown(e.NavigatorItem))
                 {
-                    projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, (object)platformObject.PoInternalInterfaces);
+                    projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, platformObject.PoInternalInterfaces);
                 }
 
                 INavigatorNodes navigatorNodes = platformObject.PoInternalInterfaces as INavigatorNodes;
@@ -801,7 +801,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
 
             if (null == projectExperimentHelper.GetNavigatorItemUserDataUnknown(e.NavigatorItem))
             {
-                projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, (object)platformObject.PoInternalInterfaces);
+                projectExperimentHelper.SetNavigatorItemUserDataUnknown(e.NavigatorItem, platformObject.PoInternalInterfaces);
             }
 
             INavigatorNodes navigatorNodes = platformObject.PoInternalInterfaces as INavigatorNodes;
@@ -1769,7 +1769,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                         deviceProperties.SetProperty("AssignmentInterfaceConnection", (int)regInfo.ConnectionType);
                         if (regInfo.ConnectionType == PfmInterfaceConnectionType.Net)
                         {
-                            deviceProperties.SetProperty("AssignmentNetClient", (String)regInfo.IPAddress);
+                            deviceProperties.SetProperty("AssignmentNetClient", regInfo.IPAddress);
                         }
                         deviceProperties.SetProperty("AssignmentMode", (int)PfmAssignmentMode.PfmAssignmentModeBoard);
                         // Type 18 keeps only the connection and mode; types 0 and 16 take the
@@ -1787,7 +1787,7 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                                 }
                                 else
                                 {
-                                    deviceProperties.SetProperty("AssignmentBoardName", (String)regInfo.Name);
+                                    deviceProperties.SetProperty("AssignmentBoardName", regInfo.Name);
                                 }
                                 break;
                             default:
@@ -2206,10 +2206,9 @@ namespace torneTec.PlatformManagement.FeatureProvider.IxvaZo
                             var connValue = ReadFromStream("ConnectionType", xmlStream);
                             if (connValue != null)
                             {
-                                int conv = Convert.ToInt32(connValue);
                                 // -1 in the file stands for the current connection, which the
                                 // registry lookup guarded by connectionType == -1 below reads.
-                                connectionType = conv;
+                                connectionType = Convert.ToInt32(connValue);
                             }
 
                             // A missing AutorunApplication value yields null, which differs from

@@ -1,4 +1,4 @@
-// Imported by DeviceCoordinatorProvider.DeviceControl.cs; no type of its own is used yet.
+// Imported by DeviceCoordinatorProvider.DeviceControl.cs; no type of its own is used.
 namespace torneTec.InterfaceDefinitions.CDNGPlatformManagement.Interfaces
 {
 }
