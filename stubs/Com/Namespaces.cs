@@ -1,5 +1,5 @@
 // Stand-in for the host's COM/device interop libraries: namespaces the plug-in names in usings but
-// from which it needs no type (yet); each is declared empty so the usings resolve.
+// from which it needs no type; each is declared empty so the usings resolve.
 namespace DEVICELib { }
 namespace XGRIDLib { }
 namespace torneTec.CmnDS_Types { }
@@ -29,5 +29,5 @@ namespace torneTec.ControlDesk.VariablesManagementInterfaces.Model { }
 namespace torneTec.ControlDesk.well_known_ids { }
 
 // ExperimentSerialisationProvider.cs names this one at file level, where torneTec.COORDINAOTRINTERFACESLib2
-// is meant (see the report).
+// is meant.
 namespace COORDINAOTRINTERFACESLib2 { }

@@ -1,5 +1,5 @@
-// Stand-in for the host's sequence controller: types whose namespace the files leave open
-// (used unqualified where several namespaces are in scope); placed here for review.
+// Stand-in for the host's sequence controller: the context interfaces of the variable description
+// sequences, the outcome of a local measurement start and the client identity under its other namespace.
 using System.Collections.Generic;
 using torneTec.Common.BasicVarDesc;
 using torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer;
