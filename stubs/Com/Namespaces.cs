@@ -17,16 +17,11 @@ namespace CDNGPlatformManagementInterfaces { }
 namespace ControlDeskInterfaces { }
 namespace ControlDeskNGAutomationInterfaceDefinitions { }
 namespace torneTec.Licensing { }
-namespace torneTec.ControlDesk.Devices.Application { }
 namespace torneTec.ControlDesk.Devices.Calibration { }
 namespace torneTec.ControlDesk.Devices.Licensing { }
-namespace torneTec.ControlDesk.Devices.Notifiers { }
-namespace torneTec.ControlDesk.Devices.Prerequisites { }
 namespace torneTec.ControlDesk.VariableDescriptions { }
 namespace torneTec.ControlDesk.VariablesManagement { }
 namespace torneTec.ControlDesk.VariablesManagementInterfaces { }
-namespace torneTec.ControlDesk.VariablesManagementInterfaces.Model { }
-namespace torneTec.ControlDesk.well_known_ids { }
 
 // ExperimentSerialisationProvider.cs names this one at file level, where torneTec.COORDINAOTRINTERFACESLib2
 // is meant.

@@ -47,10 +47,6 @@ namespace torneTec.Common.Base
 {
 }
 
-namespace torneTec.Common.Serialization
-{
-}
-
 namespace torneTec.Runtime.InteropServices
 {
 }

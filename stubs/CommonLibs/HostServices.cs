@@ -99,7 +99,7 @@ namespace torneTec.Common.ComBase
 
 namespace torneTec.Platform.PlatformManagement.Interfaces
 {
-    /// <summary>The names of the platform properties (imported with using static; members follow when the build names them).</summary>
+    /// <summary>The names of the platform properties (imported with using static).</summary>
     public static class PropertyNames
     {
     }

@@ -1,22 +1,7 @@
 // Stand-in for the host's common libraries: namespaces that the plug-in names in using directives.
 
 // Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.Automation.Events
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.Automation.Implementation
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
 namespace torneTec.Common.BasicVarDesc
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.ComBase
 {
 }
 
@@ -36,21 +21,6 @@ namespace torneTec.Common.EntryPoint
 }
 
 // Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.FeatureManager
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.Foundation.BasicDataStructureInterfaces
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.Foundation.BasicDataStructureInterfaces.TypeFactories
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
 namespace torneTec.Common.Foundation.BasicDataStructures
 {
 }
@@ -61,22 +31,7 @@ namespace torneTec.Common.Foundation.BasicDataStructures.Collections
 }
 
 // Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.Foundation.BasicDataStructures.Containers
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
 namespace torneTec.Common.Foundation.Extensions
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.Foundation.GUIDataStructures
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.Foundation.Misc
 {
 }
 
@@ -91,17 +46,7 @@ namespace torneTec.Common.HorribleTROOLSWrapHack
 }
 
 // Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.MeasurementConfiguration
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
 namespace torneTec.Common.Message
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.MessageHandler.ComAdapter
 {
 }
 
@@ -117,31 +62,6 @@ namespace torneTec.Common.NativeApi
 }
 
 // Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.PerfLog
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.Performance
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.PlatformServices
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.StateObject
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.Types.Automation.Events
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
 namespace torneTec.Common.UserData
 {
 }
@@ -153,11 +73,6 @@ namespace torneTec.Common.Utility.AssemblyDiagnostics.ReflectionBasedAssemblyLoa
 
 // Named by a using directive; holds no type the plug-in needs.
 namespace torneTec.Common.VariableFramework
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.Common.VariableFramework.RasterService.Interfaces.Consumer
 {
 }
 
@@ -238,11 +153,6 @@ namespace torneTec.Global.Lib.PageRelayAPI
 
 // Named by a using directive; holds no type the plug-in needs.
 namespace torneTec.LegacyRasterService
-{
-}
-
-// Named by a using directive; holds no type the plug-in needs.
-namespace torneTec.LegacyRasterService.Interfaces
 {
 }
 
