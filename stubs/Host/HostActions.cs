@@ -87,7 +87,7 @@ namespace Host
                     output.WriteLine(args[0] + "." + args[1] + ": " + Show(Call(CallTarget(args[0]), args[1], args.Skip(2).ToArray())));
                     return true;
             }
-            return ExecutePlatform(command, args) || ExecuteOnline(command, args);
+            return ExecutePlatform(command, args) || ExecuteWatch(command, args);
         }
 
         /// <summary>Opens a new experiment or closes the active one through the host's sequences.</summary>

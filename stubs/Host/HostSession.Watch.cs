@@ -10,7 +10,7 @@ namespace Host
     /// <summary>A running host with the plug-in loaded: the events an automation client watches.</summary>
     public partial class HostSession
     {
-        private bool ExecuteOnline(string command, string[] args)
+        private bool ExecuteWatch(string command, string[] args)
         {
             if (command != "watch")
             {
