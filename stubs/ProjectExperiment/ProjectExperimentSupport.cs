@@ -82,11 +82,16 @@ namespace torneTec.Common.FeatureManager
             Kind = kind;
             Name = name;
             this.displayName = displayName ?? name;
-            Type = NavigatorItemTypes[(int)kind];
+            Type = (int)NavigatorItemTypes[(int)kind];
         }
 
         /// <summary>The host's navigator item type of each kind: frame, experiment, vendor node, plugin node, sync group or none.</summary>
-        private static readonly int[] NavigatorItemTypes = { 0, 2, 1, 0, 3, 4, 5, 0, 0 };
+        private static readonly tagDSNAVIGATORITEMTYPE[] NavigatorItemTypes =
+        {
+            tagDSNAVIGATORITEMTYPE.dsNIT_UNKNOWN, tagDSNAVIGATORITEMTYPE.dsNIT_EXPERIMENT, tagDSNAVIGATORITEMTYPE.dsNIT_FRAME, tagDSNAVIGATORITEMTYPE.dsNIT_UNKNOWN,
+            tagDSNAVIGATORITEMTYPE.dsNIT_VENDOR_NODE, tagDSNAVIGATORITEMTYPE.dsNIT_PLUGIN_NODE, tagDSNAVIGATORITEMTYPE.dsNIT_SYNC_GROUP,
+            tagDSNAVIGATORITEMTYPE.dsNIT_UNKNOWN, tagDSNAVIGATORITEMTYPE.dsNIT_UNKNOWN,
+        };
 
         /// <summary>Occurs when a property of the item has changed (the property name).</summary>
         public event Action<HostNavigatorItem, string> Changed;
