@@ -568,7 +568,7 @@ namespace torneTec.PlatformObjects.Devices
         void IDeviceState.GetState(int stateIndex, out object state)
         {
             bool measuring = measurement == MeasurementState.Running;
-            state = stateIndex == 0 ? (connected ? (int)DeviceStateCommIndexNames.DeviceStateCommOnline : 0)
+            state = stateIndex == (int)DeviceStateNameIndices.DeviceStateNameComm ? (connected ? (int)DeviceStateCommIndexNames.DeviceStateCommOnline : 0)
                 : stateIndex == 1 ? (memoryImages.Count > 0 ? 4 : 0)
                 : stateIndex == 2 ? (uint)(SimulationRunning ? DEVICESTATE_SIMSUBSTATE.SS_SIMULATION : DEVICESTATE_SIMSUBSTATE.SS_NO_SIMULATION)
                 : stateIndex == 3 ? (uint)(measuring ? DEVICESTATE_SIMSTATE.SS_SIMULATION : DEVICESTATE_SIMSTATE.SS_INIT_SIMULATION)
